@@ -1,0 +1,17 @@
+namespace landavik.Common.Enums
+{
+    /// <summary>
+    /// Типы документов пользователя
+    /// </summary>
+    public enum DocumentTypesEnum
+    {
+        /// <summary>
+        /// Изображние производителя для N1
+        /// </summary>
+        ProductPicture,
+        /// <summary>
+        /// Скан чека N8
+        /// </summary>
+        ReceiptPicture
+    }
+}

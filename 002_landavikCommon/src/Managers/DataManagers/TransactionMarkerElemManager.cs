@@ -1,0 +1,17 @@
+using landavik.Common.Models;
+using landavik.Common.Tools;
+using evsaNor.Repository.Entities;
+using evsaNor.Repository.Repositories.TransactionsRepository;
+using evsaNor.Sync.Ext.DateValue;
+
+namespace landavik.Common.Managers.DataManagers
+{
+    /// <summary>
+    /// Exposes the transaction marker element repository through the manager layer without adding
+    /// behaviour.
+    /// </summary>
+    public class TransactionMarkerElemManager : TransactionsMarkElemSqlLiteRepository
+    {
+        public TransactionMarkerElemManager() : base() { }
+    }
+}

@@ -1,0 +1,7 @@
+namespace landavik.Common.Models
+{
+    /// <summary>
+    /// Only two levels exist. First is 0 and Second is 1, since C# numbers enum members from zero.
+    /// </summary>
+    public enum TreeLevel { First, Second};
+}
