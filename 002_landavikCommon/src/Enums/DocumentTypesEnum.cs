@@ -12,6 +12,7 @@ namespace landavik.Common.Enums
         /// <summary>
         /// Скан чека N8
         /// </summary>
-        ReceiptPicture
+        ReceiptPicture,
+        Product = ProductPicture, PRODUCT = ProductPicture, ReceiptInvoice = ReceiptPicture, Receipt = ReceiptPicture, INVOICE = ReceiptPicture
     }
 }

@@ -15,5 +15,6 @@ namespace landavik.Common.Services
         /// </summary>
         string GetDevIdent();
         string GetDevOsIdent(); 
+        void ChangeStatusBarTheme(Xamarin.Forms.OSAppTheme theme, Xamarin.Forms.Color statusBarColor);
     }
 }

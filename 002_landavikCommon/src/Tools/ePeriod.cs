@@ -9,6 +9,7 @@ namespace landavik.Common.Tools
         eWeek,
         eMonth,
         eYear,
-        eLife
+        eLife,
+        Day = eDay, Week = eWeek, Month = eMonth, Year = eYear, Life = eLife
     }
 }

@@ -7,6 +7,7 @@ namespace landavik.Common.Tools
     {
         eCurr,
         eSingle,
-        eFromTo
+        eFromTo,
+        Current = eCurr, Particular = eSingle, FromTo = eFromTo
     }
 }

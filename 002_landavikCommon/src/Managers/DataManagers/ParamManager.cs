@@ -13,7 +13,7 @@ using Xamarin.Forms;
 
 namespace landavik.Common.Managers.DataManagers
 {
-    public class ParamManager : ParamSqlLiteRepository, IParamManager
+    public class ParamManager : ParamSqlLiteRepository, IParamManager, ISyncCRUD<ParamDb>
     {
         public ParamManager()
         {

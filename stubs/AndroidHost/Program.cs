@@ -1,0 +1,106 @@
+// Stand-in for the Android host's start (part 004's SplashActivity and the missing MainActivity):
+// Global.Init on the data folder, the platform stand-in, new App(container), the app's start, then
+// the page that opens, printed as a screen would show it.
+using System;
+using System.Collections;
+using System.IO;
+using System.Linq;
+using System.Text;
+using evsaNor.DataAccess;
+using landavik.Mobile;
+using landavik.Mobile.Views;
+using Xamarin.Forms;
+
+namespace landavik.Host
+{
+    public static class Program
+    {
+        public const string DbError = "Database initialization error.";
+
+        public static int Main(string[] args)
+        {
+            if (args.Length < 1)
+            {
+                Console.Error.WriteLine("usage: AndroidHost <data folder>");
+                return 2;
+            }
+            var app = Start(args[0]);
+            if (app == null)
+            {
+                // SplashActivity shows the error and ends the process with exit code 0.
+                Console.WriteLine(DbError);
+                return 0;
+            }
+            Console.Write(Screen(app.MainPage));
+            return 0;
+        }
+
+        /// <summary>Starts the app on the data folder as the Android host does; null when the database can't be made.</summary>
+        public static App Start(string dataDir, int timeoutSeconds = 30)
+        {
+            try
+            {
+                // SplashActivity: <external files>/DataBase, created if needed.
+                string dbDir = Path.Combine(dataDir, "DataBase");
+                Directory.CreateDirectory(dbDir);
+                Global.Init(dbDir);
+            }
+            catch (Exception)
+            {
+                return null;
+            }
+            HostContainer.DataDir = Path.GetFullPath(dataDir);
+            var platform = HeadlessPlatform.Install();
+            var app = new App(new HostContainer());
+            Application.Current = app;
+            app.SendStart();
+            platform.RunUntil(() => OpenedPage(app) != null, TimeSpan.FromSeconds(timeoutSeconds));
+            platform.RunUntilIdle();
+            return app;
+        }
+
+        /// <summary>The page the user sees: the top modal page, else the current page of the detail.</summary>
+        public static Page OpenedPage(Application app)
+        {
+            if (!(app.MainPage is MasterDetailPage main)) return app.MainPage;
+            var modal = main.Navigation.ModalStack.LastOrDefault();
+            if (modal != null) return modal;
+            var page = main.Detail is NavigationPage nav ? nav.CurrentPage : main.Detail;
+            return page is EmptyPage ? null : page;
+        }
+
+        /// <summary>The opened page's title and its visible texts, with the menu where there is one.</summary>
+        public static string Screen(Page root)
+        {
+            var sb = new StringBuilder();
+            var page = root is Application ? null : OpenedPage(Application.Current) ?? root;
+            sb.AppendLine($"== {page?.GetType().Name}: {page?.Title}");
+            Walk(page, sb);
+            if (root is MasterDetailPage main && !(page is LoginPage) && main.Master != null)
+            {
+                sb.AppendLine($"-- menu: {main.Master.Title}");
+                Walk(main.Master, sb);
+            }
+            return sb.ToString();
+        }
+
+        static void Walk(Element element, StringBuilder sb)
+        {
+            if (element == null || element is VisualElement v && !v.IsVisible) return;
+            switch (element)
+            {
+                case Entry e: sb.AppendLine($"[entry] {(string.IsNullOrEmpty(e.Text) ? e.Placeholder : e.Text)}"); return;
+                case Editor ed: sb.AppendLine($"[editor] {ed.Text}"); return;
+                case Button b: if (!string.IsNullOrEmpty(b.Text)) sb.AppendLine($"[button] {b.Text}"); return;
+                case Label l:
+                    var text = l.FormattedText?.ToString() ?? l.Text;
+                    if (!string.IsNullOrWhiteSpace(text)) sb.AppendLine(text);
+                    return;
+                case ListView list:
+                    foreach (var item in list.ItemsSource ?? new object[0]) sb.AppendLine($"- {item}");
+                    return;
+            }
+            foreach (var child in ((IElementController)element).LogicalChildren) Walk(child, sb);
+        }
+    }
+}

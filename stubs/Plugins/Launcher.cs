@@ -1,0 +1,36 @@
+// Stand-in for Xamarin.Essentials' Launcher (the served package is a reference build that only
+// throws): the device's browser. OpenAsync records each address it is asked to open in
+// OpenedAddresses, in order, and shows nothing.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Xamarin.Essentials
+{
+    public static class Launcher
+    {
+        private static readonly object _lock = new object();
+
+        public static List<string> OpenedAddresses { get; } = new List<string>();
+
+        public static Task OpenAsync(string uri)
+        {
+            if (string.IsNullOrWhiteSpace(uri))
+                throw new ArgumentNullException(nameof(uri));
+
+            lock (_lock)
+            {
+                OpenedAddresses.Add(uri);
+            }
+            return Task.CompletedTask;
+        }
+
+        public static Task OpenAsync(Uri uri)
+        {
+            if (uri == null)
+                throw new ArgumentNullException(nameof(uri));
+
+            return OpenAsync(uri.OriginalString);
+        }
+    }
+}
