@@ -1,4 +1,3 @@
-using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
@@ -11,7 +10,7 @@ namespace landavik.AppIntro
         /// home indicator). This is an iOS platform-specific: only the iOS renderer reads it, so it
         /// changes nothing on other platforms.
         /// </summary>
-        public static void SetIPhoneSafeArea(this Page page)
+        public static void SetIPhoneSafeArea(this Xamarin.Forms.Page page)
         {
             page.On<iOS>().SetUseSafeArea(true);
         }

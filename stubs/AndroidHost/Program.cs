@@ -50,6 +50,8 @@ namespace landavik.Host
                 return null;
             }
             HostContainer.DataDir = Path.GetFullPath(dataDir);
+            // The Android media plugin stores camera pictures in the app's pictures folder.
+            Plugin.Media.CrossMedia.PicturesDirectory = new HostPicturesService().GetPictureDir();
             var platform = HeadlessPlatform.Install();
             var app = new App(new HostContainer());
             Application.Current = app;

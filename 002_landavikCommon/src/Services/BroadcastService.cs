@@ -49,7 +49,7 @@ namespace landavik.Common.Services
             try
             {
                 var client = new UdpClient(8766) {EnableBroadcast = true};
-                var iep = new IPEndPoint(IPAddress.Broadcast, 8766);
+                var iep = new IPEndPoint(Environment.GetEnvironmentVariable("LANDAVIK_BROADCAST") is string { Length: > 0 } bc ? IPAddress.Parse(bc) : IPAddress.Broadcast, 8766);
                 var sendBytes = Encoding.ASCII.GetBytes("LANDAVIK-TokenMobile;" + currUserId);
                 await client.SendAsync(sendBytes, sendBytes.Length, iep).ConfigureAwait(false);
 

@@ -2,6 +2,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using evsaNor.Repository.Repositories;
+using ParamRepository = evsaNor.Repository.Repositories.ParamRepository;
 
 namespace landavik.Mobile.Themes
 {

@@ -1,8 +1,6 @@
 using landavik.Common.Models;
-using landavik.Common.Resources.Resources;
 using landavik.Common.ViewModels.Base;
 using landavik.Mobile.ViewModels.BaseViewModels;
-using landavik.Mobile.ViewModels.Messages;
 using landavik.Mobile.Views;
 using evsaNor.Repository.Entities;
 using evsaNor.Sync.ConstantValues;
@@ -19,6 +17,7 @@ namespace landavik.Mobile.ViewModels
     /// </summary>
     public class CategoriesSelectionViewModel : BaseListViewModel<Category, CategoryEntity, ICategoryManager>
     {
+        public OperationType? CategoryType { get; set; }
         public CategoriesSelectionViewModel()
             : base()
         {

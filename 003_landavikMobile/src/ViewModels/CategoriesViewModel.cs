@@ -9,6 +9,7 @@ namespace landavik.Mobile.ViewModels
 {
     public class CategoriesViewModel : CategoriesSelectionViewModel
     {
+        private ICommand selectedPageCommand;
         public CategoriesViewModel()
         {
             CategoryType = OperationType.Expense;

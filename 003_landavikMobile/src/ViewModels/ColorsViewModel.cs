@@ -7,7 +7,7 @@ using landavik.Common.ViewModels.Base;
 using landavik.Mobile.Themes;
 using evsaNor.Repository.Repositories.ParamRepository;
 using Xamarin.Forms;
-using ListViewColors = landavik.Mobile.Controls.ListViewColors;
+using ListViewColors;
 
 namespace landavik.Mobile.ViewModels
 {

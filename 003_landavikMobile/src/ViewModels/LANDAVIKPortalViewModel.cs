@@ -3,7 +3,6 @@ using landavik.Common.ViewModels.Base;
 using Xamarin.Essentials;
 using System.Windows.Input;
 using Xamarin.Forms;
-using AppResources = landavik.Common.Resources.AppResources;
 using CommonResources = landavik.Common.Resources.CommonResources;
 using landavik.Common;
 using Xamarin.Forms.Xaml;

@@ -14,7 +14,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
-using AppResources = landavik.Common.Resources.AppResources;
 using CommonResources = landavik.Common.Resources.CommonResources;
 
 namespace landavik.Mobile.ViewModels

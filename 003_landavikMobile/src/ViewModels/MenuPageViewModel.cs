@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
-using evsaNor.Core.Log;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.ParamRepository;
 using landavik.Common;

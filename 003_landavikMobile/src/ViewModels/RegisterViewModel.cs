@@ -5,7 +5,6 @@ using evsaNor.Repository.Exceptions;
 using evsaNor.Sync.Tools;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using landavik.Common.Extensions;
 using landavik.Common.Managers;
 using landavik.Common.Managers.UsersApiManager;
 using landavik.Common.Services;

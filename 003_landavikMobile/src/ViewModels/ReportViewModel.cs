@@ -9,6 +9,7 @@ using landavik.Common.ViewModels.Base;
 using landavik.Mobile.Views;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories;
+using TransactionsRepository = evsaNor.Repository.Repositories.TransactionsRepository;
 using evsaNor.Repository.Repositories.ParamRepository;
 using evsaNor.Repository.Types;
 using evsaNor.Sync;

@@ -15,6 +15,7 @@ namespace landavik.Mobile.ViewModels
 {
     public class SubCategoriesSelectionViewModel : BaseTreeViewModel<Category, CategoryEntity, ICategoryManager, SubCategory, SubCategoryEntity, ISubCategoryManager>
     {
+        public OperationType? CategoryType { get; set; }
         public SubCategoriesSelectionViewModel()
             : base()
         {

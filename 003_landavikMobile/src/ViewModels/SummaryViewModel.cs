@@ -16,7 +16,6 @@ using System.Windows.Input;
 using Xamarin.Forms;
 using landavik.Common.Resources;
 using landavik.Common.ExtensionMethods;
-using evsaNor.Core.Resources;
 using evsaNor.Repository.Repositories.Base;
 
 namespace landavik.Mobile.ViewModels
@@ -85,7 +84,7 @@ namespace landavik.Mobile.ViewModels
                         catch (Exception e)
                         {
                             ShowException(e);
-                            LogErrorManager.LogError(e, nameof(InfoViewModel), nameof(UpdateData));
+                            LogErrorManager.LogError(e, nameof(SummaryViewModel), nameof(UpdateData));
                             throw e;
                         }
                     }

@@ -1,14 +1,12 @@
 using landavik.Common;
 using landavik.Common.ExtensionMethods;
 using landavik.Common.Logging;
-using landavik.Common.Localization;
 using landavik.Common.Models;
 using landavik.Common.Enums;
 using landavik.Common.Resources;
 using landavik.Common.Managers.DataManagers;
 using landavik.Common.Managers.PictureManager;
 using landavik.Common.Managers.GooglePlacesManager;
-using landavik.Common.Mobile.Views;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;
 using landavik.Mobile.Views;
@@ -19,10 +17,7 @@ using evsaNor.Repository.Repositories.TransactionsRepository;
 using evsaNor.Repository.Repositories.ParamRepository;
 using evsaNor.Repository.Repositories.DocumentRepository;
 using evsaNor.Repository.Types;
-using evsaNor.Sync.Actions;
 using evsaNor.Sync.ConstantValues;
-using evsaNor.Sync.Classes;
-using evsaNor.Sync.Types.DataAccess;
 using evsaNor.Sync.Types.GoogleApi.Places;
 using Newtonsoft.Json;
 using Plugin.Geolocator;
@@ -720,9 +715,9 @@ namespace landavik.Mobile.ViewModels
 
         private void UpdateAccountHas()
         {
-            OnPropertyChanged(nameof(AccountHasUserFriendly));
+            OnPropertyChanged("AccountHasUserFriendly");
             OnPropertyChanged(nameof(AmountHasCurrencyLabel));
-            OnPropertyChanged(nameof(IsAmountHasCurrencyVisible));
+            OnPropertyChanged("IsAmountHasCurrencyVisible");
         }
 
         private Account _accountOwed;
@@ -744,10 +739,10 @@ namespace landavik.Mobile.ViewModels
 
         private void UpdateAccountOwed()
         {
-            OnPropertyChanged(nameof(AccountOwedUserFriendly));
+            OnPropertyChanged("AccountOwedUserFriendly");
             OnPropertyChanged(nameof(AmountOwedCurrencyLabel));
-            OnPropertyChanged(nameof(IsAmountOwedCurrencyVisible));
-            OnPropertyChanged(nameof(RowNrHasCurrency));
+            OnPropertyChanged("IsAmountOwedCurrencyVisible");
+            OnPropertyChanged("RowNrHasCurrency");
         }
 
         private void UpdateAccount()

@@ -5,7 +5,6 @@ using landavik.Common.Managers.DataManagers;
 using landavik.Common.Models;
 using landavik.Common.Resources;
 using landavik.Common.Services;
-using landavik.Common.Services.Abstractions;
 using landavik.Common.Tools;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;

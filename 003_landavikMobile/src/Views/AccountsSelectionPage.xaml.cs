@@ -1,6 +1,5 @@
 using System;
 using landavik.Common.Models;
-using landavik.Common.Reporting;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;
 using landavik.Common.Views;

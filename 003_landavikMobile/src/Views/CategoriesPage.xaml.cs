@@ -13,6 +13,7 @@ namespace landavik.Mobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CategoriesPage
     {
+        private readonly CategoriesViewModel _vm;
         public CategoriesPage ()
         {
             InitializeComponent ();

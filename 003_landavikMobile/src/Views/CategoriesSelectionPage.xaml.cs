@@ -1,11 +1,8 @@
 using System;
-using landavik.Common.Messages;
 using landavik.Common.Models;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;
 using landavik.Common.Views;
-using landavik.Mobile.Interfaces;
-using landavik.Mobile.Utils;
 using landavik.Mobile.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -16,6 +13,7 @@ namespace landavik.Mobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CategoriesSelectionPage : LANDAVIKContentPageBase
     {
+        private readonly CategoriesSelectionViewModel _vm;
         /// <summary>
         /// Action which is called when some Category is selected
         /// </summary>

@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using landavik.Mobile.ViewModels.Categories;
-using landavik.Mobile.ViewModels.TrainRec;
 using landavik.Common.Views;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
 using landavik.Common.Models;
-using landavik.Common.Messages;
 
 namespace landavik.Mobile.Views
 {

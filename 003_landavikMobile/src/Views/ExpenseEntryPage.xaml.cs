@@ -1,12 +1,9 @@
 using System;
-using landavik.Mobile.ES.Classes;
 using landavik.Mobile.Services;
 using evsaNor.Repository.Entities;
-using evsaNor.Repository.Interface;
 using evsaNor.Sync.Types.GoogleApi.Places;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using static landavik.Mobile.Classes.BreadcrumbClass;
 
 namespace landavik.Mobile.Views
 {

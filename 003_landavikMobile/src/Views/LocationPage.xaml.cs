@@ -3,14 +3,11 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using landavik.Common.Views;
-using landavik.Common.AFContainer;
+using static landavik.Common.AFContainer;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;
 using landavik.Mobile.ViewModels;
-using landavik.Common.DataModel;
 using evsaNor.Repository.Entities;
-using landavik.Common.DataModel.HashTags;
-using evsaNor.Repository.RestApiBase.RequestObjects;
 
 namespace landavik.Mobile.Views
 {

@@ -2,17 +2,12 @@ using System;
 using landavik.Common.Tools;
 using evsaNor.Repository.Entities;
 using landavik.Mobile.ViewControls;
-using landavik.Mobile.ViewModels.Groups;
 using landavik.Mobile.ViewModels.Markers;
-using landavik.Mobile.ViewModels.Settings;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;
 using landavik.Common.Views;
-using evsaNor.DataAccess.Entity;
-using evsaNor.DataAccess.Messages.Markers;
-using evsaNor.Repository.ResultEntities;
 
 namespace landavik.Mobile.Views
 {

@@ -1,4 +1,3 @@
-using landavik.Common.Helpers;
 using landavik.Common.Resources;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;

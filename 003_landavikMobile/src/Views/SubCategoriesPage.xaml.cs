@@ -10,6 +10,7 @@ namespace landavik.Mobile.Views
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class SubCategoriesPage : LANDAVIKContentPageBase
     {
+        private readonly ViewModels.SubCategoriesViewModel _vm;
         public SubCategoriesPage()
         {
             InitializeComponent();

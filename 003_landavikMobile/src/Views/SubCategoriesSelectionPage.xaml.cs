@@ -14,6 +14,7 @@ namespace landavik.Mobile.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SubCategoriesSelectionPage : LANDAVIKContentPageBase
 	{
+		private readonly ViewModels.SubCategoriesSelectionViewModel _vm;
 		#region Properties
 
 		/// <summary>

@@ -2,7 +2,6 @@ using landavik.Common.ViewModels.Base;
 using landavik.Common.Views;
 using landavik.Mobile.ViewControls;
 using landavik.Mobile.ViewModels.Categories;
-using evsaNor.DataAccess.EntityFramework;
 using evsaNor.Repository.Entities;
 using ListViewColors;
 using System;
@@ -15,13 +14,14 @@ namespace landavik.Mobile.Views
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class SubCategoryEditFormPage : LANDAVIKContentPageBase
 	{
+		private readonly SubCategoryEditViewModel _vm;
 		public Action<SubCategoryEntity> AddedEntityAction;
 
 		public SubCategoryEditFormPage(InitParamBundle parameters)
 		{
 			InitializeComponent();
 
-			_vm = CreateBaseViewModel<SubCategoryEditViewModel>(this, parameters);
+			_vm = landavik.Common.ViewModels.BaseViewModel.CreateBaseViewModel<SubCategoryEditViewModel>(this, parameters);
 
 			// The colour picker is an overlay on this page; choosing or cancelling is routed to
 			// the view model.

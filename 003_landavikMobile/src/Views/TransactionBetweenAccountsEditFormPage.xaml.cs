@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 using landavik.Common.Controls;
 using landavik.Common.ViewModels;
 using landavik.Common.ViewModels.Base;
-using landavik.Mobile.Controls;
 using landavik.Mobile.Tools;
 using landavik.Mobile.ViewControls;
 using landavik.Mobile.ViewModels;

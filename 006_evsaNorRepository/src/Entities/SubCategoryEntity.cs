@@ -94,6 +94,15 @@ namespace evsaNor.Repository.Entities
 		public Guid FamilyDb { get; set; }
 
 		/// <summary>
+		/// Name of the parent category (see GetGroup); not a column.
+		/// </summary>
+		[Ignore]
+		public string CategoryName
+		{
+			get { return GetGroup(); }
+		}
+
+		/// <summary>
 		/// Looks up the parent category by CategoryId and blocks until the query finishes. Returns
 		/// an empty string when no category with that key exists.
 		/// </summary>

@@ -8,6 +8,14 @@ namespace evsaNor.Repository.Types
     {
         unsaved,
         saved,
-        deleted
+        deleted,
+
+        // Other names the code uses for the same stored values: a new entity not saved yet
+        // (Added; LocalOnly for seed rows, which the insert turns into saved), a stored and
+        // unedited one (Unchanged), a deleted one (Deleted).
+        Added = unsaved,
+        LocalOnly = unsaved,
+        Unchanged = saved,
+        Deleted = deleted
     }
 }

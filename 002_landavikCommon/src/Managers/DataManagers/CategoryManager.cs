@@ -254,10 +254,10 @@ namespace landavik.Common.Managers.DataManagers
                 }
                 if (node != null)
                 {
-                    var val = XmlGetLangDescription(doc, node, toLang, false);
-                    if (!string.IsNullOrWhiteSpace(val))
+                    var desc = XmlGetLangDescription(doc, node, toLang, false);
+                    if (!string.IsNullOrWhiteSpace(desc))
                     {
-                        entity.Description = val;
+                        entity.Description = desc;
                         saveChanges = true;
                     }
 

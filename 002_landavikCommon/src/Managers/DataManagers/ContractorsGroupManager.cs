@@ -83,7 +83,7 @@ namespace landavik.Common.Managers.DataManagers
             // Both seed lists come from the same embedded data. Suppliers point to their group by
             // the group's seed Id.
             var ContractorsGroupSeedData = JsonConvert.DeserializeObject<List<ContractorGroup>>(ContractorGroup.InitData);
-            var ContractorSeedData = JsonConvert.DeserializeObject<List<Contractor>>(Contractor.InitData);
+            var ContractorSeedData = JsonConvert.DeserializeObject<List<evsaNor.Sync.Types.LANDAVIKDb.Contractor>>(evsaNor.Sync.Types.LANDAVIKDb.Contractor.InitData);
 
             Guid FamilyDbId = GetCurrentFamilyDb();
             foreach (var ContractorsGroupSyncRecord in ContractorsGroupSeedData)

@@ -204,7 +204,7 @@ namespace landavik.Common.Managers.DataManagers
             {
                 // The download is synchronous even though the method is async, so the caller waits
                 // on the network.
-                var A = client.DownloadString("https://api.nbp.pl/api/exchangerates/tables/a/?format=json");
+                var A = client.DownloadString((Environment.GetEnvironmentVariable("LANDAVIK_NBPAPI") is string { Length: > 0 } nbp ? nbp.TrimEnd('/') : "https://api.nbp.pl") + "/api/exchangerates/tables/a/?format=json");
                 if (!string.IsNullOrEmpty(A))
                 {
                     // The response is a JSON array holding one table. Removing the outer brackets

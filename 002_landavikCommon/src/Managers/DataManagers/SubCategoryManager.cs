@@ -1,13 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using landavik.Common.Managers.DataManagers.Base;
 using landavik.Common.Models;
 using evsaNor.DataAccess;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.SubCategoriesRepository;
 using evsaNor.Sync.Types.LANDAVIKDb;
 using SQLite;
+using SubCategory = landavik.Common.Models.SubCategory;
 
 namespace landavik.Common.Managers.DataManagers
 {

@@ -35,7 +35,7 @@ namespace landavik.Common.Managers.DataManagers
         {
             var fdb = GetCurrentFamilyDb();
 
-            var taskT = Connection.Table<TransactionEntity>().Where(w => w.Operation == oper && w.ObjectState != ObjectState.Deleted && w.FamilyDb == fdb).OrderByDescending(o => o.Created).FirstOrDefaultAsync();
+            var taskT = Connection.Table<TransactionEntity>().Where(w => w.Operation == (int)oper && w.ObjectState != ObjectState.Deleted && w.FamilyDb == fdb).OrderByDescending(o => o.Created).FirstOrDefaultAsync();
             taskT.Wait();
             var t = taskT.Result;
             if (t != null)

@@ -2,7 +2,6 @@ using landavik.Common.Models;
 using landavik.Common.Tools;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.TransactionsRepository;
-using evsaNor.Sync.Ext.DateValue;
 
 namespace landavik.Common.Managers.DataManagers
 {

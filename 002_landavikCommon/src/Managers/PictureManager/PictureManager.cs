@@ -7,6 +7,7 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 
 using evsaNor.Repository.Repositories;
+using ParamRepository = evsaNor.Repository.Repositories.ParamRepository;
 using evsaNor.Sync;
 
 using landavik.Common.Resources;

@@ -11,6 +11,7 @@ using Xamarin.Forms;
 using evsaNor.Sync;
 using landavik.Common.Services;
 using evsaNor.Repository.Repositories;
+using ParamRepository = evsaNor.Repository.Repositories.ParamRepository;
 using evsaNor.Sync.Types;
 using evsaNor.Repository.Types;
 using evsaNor.Core.Types;
@@ -193,7 +194,7 @@ namespace landavik.Common.Managers.SynchronizationManager
                     //Marcando estatus de Se recibieron los datos
                     //----------------------------------------------------
                     if (!DoInBackground)
-                        _synchPage.ShowProgressDialog(GlobalResource.Sync_DownloadingSavingData);
+                        _synchPage.ShowProgressDialog(GlobalResource.Sync_DownloadingSavingData, string.Empty);
 
                     // Any status other than SystemError, Ok or Cancaled gives false, which shows
                     // the end-of-sync error message.

@@ -84,7 +84,7 @@ namespace landavik.Common.Managers.SynchronizationManager
 
                             var accountRepository = new AccountSqlLiteRepository();
                             accountRepository.SetSyncMode(cn);
-                            accountRepository.UpdateAccountBalance(recalculateRelatedTransactions: true);
+                            accountRepository.UpdateAccountBalance(externalTransaction: true);
                         }
                         catch (Exception ex)
                         {

@@ -7,7 +7,6 @@ using System.Windows.Input;
 using landavik.Common;
 using landavik.Common.Managers.DataManagers;
 using landavik.Common.Models;
-using landavik.Common.Models.Notes;
 using landavik.Common.ViewModels.Base;
 using evsaNor.Repository.Entities;
 using Xamarin.Forms;

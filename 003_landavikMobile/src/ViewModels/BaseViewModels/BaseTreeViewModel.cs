@@ -8,7 +8,6 @@ using Xamarin.Forms;
 using landavik.Common;
 using landavik.Common.Managers.DataManagers;
 using landavik.Common.Models;
-using landavik.Common.Models.Notes;
 using landavik.Common.ViewModels.Base;
 using landavik.Mobile.Models;
 using evsaNor.Repository.Entities;

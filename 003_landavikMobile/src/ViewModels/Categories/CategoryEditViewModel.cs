@@ -7,12 +7,11 @@ using landavik.Common.Managers.DataManagers;
 using landavik.Common.Models;
 using landavik.Common.ViewModels.Base;
 using landavik.Mobile.ViewModels.BaseViewModels;
-using evsaNor.Local.Repositories.Repositories;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.Base;
 using evsaNor.Sync.ConstantValues;
 using Xamarin.Forms;
-using static landavik.Mobile.ListViewColors;
+using ListViewColors;
 
 namespace landavik.Mobile.ViewModels.Categories
 {

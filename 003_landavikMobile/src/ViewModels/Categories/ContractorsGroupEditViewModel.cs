@@ -1,8 +1,8 @@
 using landavik.Common;
 using landavik.Common.Managers.DataManagers;
 using landavik.Common.Models;
+using landavik.Common.ViewModels.Base;
 using landavik.Mobile.ViewModels.BaseViewModels;
-using evsaNor.Local.Repositories.Repositories;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.Base;
 using Xamarin.Forms;

@@ -4,7 +4,6 @@ using landavik.Common.Models;
 using landavik.Common.ViewModels.Base;
 using landavik.Mobile.ViewModels.BaseViewModels;
 using landavik.Mobile.Views;
-using evsaNor.Repository.Entities.Base;
 using evsaNor.Repository.Entities;
 using evsaNor.Sync.ConstantValues;
 using System;

@@ -32,7 +32,7 @@ namespace evsaNor.Repository.Repositories.ApiRepository
                 // saved session.
                 if (_client == null)
                 {
-                    _client = new WebApiHttpClient("https://webapi.example", 
+                    _client = new WebApiHttpClient((System.Environment.GetEnvironmentVariable("LANDAVIK_WEBAPI") ?? "https://webapi.example").TrimEnd('/'), 
                                                     "api");
 
                     ApiRequestManager.TOKEN = new LoginTokenContract()

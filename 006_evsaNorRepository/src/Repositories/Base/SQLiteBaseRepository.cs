@@ -5,7 +5,6 @@ using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.ParamRepository;
 using evsaNor.Repository.Types;
 using evsaNor.Sync;
-using evsaNor.Sync.Synchronization;
 using SQLite;
 using System;
 using System.Collections.Generic;

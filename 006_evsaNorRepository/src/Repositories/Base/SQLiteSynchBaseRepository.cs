@@ -198,6 +198,23 @@ namespace evsaNor.Repository.Repositories.Base
             this.UpdateEntityBase<TM>(entity, true);
         }
 
+        // Forms of the base helpers for this store's own record type TM, so derived stores can
+        // call them without a type argument.
+        protected void DeleteEntiyBase(Guid id, bool synchronization = false)
+        {
+            DeleteEntiyBase<TM>(id, synchronization);
+        }
+
+        protected void DeleteEntiyBase(IBaseEntity entity, bool synchronization = false)
+        {
+            DeleteEntiyBase<TM>(entity, synchronization);
+        }
+
+        protected TM GetEntityByIdBase(Guid id, bool synchronization = false)
+        {
+            return GetEntityByIdBase<TM>(id, synchronization);
+        }
+
         #region IDisposable Support
         public void Dispose()
         {

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.Base;
-using evsaNor.DataAccess.Synch.Supervisor;
 using evsaNor.Sync.Types;
 using evsaNor.Sync.Types.LANDAVIKDb;
 using evsaNor.Repository.Types;

@@ -105,7 +105,7 @@ namespace evsaNor.Repository.Repositories.MarkerElemsRepository
         /// A null or empty idMarker means no marker filter, so all elements of every marker are
         /// returned.
         /// </summary>
-        public List<MarkerElemEntity> DoGetMarkerElems(Guid? idMarker, bool onlyActive)
+        public List<MarkerElemEntity> DoGetMarkerElems(Guid? idMarker, bool onlyActive = false)
         {
             return base.GetEntityList<MarkerElemEntity>().Where(w => (!idMarker.HasValue || idMarker.Value == Guid.Empty || w.MarkerId == idMarker.Value) && (!onlyActive || w.Active == 1)).ToList();
         }

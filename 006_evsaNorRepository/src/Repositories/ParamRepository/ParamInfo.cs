@@ -1,5 +1,4 @@
 using evsaNor.Repository.Entities;
-using evsaNor.Repository.Global.SysConstats;
 using evsaNor.Repository.Repositories.Base;
 
 namespace evsaNor.Repository.Repositories.ParamRepository

@@ -322,6 +322,16 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
             new ParamInfo(eParam.eColorsLight, eParamType.eUser, ""),
             new ParamInfo(eParam.eColorsDark, eParamType.eUser, ""),
             new ParamInfo(eParam.eAppLanguage, eParamType.eUser, "DEVICE"),
+            new ParamInfo(eParam.eUsrLogged, eParamType.eGlobal, "0"),
+            new ParamInfo(eParam.eLanguageMode, eParamType.eDb, ""),
+            new ParamInfo(eParam.eAccountingModule, eParamType.eDb, "0"),
+            new ParamInfo(eParam.eFamilyViewsWasLoaded, eParamType.eDb, "0"),
+            new ParamInfo(eParam.eFamilyViewDateFrom, eParamType.eDb, ""),
+            new ParamInfo(eParam.eFamilyViewsDevWasLoaded, eParamType.eDb, "0"),
+            new ParamInfo(eParam.eFamilyViewDateFromDev, eParamType.eDb, ""),
+            new ParamInfo(eParam.eTransactionShowNominal, eParamType.eUser, "0"),
+            new ParamInfo(eParam.eTransactionShowCategories, eParamType.eUser, "0"),
+            new ParamInfo(eParam.eNewSynchAvailable, eParamType.eDb, ""),
             new ParamInfo(eParam.eCtxHelpAccountPage, eParamType.eUser, "0")
 
         };

@@ -3,11 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using evsaNor.DataAccess.Exceptions;
 using evsaNor.Repository.Entities;
-using evsaNor.Repository.Repositories.AccountsRepository;
 using evsaNor.Repository.Repositories.Base;
 using evsaNor.Repository.Repositories.ContractorsRepository;
 using evsaNor.Repository.Repositories.DictionaryRepository;
-using evsaNor.Repository.Repositories.UsersRepository;
 
 using evsaNor.Sync.Types.LANDAVIKDb;
 

@@ -5,7 +5,6 @@ using evsaNor.DataAccess.Exceptions;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.Base;
 using evsaNor.Repository.Repositories.ContractorsRepository;
-using evsaNor.Repository.Repositories.SQLiteRepository.BodgetsRepository;
 using evsaNor.Repository.Repositories.TransactionsRepository;
 using evsaNor.Sync.Types.LANDAVIKDb;
 

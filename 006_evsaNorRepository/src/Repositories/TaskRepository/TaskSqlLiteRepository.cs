@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.Base;
-using evsaNor.Repository.Repositories.SQLiteRepository.BodgetsRepository;
 using evsaNor.Sync.Types.LANDAVIKDb;
 
 namespace evsaNor.Repository.Repositories.TaskRepository

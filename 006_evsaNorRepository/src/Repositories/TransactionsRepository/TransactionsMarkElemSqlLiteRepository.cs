@@ -1,12 +1,8 @@
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.Base;
-using evsaNor.Repository.Repositories.CategoryRepository;
 using evsaNor.Repository.Repositories.ContractorsRepository;
-using evsaNor.Repository.Repositories.FamilyUserRepository;
 using evsaNor.Repository.Repositories.LogRepositories;
-using evsaNor.Repository.Repositories.MarkerRepository;
 using evsaNor.Repository.Repositories.ProjectRepository;
-using evsaNor.Repository.Repositories.SubCategoryRepository;
 using evsaNor.Repository.Repositories.UserRepository;
 using evsaNor.Repository.Types;
 using evsaNor.Sync.Types;
@@ -36,7 +32,7 @@ namespace evsaNor.Repository.Repositories.TransactionsRepository
             var ret = base.ToMobileConvert(recSynch);
             // Resolves the marker element through the current family database; the deleted flag is
             // passed so deleted records can still be matched.
-            ret.MarkerElemId = recSynch.MarkElemInfo.GetGroupedForeignKeyId<MarkerElemEntity>(GetCurrentFamilyDb(), deleted: recSynch.RecordDeleted);
+            ret.MarkerElemId = recSynch.MarkElemInfo.GetGroupedForeignKeyId<MarkerElemEntity>(GetCurrentFamilyDb(), bDelete: recSynch.RecordDeleted);
 
             ret.TransactionId = recSynch.IdTransaction;
             

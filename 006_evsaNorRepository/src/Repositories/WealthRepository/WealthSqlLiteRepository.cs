@@ -2,7 +2,6 @@ using evsaNor.DataAccess.Exceptions;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.Base;
 using evsaNor.Repository.Repositories.LogRepositories;
-using evsaNor.Repository.Repositories.PatternRepository;
 using evsaNor.Repository.Repositories.TransactionsRepository;
 using evsaNor.Sync.Types.LANDAVIKDb;
 using System;
