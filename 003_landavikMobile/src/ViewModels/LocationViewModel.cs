@@ -316,7 +316,7 @@ namespace landavik.Mobile.ViewModels
                              {
                                   // The Google Places quota error gets its own message. Every
                                   // other failure shows the generic one.
-                                  string msg = ex is LANDAVIKApplicationException f4fex && f4fex.InternalErrorCode == (int)LANDAVIKApplicationException.eInternalAppError.GooglePlacesLimit ? AppResources.ERR_GooglePlacesLimit : AppResources.ERR_GetPlaces;
+                                  string msg = ex is LANDAVIKApplicationException f4fex && (int)f4fex.InternalErrorCode == (int)LANDAVIKApplicationException.eInternalAppError.GooglePlacesLimit ? AppResources.ERR_GooglePlacesLimit : AppResources.ERR_GetPlaces;
                                  await AFContainer.PopupService.ShowInformation(AppResources.Error,msg , AppResources.Close ).ConfigureAwait(true);
                              }
                          }

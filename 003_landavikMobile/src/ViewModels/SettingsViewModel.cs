@@ -529,14 +529,14 @@ namespace landavik.Mobile.ViewModels
         {
             get
             {
-                return new Command(delegate { ClearSynchDate(true); });
+                return new Command(() => ClearSynchDate(true));
             }
         }
         public ICommand ClearLastDateApiClick
         {
             get
             {
-                return new Command(delegate { ClearSynchDate(false); });
+                return new Command(() => ClearSynchDate(false));
             }
         }
 

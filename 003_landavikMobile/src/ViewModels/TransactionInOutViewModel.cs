@@ -428,7 +428,7 @@ namespace landavik.Mobile.ViewModels
                     , GetAccount()?.Currency?.LangId
                     , ContractorVisible
                     , PlanVisible
-                    , _primaryCurrency.Name);
+                    , _primaryCurrency.Name, 0, TreeLevel.Second, false, 0);
 
                 // Invoked on the thread-pool thread that runs the save, not on the UI thread.
                 OnTransSaved?.Invoke(_addNew, transaction);

@@ -105,7 +105,7 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
 
         protected virtual IEnumerable<TParentModel> SortParent(IEnumerable<TParentModel> entities)
         {
-            return entities.OrderBy(s => s.FriendlyName);
+            return entities.OrderBy(s => ((IEntityModel)s).FriendlyName);
         }
 
         protected virtual IEnumerable<TChildModel> SortChild(IEnumerable<TChildModel> entities)

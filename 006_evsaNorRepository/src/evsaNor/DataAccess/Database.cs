@@ -48,36 +48,35 @@ namespace evsaNor.DataAccess
         }
 
         /// <summary>
-        /// The create calls are not awaited, so they may still be running when Init returns and
-        /// IsDbInit becomes true.
+        /// Each create call is waited for, so every table exists when Init returns.
         /// </summary>
         private void CreateTables()
         {
-            _connection.CreateTableAsync<UserEntity>();
-            _connection.CreateTableAsync<ParamEntity>();
-            _connection.CreateTableAsync<TransGroupEntity>();
-            _connection.CreateTableAsync<TransactionEntity>();
-            _connection.CreateTableAsync<MarkerEntity>();
-            _connection.CreateTableAsync<MarkerElemEntity>();
-            _connection.CreateTableAsync<TransactionMarkerElemLinkEntity>();
-            _connection.CreateTableAsync<ContractorEntity>();
-            _connection.CreateTableAsync<AccountEntity>();
-            _connection.CreateTableAsync<CategoryEntity>();
-            _connection.CreateTableAsync<SubCategoryEntity>();
-            _connection.CreateTableAsync<AccountGroupEntity>();
-            _connection.CreateTableAsync<ContractorGroupEntity>();
-            _connection.CreateTableAsync<LogEntity>();
-            _connection.CreateTableAsync<CurrencyEntity>();
-            _connection.CreateTableAsync<DocumentEntity>();
-            _connection.CreateTableAsync<DictionaryEntity>();
-            _connection.CreateTableAsync<ProjectEntity>();
-            _connection.CreateTableAsync<WealthEntity>();
-            _connection.CreateTableAsync<BudgetEntity>();
-            _connection.CreateTableAsync<BudgetElemEntity>();
-            _connection.CreateTableAsync<GoalEntity>();
-            _connection.CreateTableAsync<GoalPaymentEntity>();
-            _connection.CreateTableAsync<TaskEntity>();
-            _connection.CreateTableAsync<TaskCycleEntity>();
+            _connection.CreateTableAsync<UserEntity>().Wait();
+            _connection.CreateTableAsync<ParamEntity>().Wait();
+            _connection.CreateTableAsync<TransGroupEntity>().Wait();
+            _connection.CreateTableAsync<TransactionEntity>().Wait();
+            _connection.CreateTableAsync<MarkerEntity>().Wait();
+            _connection.CreateTableAsync<MarkerElemEntity>().Wait();
+            _connection.CreateTableAsync<TransactionMarkerElemLinkEntity>().Wait();
+            _connection.CreateTableAsync<ContractorEntity>().Wait();
+            _connection.CreateTableAsync<AccountEntity>().Wait();
+            _connection.CreateTableAsync<CategoryEntity>().Wait();
+            _connection.CreateTableAsync<SubCategoryEntity>().Wait();
+            _connection.CreateTableAsync<AccountGroupEntity>().Wait();
+            _connection.CreateTableAsync<ContractorGroupEntity>().Wait();
+            _connection.CreateTableAsync<LogEntity>().Wait();
+            _connection.CreateTableAsync<CurrencyEntity>().Wait();
+            _connection.CreateTableAsync<DocumentEntity>().Wait();
+            _connection.CreateTableAsync<DictionaryEntity>().Wait();
+            _connection.CreateTableAsync<ProjectEntity>().Wait();
+            _connection.CreateTableAsync<WealthEntity>().Wait();
+            _connection.CreateTableAsync<BudgetEntity>().Wait();
+            _connection.CreateTableAsync<BudgetElemEntity>().Wait();
+            _connection.CreateTableAsync<GoalEntity>().Wait();
+            _connection.CreateTableAsync<GoalPaymentEntity>().Wait();
+            _connection.CreateTableAsync<TaskEntity>().Wait();
+            _connection.CreateTableAsync<TaskCycleEntity>().Wait();
         }
     }
 }
