@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using evsaNor.DataAccess;
+using landavik.Common.Controls;
 using landavik.Mobile;
 using landavik.Mobile.Views;
 using Xamarin.Forms;
@@ -91,6 +92,10 @@ namespace landavik.Host
             if (element == null || element is VisualElement v && !v.IsVisible) return;
             switch (element)
             {
+                case LANDAVIKButton lb: sb.AppendLine($"[button] {lb.Text}"); return;
+                case LANDAVIKTextEdit te:
+                    sb.AppendLine($"[entry] {te.Label}: {(te.IsPassword && !string.IsNullOrEmpty(te.Text) ? "***" : te.Text ?? te.Placeholder)}");
+                    return;
                 case Entry e: sb.AppendLine($"[entry] {(string.IsNullOrEmpty(e.Text) ? e.Placeholder : e.Text)}"); return;
                 case Editor ed: sb.AppendLine($"[editor] {ed.Text}"); return;
                 case Button b: if (!string.IsNullOrEmpty(b.Text)) sb.AppendLine($"[button] {b.Text}"); return;

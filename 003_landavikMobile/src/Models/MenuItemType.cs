@@ -1,10 +1,12 @@
 namespace landavik.Mobile.Models
 {
     /// <summary>
-    /// Identifies a menu entry and the page it opens (MainPage.NavigateFromMenu).
+    /// Identifies a menu entry and the page it opens (MainPage.NavigateFromMenu). The first value
+    /// is the one MainPage starts with, so it is a menu group, not a page.
     /// </summary>
     public enum MenuItemType
     {
+        More,
         Home,
         Accounts,
         Summary,
@@ -12,7 +14,6 @@ namespace landavik.Mobile.Models
         Sync,
         SyncComp,
         SyncCloud,
-        More,
         SubCategories,
         Contractors,
         Markers,

@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using evsaNor.DataAccess;
+using evsaNor.Repository.Repositories.ParamRepository;
+using evsaNor.Repository.Types;
+using landavik.Host;
+using landavik.Mobile;
+
+namespace landavik.Tests
+{
+    /// <summary>Starts the app the way the host does, on a fresh data folder, and reads what it shows.</summary>
+    static class AppSession
+    {
+        public static string NewDataDir()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "landavik-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            return dir;
+        }
+
+        /// <summary>A database as the login leaves it: user, token, family database, and the saved start view.</summary>
+        public static void PrepareLoggedIn(string dataDir, string startView)
+        {
+            var dbDir = Path.Combine(dataDir, "DataBase");
+            Directory.CreateDirectory(dbDir);
+            Global.Init(dbDir);
+            ForgetCachedParams();
+            var param = new ParamSqlLiteRepository();
+            param.SetUserData("jan@example.com", "secret12", "token");
+            param.SetParamGuid(eParam.eB2bUserId, Guid.NewGuid());
+            param.SetCurrentFamilyDbList(new List<FamilyDbInfo> { new FamilyDbInfo { Id = Guid.NewGuid(), Name = "Dom", Active = true } });
+            if (startView != null) param.SetParamString(eParam.PDB_ViewToShow, startView);
+            // The repository starts its writes without waiting for them.
+            WaitFor(() =>
+            {
+                ForgetCachedParams();
+                var stored = new ParamSqlLiteRepository();
+                return stored.IsActiveLogin() && (startView == null || stored.GetParamString(eParam.PDB_ViewToShow) == startView);
+            });
+        }
+
+        public static void WaitFor(Func<bool> done, int seconds = 10)
+        {
+            var end = DateTime.UtcNow.AddSeconds(seconds);
+            while (!done())
+            {
+                if (DateTime.UtcNow > end) throw new TimeoutException();
+                System.Threading.Thread.Sleep(20);
+            }
+        }
+
+        public static App Start(string dataDir)
+        {
+            ForgetCachedParams();
+            HeadlessPlatform.Popups.Clear();
+            return Program.Start(dataDir);
+        }
+
+        public static string Screen(App app) => Program.Screen(app.MainPage);
+
+        /// <summary>The parameter cache is static, as one process holds one database on a device.</summary>
+        static void ForgetCachedParams()
+        {
+            new ParamSqlLiteRepository().ResetParam();
+            var t = typeof(ParamSqlLiteRepository);
+            foreach (var name in new[] { "currentUserLogin", "lastToken" })
+                t.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, string.Empty);
+            foreach (var name in new[] { "currentUserId", "currentFamilyDbId" })
+                t.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, Guid.Empty);
+        }
+    }
+}

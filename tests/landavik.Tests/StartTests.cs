@@ -1,0 +1,50 @@
+using System.IO;
+using landavik.Host;
+using landavik.Mobile.Views;
+using Xunit;
+
+namespace landavik.Tests
+{
+    /// <summary>The start as the host does it (SplashActivity, then the app).</summary>
+    public class StartTests
+    {
+        [Fact]
+        public void NewDataFolderGetsDatabaseAndOpensLogin()
+        {
+            var dir = AppSession.NewDataDir();
+
+            var app = AppSession.Start(dir);
+
+            Assert.True(File.Exists(Path.Combine(dir, "DataBase", "landavikSQLite.db")));
+            Assert.IsType<LoginPage>(Program.OpenedPage(app));
+            var screen = AppSession.Screen(app);
+            Assert.Contains("[entry] E-mail", screen);
+            Assert.Contains("[button] Zaloguj się", screen);
+        }
+
+        [Theory]
+        [InlineData("Accounts", typeof(AccountsPage))]
+        [InlineData("Info", typeof(SummaryPage))]
+        [InlineData("Reports", typeof(ReportsPage))]
+        [InlineData(null, typeof(TransactionsListPage))]
+        public void LoggedInUserGetsSavedStartViewWithMenu(string savedView, System.Type page)
+        {
+            var dir = AppSession.NewDataDir();
+            AppSession.PrepareLoggedIn(dir, savedView);
+
+            var app = AppSession.Start(dir);
+
+            Assert.IsType(page, Program.OpenedPage(app));
+            Assert.Contains("-- menu", AppSession.Screen(app));
+        }
+
+        [Fact]
+        public void UnusableDataFolderEndsWithTheSplashError()
+        {
+            var file = Path.GetTempFileName();
+
+            Assert.Null(Program.Start(file));
+            Assert.Equal(0, Program.Main(new[] { file }));
+        }
+    }
+}
