@@ -13,6 +13,15 @@ namespace landavik.Tests
     /// <summary>Starts the app the way the host does, on a fresh data folder, and reads what it shows.</summary>
     static class AppSession
     {
+        /// <summary>The web API stand-in, in-process on a loopback port, for every test of the run.</summary>
+        public static readonly Microsoft.AspNetCore.Builder.WebApplication WebApi = global::WebApi.WebApiServer.Start(0);
+
+        static AppSession()
+        {
+            Environment.SetEnvironmentVariable("LANDAVIK_WEBAPI", global::WebApi.WebApiServer.AddressOf(WebApi));
+            Environment.SetEnvironmentVariable("LANDAVIK_NBPAPI", global::WebApi.WebApiServer.AddressOf(WebApi));
+        }
+
         public static string NewDataDir()
         {
             var dir = Path.Combine(Path.GetTempPath(), "landavik-" + Guid.NewGuid().ToString("N"));
