@@ -82,7 +82,7 @@ namespace landavik.Mobile
                 LANDAVIKParams params_ = AFContainer.ParamManager;
                 // Start sync needs autoSyncEnabled, while OnSleep checks autoSyncSleep instead;
                 // both skip when a sync is already in progress.
-                if (params_.GetParamBool(eParam.usrLogged) && !params_.GetParamBool(eParam.autoSyncInProgress)
+                if (params_.IsActiveLogin() && !params_.GetParamBool(eParam.autoSyncInProgress)
                                                            && params_.GetParamBool(eParam.autoSyncEnabled))
                 {
                     RunSynchronizationWithApiExecuted();
@@ -103,7 +103,7 @@ namespace landavik.Mobile
             // Handle when your app sleeps
             _appIsInBackground = true;
             LANDAVIKParams params_ = AFContainer.ParamManager;
-            if (params_.GetParamBool(eParam.usrLogged) && !params_.GetParamBool(eParam.autoSyncInProgress) && AFContainer.ParamManager.GetParamBool(eParam.autoSyncSleep))
+            if (params_.IsActiveLogin() && !params_.GetParamBool(eParam.autoSyncInProgress) && AFContainer.ParamManager.GetParamBool(eParam.autoSyncSleep))
             {
                 RunSynchronizationWithApiExecuted();
             }

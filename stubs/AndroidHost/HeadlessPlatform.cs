@@ -73,6 +73,8 @@ namespace landavik.Host
             var end = DateTime.UtcNow + timeout;
             while (true)
             {
+                EnablePages();
+                ShowPages();
                 while (_queue.TryTake(out Action a)) a();
                 if (done()) return true;
                 var left = end - DateTime.UtcNow;
@@ -88,8 +90,66 @@ namespace landavik.Host
             var quietSince = DateTime.UtcNow;
             while (DateTime.UtcNow < end && (DateTime.UtcNow - quietSince).TotalMilliseconds < quietMs)
             {
+                if (EnablePages() | ShowPages()) quietSince = DateTime.UtcNow;
                 if (_queue.TryTake(out Action a, 20)) { a(); quietSince = DateTime.UtcNow; }
             }
+        }
+
+        static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+
+        /// <summary>
+        /// Marks the app's pages (main page, its children, the modal stack) as shown by the platform, as
+        /// the Android renderers do: a Page holds back its alerts, sheets and prompts until then.
+        /// True when a page was marked.
+        /// </summary>
+        static bool EnablePages()
+        {
+            var main = Application.Current?.MainPage;
+            if (main == null) return false;
+            bool marked = false;
+            var pages = new Stack<Element>(main.Navigation.ModalStack);
+            pages.Push(main);
+            while (pages.Count > 0)
+            {
+                var element = pages.Pop();
+                if (element is Page page && !(bool)IsPlatformEnabled.GetValue(page))
+                {
+                    IsPlatformEnabled.SetValue(page, true);
+                    marked = true;
+                }
+                foreach (var child in ((IElementController)element).LogicalChildren.OfType<Page>()) pages.Push(child);
+            }
+            return marked;
+        }
+
+        static readonly HashSet<Page> Shown = new HashSet<Page>();
+        static Application _shownApp;
+
+        /// <summary>
+        /// Sends Appearing to the pages on screen (the top modal page, else the main page, with the
+        /// master, detail and current pages inside) and Disappearing to those that left it, as the
+        /// Android page renderers do when attached to and detached from the window. True when one was sent.
+        /// </summary>
+        static bool ShowPages()
+        {
+            var app = Application.Current;
+            if (app != _shownApp) { Shown.Clear(); _shownApp = app; }
+            var main = app?.MainPage;
+            if (main == null) return false;
+            var onScreen = new List<Page>();
+            var pages = new Stack<Page>();
+            pages.Push(main.Navigation.ModalStack.LastOrDefault() ?? main);
+            while (pages.Count > 0)
+            {
+                var page = pages.Pop();
+                onScreen.Add(page);
+                if (page is MasterDetailPage md) { if (md.Detail != null) pages.Push(md.Detail); if (md.Master != null) pages.Push(md.Master); }
+                else if (page is IPageContainer<Page> container && container.CurrentPage != null) pages.Push(container.CurrentPage);
+            }
+            bool sent = false;
+            foreach (var gone in Shown.Except(onScreen).ToList()) { Shown.Remove(gone); gone.SendDisappearing(); sent = true; }
+            foreach (var page in onScreen) if (Shown.Add(page)) { page.SendAppearing(); sent = true; }
+            return sent;
         }
 
         public bool IsInvokeRequired => Environment.CurrentManagedThreadId != _mainThreadId;

@@ -3,6 +3,7 @@
 // the page that opens, printed as a screen would show it.
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -54,12 +55,38 @@ namespace landavik.Host
             // The Android media plugin stores camera pictures in the app's pictures folder.
             Plugin.Media.CrossMedia.PicturesDirectory = new HostPicturesService().GetPictureDir();
             var platform = HeadlessPlatform.Install();
+            Close(Application.Current as App);
+            // Android runs the app in the device's locale, whose name the app keeps as its language
+            // (LANDAVIKCommon.AppLanguage); a process without a locale (C/POSIX) gets a Polish device's.
+            if (string.IsNullOrEmpty(landavik.Common.LANDAVIKCommon.AppLanguage))
+                landavik.Common.LANDAVIKCommon.AppLanguage = "pl-PL";
             var app = new App(new HostContainer());
             Application.Current = app;
             app.SendStart();
             platform.RunUntil(() => OpenedPage(app) != null, TimeSpan.FromSeconds(timeoutSeconds));
             platform.RunUntilIdle();
             return app;
+        }
+
+        /// <summary>
+        /// One app a process, as on the device: the app started before in this process lets go of its
+        /// pages, which drop their message subscriptions (else its menu would still answer the login).
+        /// </summary>
+        static void Close(App app)
+        {
+            if (app == null) return;
+            MessagingCenter.Unsubscribe<string>(app, LANDAVIKMessages.msgApplicationLanguageChanged);
+            var pages = new List<Page>();
+            var todo = new Stack<Element>(app.MainPage?.Navigation.ModalStack ?? new List<Page>());
+            if (app.MainPage != null) todo.Push(app.MainPage);
+            while (todo.Count > 0)
+            {
+                var element = todo.Pop();
+                if (element is Page page) pages.Add(page);
+                foreach (var child in ((IElementController)element).LogicalChildren) todo.Push(child);
+            }
+            pages.Reverse();
+            foreach (var page in pages) page.Parent = null;
         }
 
         /// <summary>The page the user sees: the top modal page, else the current page of the detail.</summary>

@@ -48,18 +48,20 @@ namespace landavik.Common.Services
             var ipAddress = string.Empty;
             try
             {
-                var client = new UdpClient(8766) {EnableBroadcast = true};
+                using var client = new UdpClient(8766) {EnableBroadcast = true};
                 var iep = new IPEndPoint(Environment.GetEnvironmentVariable("LANDAVIK_BROADCAST") is string { Length: > 0 } bc ? IPAddress.Parse(bc) : IPAddress.Broadcast, 8766);
                 var sendBytes = Encoding.ASCII.GetBytes("LANDAVIK-TokenMobile;" + currUserId);
                 await client.SendAsync(sendBytes, sendBytes.Length, iep).ConfigureAwait(false);
 
+                Task<UdpReceiveResult> result = null;
                 while (!fCheckCancel() && !token.IsCancellationRequested)
                 {
-                    var result = client.ReceiveAsync();
+                    result ??= client.ReceiveAsync();
                     result.Wait(500);
                     if (result.IsCompleted)
                     {
                         var r = result.Result;
+                        result = null;
                         var receiveString = Encoding.ASCII.GetString(r.Buffer);
                         if (receiveString == "LANDAVIK-TokenWin-BadUser")
                             ipAddress = "BadUser";

@@ -103,19 +103,21 @@ namespace landavik.Mobile.ViewModels
 
                 // Blocks on the task with .Result, so the rate lookup runs synchronously on the
                 // calling thread.
-                ExchangeRate = curManager.GetExchangeRate(_primaryCurrency.Id, _targetCurrencyId).Result;
+                var rate = curManager.GetExchangeRate(_primaryCurrency.Id, _targetCurrencyId).Result;
 
                 // A rate of 0 is treated as a failed lookup. It falls back to 1 so that the later
-                // division cannot be by zero.
-                if (ExchangeRate == 0.0m)
+                // division cannot be by zero. The rate is set once, so the screen never shows the
+                // failed 0 in between.
+                if (rate == 0.0m)
                 {
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         AFContainer.PopupService.ShowInformation(AppResources.Information, AppResources.ERR_ReadExchangeRate, AppResources.OK);
                     });
-                    ExchangeRate = 1.0m;
+                    rate = 1.0m;
 
                 }
+                ExchangeRate = rate;
 
 
                 if (ExchangeRate != 0.0m)

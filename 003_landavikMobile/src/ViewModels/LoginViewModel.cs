@@ -92,6 +92,7 @@ namespace landavik.Mobile.ViewModels
                             ? "NewAccount"
                             : "OldAccount";
 
+                        bool storedDb = !string.IsNullOrWhiteSpace(_paramManager.GetParamString(eParam.FamilyDbId));
                         // Ustawiam od razu parametr, bo pokazywana strona logowania i od razu
                         // wykonywane jest OnUserLogedIn i odczyt informacji o bazach
                         _paramManager.SetCurrentFamilyDbList(familyList);
@@ -99,7 +100,7 @@ namespace landavik.Mobile.ViewModels
                         // Data is initialised when a family database id is already stored or the
                         // account is new; an existing account with no stored id only gets its
                         // currency list seeded.
-                        if (!string.IsNullOrWhiteSpace(_paramManager.GetParamString(eParam.FamilyDbId)) ||
+                        if (storedDb ||
                             databaseParam != "OldAccount")
                         {
                             await AFContainer.DataBaseManager.InitData(null, true);

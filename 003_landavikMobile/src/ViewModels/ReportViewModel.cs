@@ -434,7 +434,10 @@ namespace landavik.Mobile.ViewModels
       {
         SetProperty(ref selectedGroup, value);
         Task.Run(() => { UpdateData(); });
-        paramManager.SetParamInt(eParam.MakietaRaportGrupowanie, selectedGroup.Id);
+        // The picker's two-way binding writes the fallback item back while the page binds, before
+        // InitializeData has read the saved grouping, so only later choices are saved.
+        if (InitVM)
+          paramManager.SetParamInt(eParam.MakietaRaportGrupowanie, selectedGroup.Id);
       }
     }
     public List<IdNamePair2> GroupItems

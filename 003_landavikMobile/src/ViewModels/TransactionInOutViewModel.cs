@@ -1454,9 +1454,8 @@ namespace landavik.Mobile.ViewModels
                     data = GetUserFriendlyInformationAboutPlace(SelectedPlace);
                 }
 
-                // The first stored place wins over SelectedPlace whenever _places holds any item,
-                // because it is checked second and overwrites data.
-                if(_places != null && _places.Any())
+                // Until a place is chosen, the first place found nearby is shown.
+                if(SelectedPlace == null && _places != null && _places.Any())
                 {
                     data = GetUserFriendlyInformationAboutPlace(_places.First());
                 }

@@ -27,8 +27,8 @@ namespace landavik.Mobile.Views
             // warning.
             if (_vm.ExchangeRate == 1.0m)
             {
-                // Only the No callback clears bOK.
-                AFContainer.PopupService.Show(AppResources.Information, AppResources.ExchangeRateEqualOne, AppResources.BtnYes, null, AppResources.BtnNo, () => { bOK = false; });
+                // The answer is awaited, so No keeps the page open.
+                bOK = await DisplayAlert(AppResources.Information, AppResources.ExchangeRateEqualOne, AppResources.BtnYes, AppResources.BtnNo);
             }
 
             if (bOK)

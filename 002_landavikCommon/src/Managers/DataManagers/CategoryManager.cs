@@ -114,7 +114,7 @@ namespace landavik.Common.Managers.DataManagers
                                     CreatedBy = SysUserType.System.ToString(),
                                     Updated = new DateTime(2000, 1, 1),
                                     UpdatedBy = SysUserType.System.ToString(),
-                                    FamilyDb = Guid.Empty,
+                                    FamilyDb = GetCurrentFamilyDb(),
                                     ObjectState = ObjectStateEnum.LocalOnly
                                 };
 
@@ -149,7 +149,7 @@ namespace landavik.Common.Managers.DataManagers
                                             CreatedBy = SysUserType.System.ToString(),
                                             Updated = new DateTime(2000, 1, 1),
                                             UpdatedBy = SysUserType.System.ToString(),
-                                            FamilyDb = Guid.Empty,
+                                            FamilyDb = GetCurrentFamilyDb(),
                                             ObjectState = ObjectStateEnum.LocalOnly
                                         };
 

@@ -175,9 +175,8 @@ namespace evsaNor.Repository.Repositories.Base
                 }
                 else
                 {
-                    // This async update is not waited on, so an error from it does not reach this
-                    // catch block.
-                    Connection.UpdateAsync(entity);
+                    // Waiting makes the delete finish before the method returns, as for an add.
+                    Connection.UpdateAsync(entity).Wait();
                 }
             }
             catch (Exception ex)

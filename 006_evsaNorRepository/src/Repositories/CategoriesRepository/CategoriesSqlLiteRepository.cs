@@ -45,7 +45,7 @@ namespace evsaNor.Repository.Repositories.CategoriesRepository
             {
                 lock (_dbLock)
                 {
-                    this.AddEntityBase(Category);
+                    this.AddEntityBase<CategoryEntity>(Category);
                     return Category.Id;
                 }
             }

@@ -44,7 +44,7 @@ namespace evsaNor.Repository.Repositories.ContractorsGroupsRepository
             {
                 lock (_dbLock)
                 {
-                    this.AddEntityBase(ContractorsGroup);
+                    this.AddEntityBase<ContractorGroupEntity>(ContractorsGroup);
                     // The Id is read after AddEntityBase returns, so callers get the identifier
                     // held on the entity once it has been stored.
                     return ContractorsGroup.Id;

@@ -322,7 +322,6 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
             new ParamInfo(eParam.eColorsLight, eParamType.eUser, ""),
             new ParamInfo(eParam.eColorsDark, eParamType.eUser, ""),
             new ParamInfo(eParam.eAppLanguage, eParamType.eUser, "DEVICE"),
-            new ParamInfo(eParam.eUsrLogged, eParamType.eGlobal, "0"),
             new ParamInfo(eParam.eLanguageMode, eParamType.eDb, ""),
             new ParamInfo(eParam.eAccountingModule, eParamType.eDb, "0"),
             new ParamInfo(eParam.eFamilyViewsWasLoaded, eParamType.eDb, "0"),
