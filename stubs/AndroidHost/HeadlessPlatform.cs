@@ -1,6 +1,7 @@
 // Stand-in for the Xamarin.Forms Android platform (Forms.Init): platform services with a
-// main-thread queue that the host runs, timers, named sizes, the system styles, and answers to the
-// alert, action-sheet and prompt messages that DisplayAlert/DisplayActionSheet/DisplayPromptAsync send.
+// main-thread queue that the host runs and a SynchronizationContext on it (as Android's UI thread
+// has, so code after an await goes on there), timers, named sizes, the system styles, and answers
+// to the alert, action-sheet and prompt messages that DisplayAlert/DisplayActionSheet/DisplayPromptAsync send.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -28,14 +29,17 @@ namespace landavik.Host
         public static readonly List<string> Popups = new List<string>();
         public static HeadlessPlatform Current { get; private set; }
 
+        /// <summary>Installs the platform, with the calling thread as its main thread.</summary>
         public static HeadlessPlatform Install()
         {
             if (Current != null)
             {
                 Current._mainThreadId = Environment.CurrentManagedThreadId;
+                SynchronizationContext.SetSynchronizationContext(new MainThreadContext(Current));
                 return Current;
             }
             Current = new HeadlessPlatform { _mainThreadId = Environment.CurrentManagedThreadId };
+            SynchronizationContext.SetSynchronizationContext(new MainThreadContext(Current));
             Device.PlatformServices = Current;
             Device.Info = new HeadlessDeviceInfo();
             DependencyService.RegisterSingleton<ISystemResourcesProvider>(Current);
@@ -218,6 +222,42 @@ namespace landavik.Host
                 dict[key] = style;
             }
             return dict;
+        }
+
+        /// <summary>
+        /// The main thread's context, as Android's UI thread has: Post queues on the main-thread queue;
+        /// Send runs at once on the main thread, else queues and waits.
+        /// </summary>
+        class MainThreadContext : SynchronizationContext
+        {
+            readonly HeadlessPlatform _platform;
+
+            public MainThreadContext(HeadlessPlatform platform) { _platform = platform; }
+
+            public override void Post(SendOrPostCallback d, object state) => _platform.BeginInvokeOnMainThread(() => d(state));
+
+            public override void Send(SendOrPostCallback d, object state)
+            {
+                if (!_platform.IsInvokeRequired)
+                {
+                    d(state);
+                    return;
+                }
+                Exception error = null;
+                using (var done = new ManualResetEventSlim())
+                {
+                    _platform.BeginInvokeOnMainThread(() =>
+                    {
+                        try { d(state); }
+                        catch (Exception e) { error = e; }
+                        finally { done.Set(); }
+                    });
+                    done.Wait();
+                }
+                if (error != null) System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(error).Throw();
+            }
+
+            public override SynchronizationContext CreateCopy() => new MainThreadContext(_platform);
         }
 
         class HeadlessTicker : Ticker

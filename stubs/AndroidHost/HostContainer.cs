@@ -1,7 +1,6 @@
-// Stand-in for part 004's AFContainerAndroid: the shared registrations, then plain stand-ins for
-// the device services that 004 implements for Android.
+// Stand-in for part 004's AFContainerAndroid: the shared registrations, part 004's own web, keyboard
+// and notification services, then plain stand-ins for the device services that need Android.
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
@@ -23,9 +22,10 @@ namespace landavik.Host
             base.RegisterTypes(builder);
             builder.RegisterType<HostPicturesService>().As<IPicturesService>().SingleInstance();
             builder.RegisterType<HostDeviceService>().As<IDeviceService>().SingleInstance();
-            builder.RegisterType<HostWebService>().As<IWebService>().SingleInstance();
-            builder.RegisterType<HostQuietServices>().As<IKeyboardService>().As<INotificationHubService>()
-                .As<ILocationService>().As<IFirebaseAnalyticsService>().SingleInstance();
+            builder.RegisterType<landavik.Mobile.Droid.Services.AndroidWebService>().As<IWebService>().SingleInstance();
+            builder.RegisterType<landavik.Mobile.Droid.Services.AndroidKeyboardService>().As<IKeyboardService>().SingleInstance();
+            builder.RegisterType<landavik.Mobile.Android.Services.AndroidNotificationHubService>().As<INotificationHubService>().SingleInstance();
+            builder.RegisterType<HostQuietServices>().As<ILocationService>().As<IFirebaseAnalyticsService>().SingleInstance();
         }
     }
 
@@ -51,20 +51,9 @@ namespace landavik.Host
         public void ChangeStatusBarTheme(OSAppTheme theme, Color statusBarColor) { }
     }
 
-    /// <summary>Records the portal addresses it would open in the device's browser.</summary>
-    public class HostWebService : IWebService
+    /// <summary>Location and analytics: nothing to do without a device.</summary>
+    public class HostQuietServices : ILocationService, IFirebaseAnalyticsService
     {
-        public static readonly List<string> Opened = new List<string>();
-        public void RunResetPassword() => Opened.Add("https://portal.example/ResetPasswordRequest");
-        public void RunChangePasswordPortalForm() => Opened.Add("https://portal.example/Account/ChangePassword");
-        public void RunPortalApp() => Opened.Add("https://portal.example/Account/UserPanel");
-    }
-
-    /// <summary>Keyboard, notification hub, location and analytics: nothing to do without a device.</summary>
-    public class HostQuietServices : IKeyboardService, INotificationHubService, ILocationService, IFirebaseAnalyticsService
-    {
-        public void DismissKeyboard() { }
-        public void RefreshRegistration(Guid userId) { }
         public void GetCurrentLocation(Action<double?, double?> setLocationData) { }
         public void OpenMapApplication(double lat, double lng, string placeName) { }
         public void LogEvent(string eventName) { }

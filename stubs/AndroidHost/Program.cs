@@ -4,10 +4,13 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Text;
 using evsaNor.DataAccess;
+using landavik.Common;
 using landavik.Common.Controls;
 using landavik.Mobile;
 using landavik.Mobile.Views;
@@ -21,6 +24,7 @@ namespace landavik.Host
 
         public static int Main(string[] args)
         {
+            UseDeviceCulture();
             if (args.Length < 1)
             {
                 Console.Error.WriteLine("usage: AndroidHost <data folder>");
@@ -40,6 +44,7 @@ namespace landavik.Host
         /// <summary>Starts the app on the data folder as the Android host does; null when the database can't be made.</summary>
         public static App Start(string dataDir, int timeoutSeconds = 30)
         {
+            UseDeviceCulture();
             try
             {
                 // SplashActivity: <external files>/DataBase, created if needed.
@@ -56,16 +61,40 @@ namespace landavik.Host
             Plugin.Media.CrossMedia.PicturesDirectory = new HostPicturesService().GetPictureDir();
             var platform = HeadlessPlatform.Install();
             Close(Application.Current as App);
-            // Android runs the app in the device's locale, whose name the app keeps as its language
-            // (LANDAVIKCommon.AppLanguage); a process without a locale (C/POSIX) gets a Polish device's.
-            if (string.IsNullOrEmpty(landavik.Common.LANDAVIKCommon.AppLanguage))
-                landavik.Common.LANDAVIKCommon.AppLanguage = "pl-PL";
+            TakeDeviceCulture();
             var app = new App(new HostContainer());
             Application.Current = app;
             app.SendStart();
             platform.RunUntil(() => OpenedPage(app) != null, TimeSpan.FromSeconds(timeoutSeconds));
             platform.RunUntilIdle();
             return app;
+        }
+
+        /// <summary>
+        /// Android runs the app in the device's locale, and a device always has one; a process without
+        /// one (LANG unset, C.UTF-8) gets a Polish device's. Done before the app's types are first
+        /// touched: LANDAVIKCommon takes AppCurrentCulture and AppLanguage from it in its initialisers.
+        /// </summary>
+        static void UseDeviceCulture()
+        {
+            if (!string.IsNullOrEmpty(CultureInfo.CurrentCulture.Name)) return;
+            var culture = new CultureInfo("pl-PL");
+            CultureInfo.CurrentCulture = culture;
+            CultureInfo.CurrentUICulture = culture;
+            CultureInfo.DefaultThreadCurrentCulture = culture;
+            CultureInfo.DefaultThreadCurrentUICulture = culture;
+        }
+
+        /// <summary>
+        /// A start is a new process on the device: the app's culture and language come from the
+        /// device's locale, as LANDAVIKCommon's initialisers take them (no change in a new process).
+        /// Not inlined, so that Start's compilation doesn't initialise LANDAVIKCommon early.
+        /// </summary>
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        static void TakeDeviceCulture()
+        {
+            LANDAVIKCommon.AppCurrentCulture = CultureInfo.CurrentCulture;
+            LANDAVIKCommon.AppLanguage = CultureInfo.CurrentCulture.Name;
         }
 
         /// <summary>
@@ -99,14 +128,17 @@ namespace landavik.Host
             return page is EmptyPage ? null : page;
         }
 
-        /// <summary>The opened page's title and its visible texts, with the menu where there is one.</summary>
+        /// <summary>The opened page's title and its visible texts, with the menu where the user is logged in.</summary>
         public static string Screen(Page root)
         {
             var sb = new StringBuilder();
             var page = root is Application ? null : OpenedPage(Application.Current) ?? root;
+            // A modal NavigationPage (the database choice) shows its current page.
+            if (page is NavigationPage nav && nav.CurrentPage != null) page = nav.CurrentPage;
             sb.AppendLine($"== {page?.GetType().Name}: {page?.Title}");
             Walk(page, sb);
-            if (root is MasterDetailPage main && !(page is LoginPage) && main.Master != null)
+            if (root is MasterDetailPage main && main.Master != null && main.Navigation.ModalStack.Count == 0
+                && AFContainer.ParamManager.IsActiveLogin())
             {
                 sb.AppendLine($"-- menu: {main.Master.Title}");
                 Walk(main.Master, sb);
@@ -130,11 +162,43 @@ namespace landavik.Host
                     var text = l.FormattedText?.ToString() ?? l.Text;
                     if (!string.IsNullOrWhiteSpace(text)) sb.AppendLine(text);
                     return;
+                case LANDAVIKImage _: return;   // an icon
+                case SwipeView swipe: Walk(swipe.Content, sb); return;   // its swipe items show only when swiped
                 case ListView list:
-                    foreach (var item in list.ItemsSource ?? new object[0]) sb.AppendLine($"- {item}");
+                    foreach (var item in list.ItemsSource ?? new object[0])
+                    {
+                        Row(item, list.IsGroupingEnabled ? list.GroupHeaderTemplate : list.ItemTemplate, list, "- ", sb);
+                        if (list.IsGroupingEnabled && item is IEnumerable group)
+                            foreach (var child in group) Row(child, list.ItemTemplate, list, "  - ", sb);
+                    }
+                    return;
+                case ItemsView items:
+                    foreach (var item in items.ItemsSource ?? new object[0]) Row(item, items.ItemTemplate, items, "- ", sb);
                     return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren) Walk(child, sb);
+        }
+
+        /// <summary>A list row: the visible texts of its item template made for the item, on one line.</summary>
+        static void Row(object item, DataTemplate template, BindableObject list, string prefix, StringBuilder sb)
+        {
+            if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, list);
+            var content = template?.CreateContent();
+            if (content is ViewCell cell) { cell.BindingContext = item; content = cell.View; }
+            var texts = new StringBuilder();
+            if (content is TextCell tc)
+            {
+                tc.BindingContext = item;
+                texts.AppendLine(tc.Text).AppendLine(tc.Detail);
+            }
+            else if (content is View view)
+            {
+                view.BindingContext = item;
+                Walk(view, texts);
+            }
+            else texts.Append(item);
+            var lines = texts.ToString().Split('\n').Select(t => t.Trim()).Where(t => t.Length > 0);
+            sb.AppendLine(prefix + string.Join(" | ", lines));
         }
     }
 }

@@ -54,6 +54,8 @@ namespace DesktopSync
         /// <summary>Name of the primary-currency setting on the wire (ParamManager.Fill).</summary>
         public const string PrimaryCurrencyParam = "WalutaPodstawowa";
         public const string ServicePath = "/LANDAVIKService/";
+        public const int UdpPort = 8766;
+        public const int HttpPort = 8767;
         public const string DiscoveryRequest = "LANDAVIK-TokenMobile;";
         public const string DiscoveryAnswer = "LANDAVIK-TokenWin";
         public const string DiscoveryBadUser = "LANDAVIK-TokenWin-BadUser";
@@ -77,7 +79,6 @@ namespace DesktopSync
         readonly HashSet<Guid> dataFileIds = new HashSet<Guid>();
         readonly Dictionary<Guid, BaseItem> pushedThisRun = new Dictionary<Guid, BaseItem>();
         readonly HashSet<Guid> docsToUpload = new HashSet<Guid>();
-        readonly List<string> calls = new List<string>();
         readonly CancellationTokenSource stop = new CancellationTokenSource();
         SyncObjectContainer pendingData;
         bool docsCheckDue;
@@ -87,21 +88,8 @@ namespace DesktopSync
         WebApplication web;
 
         public Guid User { get; }
-        public IPEndPoint HttpEndPoint { get; private set; }
-        /// <summary>Null when discovery is off (udpPort &lt; 0).</summary>
-        public IPEndPoint UdpEndPoint { get; private set; }
-        public Uri ServiceUri => new Uri("http://" + HttpEndPoint + ServicePath);
         /// <summary>One line per request handled, when set.</summary>
         public TextWriter Log { get; set; }
-
-        public SyncStatus Status { get { lock (sync) return status; } }
-        public bool RunOpen { get; private set; }
-        public int RunCount { get; private set; }
-        public SyncInitData LastInit { get; private set; }
-        /// <summary>Operations handled so far (Discovery / Discovery-BadUser for UDP).</summary>
-        public IReadOnlyList<string> Calls { get { lock (sync) return calls.ToList(); } }
-        public IReadOnlyList<Guid> FamilyDbs { get { lock (sync) return databases.Keys.ToList(); } }
-        public IReadOnlyList<DocumentContent> Files { get { lock (sync) return files.Values.ToList(); } }
 
         DesktopServer(Guid user)
         {
@@ -109,36 +97,32 @@ namespace DesktopSync
         }
 
         /// <summary>
-        /// Starts the stand-in on bind (UDP udpPort, 0 = any free port, below 0 = no discovery;
-        /// HTTP httpPort, 0 = any free port) holding the records of data.
+        /// Starts the stand-in on all addresses (UDP UdpPort, HTTP HttpPort) holding the records
+        /// of data.
         /// </summary>
-        public static DesktopServer Start(Guid user, IPAddress bind, DesktopData data = null, int udpPort = 8766, int httpPort = 8767, TextWriter log = null)
+        public static DesktopServer Start(Guid user, DesktopData data, TextWriter log)
         {
             var server = new DesktopServer(user) { Log = log };
             if (data != null)
+            {
                 server.Load(data);
+            }
 
             try
             {
-                if (udpPort >= 0)
-                {
-                    server.udp = new UdpClient(new IPEndPoint(bind, udpPort));
-                    server.UdpEndPoint = (IPEndPoint)server.udp.Client.LocalEndPoint;
-                    _ = server.DiscoveryLoop();
-                }
+                server.udp = new UdpClient(new IPEndPoint(IPAddress.Any, UdpPort));
+                _ = server.DiscoveryLoop();
 
                 var builder = WebApplication.CreateSlimBuilder(new WebApplicationOptions { Args = Array.Empty<string>(), ContentRootPath = AppContext.BaseDirectory });
                 builder.Logging.ClearProviders();
                 builder.WebHost.ConfigureKestrel(o =>
                 {
-                    o.Listen(bind, httpPort);
+                    o.Listen(IPAddress.Any, HttpPort);
                     o.Limits.MaxRequestBodySize = null;
                 });
                 server.web = builder.Build();
                 ((IApplicationBuilder)server.web).Run(server.Handle);
                 server.web.StartAsync().GetAwaiter().GetResult();
-                var url = new Uri(server.web.Urls.First());
-                server.HttpEndPoint = new IPEndPoint(bind.Equals(IPAddress.Any) ? IPAddress.Loopback : bind, url.Port);
             }
             catch
             {
@@ -172,49 +156,36 @@ namespace DesktopSync
             }
         }
 
-        /// <summary>A copy of the records held for familyDb (null when none).</summary>
-        public SyncObjectContainer GetRecords(Guid familyDb)
-        {
-            lock (sync)
-            {
-                if (!databases.TryGetValue(familyDb, out var db))
-                    return null;
-                var copy = new SyncObjectContainer { FAMILY_DB = db.FAMILY_DB, FamilyDbName = db.FamilyDbName, DeviceName = db.DeviceName, LastSync = db.LastSync, Status = db.Status };
-                foreach (var p in RecordLists)
-                {
-                    var dst = (IList)p.GetValue(copy);
-                    foreach (var item in (IList)p.GetValue(db))
-                        dst.Add(item);
-                }
-                return copy;
-            }
-        }
-
-        public DocumentContent GetFile(Guid id)
-        {
-            lock (sync)
-                return files.TryGetValue(id, out var f) ? f : null;
-        }
-
         void Load(DesktopData data)
         {
             lock (sync)
             {
                 foreach (var p in RecordLists)
+                {
                     foreach (BaseItem item in (IList)p.GetValue(data) ?? new List<BaseItem>())
+                    {
                         dataFileIds.Add(item.Id);
+                    }
+                }
 
                 foreach (var f in data.Files ?? new List<DocumentContent>())
                 {
                     if (string.IsNullOrEmpty(f.ContentHash))
+                    {
                         f.ContentHash = StringHashing.GetHash(JsonConvert.DeserializeObject<byte[]>(f.Content));
+                    }
+
                     files[f.Id] = f;
                 }
 
                 if (data.FAMILY_DB != Guid.Empty)
+                {
                     Merge(Database(data.FAMILY_DB, data.FamilyDbName), data, null);
+                }
                 else
+                {
                     pendingData = data;
+                }
             }
         }
 
@@ -235,7 +206,10 @@ namespace DesktopSync
             }
 
             if (!string.IsNullOrEmpty(name))
+            {
                 db.FamilyDbName = name;
+            }
+
             return db;
         }
 
@@ -246,35 +220,52 @@ namespace DesktopSync
             {
                 var src = (IList)p.GetValue(from);
                 if (src == null)
+                {
                     continue;
+                }
+
                 var dst = (IList)p.GetValue(into);
                 foreach (BaseItem item in src)
                 {
                     if (item == null)
+                    {
                         continue;
+                    }
+
                     if (item.FamilyDB == Guid.Empty)
+                    {
                         item.FamilyDB = into.FAMILY_DB;
+                    }
 
                     var i = 0;
                     while (i < dst.Count && ((BaseItem)dst[i]).Id != item.Id)
+                    {
                         i++;
+                    }
+
                     if (i == dst.Count)
+                    {
                         dst.Add(item);
+                    }
                     else if (item.Updated >= ((BaseItem)dst[i]).Updated)
+                    {
                         dst[i] = item;
+                    }
                     else
+                    {
                         continue;
+                    }
 
                     if (taken != null)
+                    {
                         taken[item.Id] = item;
+                    }
                 }
             }
         }
 
         void Called(string op)
         {
-            lock (sync)
-                calls.Add(op);
             Log?.WriteLine("DesktopSync: " + op);
         }
 
@@ -289,13 +280,24 @@ namespace DesktopSync
                 {
                     r = await udp.ReceiveAsync(stop.Token).ConfigureAwait(false);
                 }
-                catch (OperationCanceledException) { break; }
-                catch (ObjectDisposedException) { break; }
-                catch (SocketException) { continue; }
+                catch (OperationCanceledException)
+                {
+                    break;
+                }
+                catch (ObjectDisposedException)
+                {
+                    break;
+                }
+                catch (SocketException)
+                {
+                    continue;
+                }
 
                 var text = Encoding.ASCII.GetString(r.Buffer);
                 if (!text.StartsWith(DiscoveryRequest, StringComparison.Ordinal))
+                {
                     continue;
+                }
 
                 var mine = Guid.TryParse(text.Substring(DiscoveryRequest.Length).Trim(), out var id) && id == User;
                 Called(mine ? "Discovery" : "Discovery-BadUser");
@@ -304,8 +306,13 @@ namespace DesktopSync
                 {
                     await udp.SendAsync(answer, answer.Length, r.RemoteEndPoint).ConfigureAwait(false);
                 }
-                catch (SocketException) { }
-                catch (ObjectDisposedException) { break; }
+                catch (SocketException)
+                {
+                }
+                catch (ObjectDisposedException)
+                {
+                    break;
+                }
             }
         }
 
@@ -318,13 +325,6 @@ namespace DesktopSync
             if (!string.Equals(ctx.Request.Path.Value?.TrimEnd('/'), ServicePath.TrimEnd('/'), StringComparison.OrdinalIgnoreCase))
             {
                 ctx.Response.StatusCode = 404;
-                return;
-            }
-
-            if (HttpMethods.IsGet(ctx.Request.Method))
-            {
-                ctx.Response.ContentType = "text/plain; charset=utf-8";
-                await ctx.Response.WriteAsync("LANDAVIKService: ICommunicationService, SOAP 1.1 (BasicHttpBinding), POST with SOAPAction " + ActionPrefix + "<Op>\n");
                 return;
             }
 
@@ -372,6 +372,7 @@ namespace DesktopSync
                         reader.Skip();
                         reader.MoveToContent();
                     }
+
                     reader.ReadStartElement("Body", SoapNs);
                     reader.MoveToContent();
                 }
@@ -382,9 +383,14 @@ namespace DesktopSync
 
                 var name = action.Length > 0 ? (action.StartsWith(ActionPrefix, StringComparison.Ordinal) ? action.Substring(ActionPrefix.Length) : null) : reader.LocalName;
                 if (name == null || !Operations.TryGetValue(name, out op))
+                {
                     throw new SoapRequestException("Unknown action '" + action + "'");
+                }
+
                 if (!reader.IsStartElement(name, ServiceNs))
+                {
                     throw new SoapRequestException("Body element {" + reader.NamespaceURI + "}" + reader.LocalName + " does not match the action " + action);
+                }
 
                 var pars = op.GetParameters();
                 args = new object[pars.Length];
@@ -397,9 +403,14 @@ namespace DesktopSync
                     {
                         var i = reader.NamespaceURI == ServiceNs ? Array.FindIndex(pars, p => p.Name == reader.LocalName) : -1;
                         if (i < 0)
+                        {
                             reader.Skip();
+                        }
                         else
+                        {
                             args[i] = new DataContractSerializer(pars[i].ParameterType, pars[i].Name, ServiceNs).ReadObject(reader);
+                        }
+
                         reader.MoveToContent();
                     }
                 }
@@ -415,11 +426,15 @@ namespace DesktopSync
                 w.WriteStartElement("s", "Body", SoapNs);
                 w.WriteStartElement(op.Name + "Response", ServiceNs);
                 if (op.ReturnType != typeof(void))
+                {
                     new DataContractSerializer(op.ReturnType, op.Name + "Result", ServiceNs).WriteObject(w, result);
+                }
+
                 w.WriteEndElement();
                 w.WriteEndElement();
                 w.WriteEndElement();
             }
+
             return ms.ToArray();
         }
 
@@ -440,6 +455,7 @@ namespace DesktopSync
                 w.WriteEndElement();
                 w.WriteEndElement();
             }
+
             return ms.ToArray();
         }
 
@@ -456,19 +472,20 @@ namespace DesktopSync
             lock (sync)
             {
                 if (data == null || data.SynchVer != SyncVersion)
+                {
                     return ErrorVersion;
+                }
 
                 if (data.FamilyDb != Guid.Empty)
                 {
                     var db = Database(data.FamilyDb, data.DatabaseName);
                     var held = db.Params.Where(p => p.Name == PrimaryCurrencyParam && !p.RecordDeleted).OrderByDescending(p => p.Updated).FirstOrDefault()?.StrVal;
                     if (!string.IsNullOrEmpty(held) && !string.IsNullOrEmpty(data.PrimaryCurrency) && !string.Equals(held, data.PrimaryCurrency, StringComparison.OrdinalIgnoreCase))
+                    {
                         return ErrorPrimaryCurrency;
+                    }
                 }
 
-                RunOpen = true;
-                RunCount++;
-                LastInit = data;
                 runDb = data.FamilyDb;
                 status = SyncStatus.NotExecuted;
                 pushedThisRun.Clear();
@@ -482,7 +499,6 @@ namespace DesktopSync
         {
             lock (sync)
             {
-                RunOpen = false;
                 pushedThisRun.Clear();
                 docsToUpload.Clear();
                 docsCheckDue = false;
@@ -496,13 +512,17 @@ namespace DesktopSync
         public SyncStatus GetSyncStatus()
         {
             lock (sync)
+            {
                 return status;
+            }
         }
 
         public void PushData(SyncObjectContainer container)
         {
             if (container == null)
+            {
                 throw new ArgumentNullException(nameof(container));
+            }
 
             lock (sync)
             {
@@ -522,7 +542,9 @@ namespace DesktopSync
         public SyncObjectContainer GetData(SyncGetData syncData)
         {
             if (syncData == null)
+            {
                 throw new ArgumentNullException(nameof(syncData));
+            }
 
             lock (sync)
             {
@@ -543,11 +565,17 @@ namespace DesktopSync
                     foreach (BaseItem item in (IList)p.GetValue(db))
                     {
                         if (pushedThisRun.TryGetValue(item.Id, out var pushed) && ReferenceEquals(pushed, item))
+                        {
                             continue;
+                        }
+
                         if (item.Updated > since || item.Created > since || dataFileIds.Contains(item.Id))
                         {
                             if (item is Document doc && files.TryGetValue(doc.Id, out var file))
+                            {
                                 doc.ContentHash = file.ContentHash;
+                            }
+
                             dst.Add(item);
                         }
                     }
@@ -561,11 +589,17 @@ namespace DesktopSync
         public DocumentContentList CheckDocumentsToCopy(DocumentContentList list)
         {
             if (list == null)
+            {
                 throw new ArgumentNullException(nameof(list));
+            }
 
             lock (sync)
             {
-                list.ListDoc ??= new List<DocumentContent>();
+                if (list.ListDoc == null)
+                {
+                    list.ListDoc = new List<DocumentContent>();
+                }
+
                 foreach (var doc in list.ListDoc)
                 {
                     files.TryGetValue(doc.Id, out var held);
@@ -573,7 +607,9 @@ namespace DesktopSync
                         && (held == null || !string.Equals(held.ContentHash, doc.ContentHash, StringComparison.OrdinalIgnoreCase));
                     doc.Status = need ? 1 : 0;
                     if (need)
+                    {
                         docsToUpload.Add(doc.Id);
+                    }
                 }
 
                 docsCheckDue = false;
@@ -585,14 +621,18 @@ namespace DesktopSync
         public string GetDocContent(DocumentContent doc)
         {
             lock (sync)
+            {
                 return doc != null && files.TryGetValue(doc.Id, out var f) ? f.Content : null;
+            }
         }
 
         /// <summary>Keeps the file when its bytes match its hash; false otherwise.</summary>
         public bool UpdateDocContent(DocumentContent doc)
         {
             if (doc == null || string.IsNullOrEmpty(doc.Content))
+            {
                 return false;
+            }
 
             byte[] data;
             try
@@ -605,7 +645,9 @@ namespace DesktopSync
             }
 
             if (data == null || !StringHashing.VerifyHash(data, doc.ContentHash))
+            {
                 return false;
+            }
 
             lock (sync)
             {
@@ -627,7 +669,9 @@ namespace DesktopSync
         void DocumentsDone()
         {
             if (status == SyncStatus.SendToSync && !docsCheckDue && docsToUpload.Count == 0)
+            {
                 status = SyncStatus.Ok;
+            }
         }
 
         #endregion

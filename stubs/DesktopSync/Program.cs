@@ -1,8 +1,7 @@
 // Stand-in for the unserved desktop program (see DesktopServer.cs): the command line.
-//   DesktopSync --user <guid> [--data <file.json>] [--bind <ip>] [--udp-port 8766] [--http-port 8767]
+//   DesktopSync --user <guid> [--data <file.json>]
 // Prints one "listening" line when ready, one line per request, and runs until Ctrl+C / SIGTERM.
 using System;
-using System.Net;
 
 namespace DesktopSync
 {
@@ -12,8 +11,6 @@ namespace DesktopSync
         {
             Guid user = Guid.Empty;
             string dataFile = null;
-            var bind = IPAddress.Any;
-            int udpPort = 8766, httpPort = 8767;
 
             for (int i = 0; i < args.Length; i++)
             {
@@ -22,26 +19,35 @@ namespace DesktopSync
                 var ok = value != null;
                 switch (arg)
                 {
-                    case "--user": ok = ok && Guid.TryParse(value, out user); i++; break;
-                    case "--data": dataFile = value; i++; break;
-                    case "--bind": ok = ok && IPAddress.TryParse(value, out bind); i++; break;
-                    case "--udp-port": ok = ok && int.TryParse(value, out udpPort); i++; break;
-                    case "--http-port": ok = ok && int.TryParse(value, out httpPort); i++; break;
-                    default: ok = false; break;
+                    case "--user":
+                        ok = ok && Guid.TryParse(value, out user);
+                        i++;
+                        break;
+                    case "--data":
+                        dataFile = value;
+                        i++;
+                        break;
+                    default:
+                        ok = false;
+                        break;
                 }
 
                 if (!ok)
+                {
                     return Usage("bad argument " + arg);
+                }
             }
 
             if (user == Guid.Empty)
+            {
                 return Usage("--user <guid> is required");
+            }
 
             var data = dataFile != null ? DesktopServer.LoadData(dataFile) : null;
-            using (var server = DesktopServer.Start(user, bind, data, udpPort, httpPort, Console.Out))
+            using (var server = DesktopServer.Start(user, data, Console.Out))
             {
-                Console.WriteLine("DesktopSync: user " + user + ", udp " + (server.UdpEndPoint?.ToString() ?? "off")
-                    + ", listening on http://" + bind + ":" + server.HttpEndPoint.Port + DesktopServer.ServicePath);
+                Console.WriteLine("DesktopSync: user " + user + ", udp " + DesktopServer.UdpPort
+                    + ", listening on http://0.0.0.0:" + DesktopServer.HttpPort + DesktopServer.ServicePath);
                 server.WaitForShutdown();
             }
 
@@ -51,7 +57,7 @@ namespace DesktopSync
         static int Usage(string error)
         {
             Console.Error.WriteLine("DesktopSync: " + error);
-            Console.Error.WriteLine("usage: DesktopSync --user <guid> [--data <file.json>] [--bind <ip>] [--udp-port 8766] [--http-port 8767]");
+            Console.Error.WriteLine("usage: DesktopSync --user <guid> [--data <file.json>]");
             return 2;
         }
     }

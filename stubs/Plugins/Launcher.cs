@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Essentials' Launcher (the served package is a reference build that only
-// throws): the device's browser. OpenAsync records each address it is asked to open in
-// OpenedAddresses, in order, and shows nothing.
+// throws): the device's browser. OpenAsync prints the address it would open as one line
+// "[browser] <address>" and records it in OpenedAddresses, in order.
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -22,6 +22,7 @@ namespace Xamarin.Essentials
             {
                 OpenedAddresses.Add(uri);
             }
+            Console.WriteLine($"[browser] {uri}");
             return Task.CompletedTask;
         }
 

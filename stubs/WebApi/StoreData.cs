@@ -19,7 +19,6 @@ namespace WebApi
         public List<MailRecord> Mails { get; set; } = new List<MailRecord>();
         public List<PasswordResetRecord> PasswordResets { get; set; } = new List<PasswordResetRecord>();
         public List<LogRecord> Logs { get; set; } = new List<LogRecord>();
-        public List<TrialDeviceRecord> TrialDevices { get; set; } = new List<TrialDeviceRecord>();
         public List<SyncRunRecord> SyncRuns { get; set; } = new List<SyncRunRecord>();
         /// <summary>
         /// Synchronized records and document files, per family database id.
@@ -100,15 +99,6 @@ namespace WebApi
         public AppLogData Entry { get; set; }
     }
 
-    public class TrialDeviceRecord
-    {
-        public Guid UserId { get; set; }
-        public string DevType { get; set; }
-        public string idDevice { get; set; }
-        public DateTime CreateDate { get; set; }
-        public DateTime Received { get; set; }
-    }
-
     public class SyncRunRecord
     {
         public Guid Id { get; set; }
@@ -122,13 +112,6 @@ namespace WebApi
         /// SendToSync after SyncStart, Processed after SyncPushData, Ok after SyncGetData.
         /// </summary>
         public SyncStatus Status { get; set; }
-        /// <summary>
-        /// Records stored by the push (new or newer than the stored ones).
-        /// </summary>
-        public int RecordsStored { get; set; }
-        public int RecordsReceived { get; set; }
-        public int RecordsSent { get; set; }
-        public int DocumentsStored { get; set; }
     }
 
     public class FamilyDbSyncData

@@ -37,27 +37,6 @@ namespace WebApi
         public const double DefaultRadiusMeters = 1000;
 
         /// <summary>
-        /// The server started last (null after Stop).
-        /// </summary>
-        public static WebApplication Current { get; private set; }
-
-        /// <summary>
-        /// The data of the server started last: users, mails, logs, family databases, sync runs.
-        /// </summary>
-        public static WebApiStore Store
-        {
-            get { return Current == null ? null : StoreOf(Current); }
-        }
-
-        /// <summary>
-        /// "http://127.0.0.1:&lt;port&gt;" of the server started last.
-        /// </summary>
-        public static string BaseAddress
-        {
-            get { return Current == null ? null : AddressOf(Current); }
-        }
-
-        /// <summary>
         /// Starts a server on 127.0.0.1:port (0 picks a free port; see AddressOf) and returns it
         /// started. dataFile: JSON file the data is loaded from and saved to (null: memory only).
         /// activateAll: accounts are active from registration.
@@ -86,27 +65,7 @@ namespace WebApi
             MapRoutes(app, store, jobs, LoadResource<List<Place>>("places.json"), LoadResource<JObject>("rates.json"));
             app.StartAsync().GetAwaiter().GetResult();
             store.BaseAddress = AddressOf(app);
-            Current = app;
             return app;
-        }
-
-        /// <summary>
-        /// Stops the given server, or the one started last.
-        /// </summary>
-        public static void Stop(WebApplication app = null)
-        {
-            app = app ?? Current;
-            if (app == null)
-            {
-                return;
-            }
-
-            app.StopAsync().GetAwaiter().GetResult();
-            app.DisposeAsync().AsTask().GetAwaiter().GetResult();
-            if (app == Current)
-            {
-                Current = null;
-            }
         }
 
         public static WebApiStore StoreOf(WebApplication app)
@@ -269,9 +228,13 @@ namespace WebApi
 
             app.MapPost("/api/RegisterDevice", H(async ctx =>
             {
-                // A trial needs no account: the token is optional here.
-                var user = store.TryAuthenticate(ctx.Request.Headers.Authorization);
-                store.RegisterTrialDevice(user, await Body<TrialDeviceToRegistry>(ctx));
+                // A trial needs no account: no token is asked for. Nothing is kept (no job reads it).
+                var dto = await Body<TrialDeviceToRegistry>(ctx);
+                if (dto == null || string.IsNullOrWhiteSpace(dto.idDevice))
+                {
+                    throw ApiException.BadRequest("Brak identyfikatora urządzenia");
+                }
+
                 return Json(true);
             }));
 
@@ -377,24 +340,6 @@ namespace WebApi
                 return Task.FromResult(Json(new JArray(rates)));
             }));
 
-            app.MapGet("/api/exchangerates/rates/{table}/{code}", H(ctx =>
-            {
-                string code = ctx.Request.RouteValues["code"]?.ToString();
-                var rate = rates["rates"].FirstOrDefault(r => string.Equals(r.Value<string>("code"), code, StringComparison.OrdinalIgnoreCase));
-                if (rate == null || !string.Equals(ctx.Request.RouteValues["table"]?.ToString(), rates.Value<string>("table"), StringComparison.OrdinalIgnoreCase))
-                {
-                    return Task.FromResult(Results.Text("404 NotFound - Not Found - Brak danych", "text/plain", Encoding.UTF8, 404));
-                }
-
-                return Task.FromResult(Json(new JObject
-                {
-                    ["table"] = rates["table"],
-                    ["currency"] = rate["currency"],
-                    ["code"] = rate["code"],
-                    ["rates"] = new JArray(new JObject { ["no"] = rates["no"], ["effectiveDate"] = rates["effectiveDate"], ["mid"] = rate["mid"] }),
-                }));
-            }));
-
             // ---- links of the mails the real service sends ----
             app.MapGet("/activate", H(ctx =>
             {
@@ -416,20 +361,7 @@ namespace WebApi
             app.MapGet("/test/passwordresets", H(ctx => Task.FromResult(Json(store.PasswordResets(ctx.Request.Query["email"])))));
             app.MapGet("/test/logs", H(ctx => Task.FromResult(Json(store.Logs(ctx.Request.Query["email"])))));
             app.MapGet("/test/familydbs", H(ctx => Task.FromResult(Json(store.FamilyDbs(ctx.Request.Query["email"])))));
-            app.MapGet("/test/trialdevices", H(ctx => Task.FromResult(Json(store.TrialDevices()))));
             app.MapGet("/test/syncruns", H(ctx => Task.FromResult(Json(store.SyncRuns(Guid.TryParse(ctx.Request.Query["db"], out Guid db) ? db : (Guid?)null)))));
-            app.MapGet("/test/syncdata", H(ctx =>
-            {
-                Guid db = Guid.TryParse(ctx.Request.Query["db"], out Guid g) ? g : throw ApiException.BadRequest("db=<guid>");
-                string list = ctx.Request.Query["list"];
-                return Task.FromResult(string.IsNullOrEmpty(list) ? Json(store.SyncSummary(db)) : Json(store.SyncRecords(db, list)));
-            }));
-            app.MapPost("/test/expiretokens", H(ctx => Task.FromResult(Json(new { expired = store.ExpireTokens(ctx.Request.Query["email"]) }))));
-            app.MapPost("/test/deleterequest", H(ctx =>
-            {
-                bool value = !string.Equals(ctx.Request.Query["value"], "false", StringComparison.OrdinalIgnoreCase);
-                return Task.FromResult(store.SetDeleteRequest(ctx.Request.Query["email"], value) ? Json(true) : Json(false, 404));
-            }));
         }
 
         /// <summary>

@@ -155,7 +155,6 @@ namespace WebApi
                 var data = SyncDataLocked(db.Id);
                 DateTime now = DateTime.Now;
                 int received = 0;
-                int stored = 0;
                 int total = ContainerLists.Sum(p => ((IList)p.GetValue(container))?.Count ?? 0);
                 job?.SetProgress(0, 0, total);
 
@@ -195,7 +194,6 @@ namespace WebApi
                                 Received = now,
                                 PushedBy = sessionId,
                             };
-                            stored++;
                         }
                         else if (updated < old.Updated)
                         {
@@ -209,8 +207,6 @@ namespace WebApi
                 if (run != null)
                 {
                     run.Status = SyncStatus.Processed;
-                    run.RecordsReceived += received;
-                    run.RecordsStored += stored;
                 }
 
                 Save();
@@ -283,7 +279,6 @@ namespace WebApi
                     if (run != null)
                     {
                         run.Status = SyncStatus.Ok;
-                        run.RecordsSent += sent;
                         Save();
                     }
                 }
@@ -428,12 +423,6 @@ namespace WebApi
                     rec.Received = now;
                 }
 
-                var run = LastRunLocked(user, db.Id);
-                if (run != null)
-                {
-                    run.DocumentsStored++;
-                }
-
                 Save();
                 return true;
             }
@@ -458,45 +447,6 @@ namespace WebApi
                 }
 
                 throw new ApiException(404, "unknown_document", "Brak pliku dokumentu " + doc.Id);
-            }
-        }
-
-        /// <summary>
-        /// The stored records of one list of a database (test route, in-process tests).
-        /// </summary>
-        public List<JObject> SyncRecords(Guid familyDb, string listName)
-        {
-            lock (_lock)
-            {
-                if (_data.Sync.TryGetValue(familyDb, out FamilyDbSyncData data)
-                    && data.Lists.TryGetValue(listName ?? string.Empty, out Dictionary<Guid, SyncRecord> records))
-                {
-                    return records.Values.Select(r => (JObject)r.Data.DeepClone()).ToList();
-                }
-
-                return new List<JObject>();
-            }
-        }
-
-        /// <summary>
-        /// Per list name, how many records a database holds (test route).
-        /// </summary>
-        public Dictionary<string, int> SyncSummary(Guid familyDb)
-        {
-            lock (_lock)
-            {
-                var res = new Dictionary<string, int>();
-                if (_data.Sync.TryGetValue(familyDb, out FamilyDbSyncData data))
-                {
-                    foreach (var l in data.Lists)
-                    {
-                        res[l.Key] = l.Value.Count;
-                    }
-
-                    res["DocumentFiles"] = data.Files.Count;
-                }
-
-                return res;
             }
         }
     }

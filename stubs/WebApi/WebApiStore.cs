@@ -274,42 +274,6 @@ namespace WebApi
             throw new ApiException(401, LANDAVIKApplicationError.UnAuthorizedUser, "Sesja wygasła lub brak autoryzacji");
         }
 
-        public UserRecord TryAuthenticate(string authorizationHeader)
-        {
-            try
-            {
-                return Authenticate(authorizationHeader);
-            }
-            catch (ApiException)
-            {
-                return null;
-            }
-        }
-
-        /// <summary>
-        /// Ends the sessions of one user (email given) or of all; their next call gets 401.
-        /// Returns how many tokens were dropped.
-        /// </summary>
-        public int ExpireTokens(string email = null)
-        {
-            lock (_lock)
-            {
-                Guid? userId = null;
-                if (!string.IsNullOrWhiteSpace(email))
-                {
-                    userId = FindUserLocked(email)?.Id ?? Guid.Empty;
-                }
-
-                var keys = _tokens.Where(t => userId == null || t.Value.UserId == userId).Select(t => t.Key).ToList();
-                foreach (var k in keys)
-                {
-                    _tokens.Remove(k);
-                }
-
-                return keys.Count;
-            }
-        }
-
         /// <summary>
         /// api/ResetPassword: records the request and the mail with its link.
         /// </summary>
@@ -358,25 +322,6 @@ namespace WebApi
                 }
 
                 Save();
-            }
-        }
-
-        /// <summary>
-        /// Marks (or unmarks) an account for deletion; api/GetUser then answers DeleteRequest=true.
-        /// </summary>
-        public bool SetDeleteRequest(string email, bool value)
-        {
-            lock (_lock)
-            {
-                var user = FindUserLocked(email);
-                if (user == null)
-                {
-                    return false;
-                }
-
-                user.DeleteRequest = value;
-                Save();
-                return true;
             }
         }
 
@@ -505,7 +450,7 @@ namespace WebApi
 
         #endregion family databases
 
-        #region logs, devices
+        #region logs
 
         public void AddLogs(UserRecord user, IEnumerable<AppLogData> entries)
         {
@@ -523,28 +468,7 @@ namespace WebApi
             }
         }
 
-        public void RegisterTrialDevice(UserRecord user, TrialDeviceToRegistry dto)
-        {
-            if (dto == null || string.IsNullOrWhiteSpace(dto.idDevice))
-            {
-                throw ApiException.BadRequest("Brak identyfikatora urządzenia");
-            }
-
-            lock (_lock)
-            {
-                _data.TrialDevices.Add(new TrialDeviceRecord
-                {
-                    UserId = user?.Id ?? Guid.Empty,
-                    DevType = dto.DevType,
-                    idDevice = dto.idDevice,
-                    CreateDate = dto.CreateDate,
-                    Received = DateTime.Now,
-                });
-                Save();
-            }
-        }
-
-        #endregion logs, devices
+        #endregion logs
 
         #region reading (test routes and in-process tests)
 
@@ -597,14 +521,6 @@ namespace WebApi
             {
                 var ids = _data.Users.Where(u => e.Length == 0 || u.Email == e).Select(u => u.Id).ToHashSet();
                 return Copy(_data.Logs.Where(l => e.Length == 0 || ids.Contains(l.UserId)).ToList());
-            }
-        }
-
-        public List<TrialDeviceRecord> TrialDevices()
-        {
-            lock (_lock)
-            {
-                return Copy(_data.TrialDevices);
             }
         }
 

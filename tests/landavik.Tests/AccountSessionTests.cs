@@ -45,10 +45,6 @@ namespace landavik.Tests
         static App Start(string dir)
         {
             while (HeadlessPlatform.Replies.TryDequeue(out _)) { }
-            // The app takes the device's locale name (CultureInfo.CurrentCulture.Name) as its language; a
-            // device always has one, this process (C.UTF-8) has none: a Polish device's, as CloudSyncTests.
-            if (string.IsNullOrEmpty(landavik.Common.LANDAVIKCommon.AppLanguage))
-                landavik.Common.LANDAVIKCommon.AppLanguage = "pl-PL";
             return AppSession.Start(dir);
         }
 

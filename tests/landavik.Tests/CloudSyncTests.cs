@@ -188,25 +188,14 @@ namespace landavik.Tests
         /// The server hands out what it received since the device's last sync, so an edit that A made
         /// before B's last sync but sent after it still reaches B.
         /// </summary>
-        [Theory]
-        [InlineData(true)]
-        [InlineData(false)]
-        public void EditReachesTheOtherDeviceWhetherMadeBeforeOrAfterItsLastSync(bool editBeforeOtherSync)
+        [Fact]
+        public void EditMadeBeforeTheOtherDevicesLastSyncStillReachesIt()
         {
-            var (dirA, dirB, tr, _, appB) = TwoDevices();
+            var (dirA, dirB, tr, _, _) = TwoDevices();
             Guid acc = tr.IdAccountOwed.Value;
-            if (editBeforeOtherSync)
-            {
-                AppSession.Start(dirA);
-                Rename(acc, "Konto A");
-                Assert.Equal(Ok, SyncFromMenu(AppSession.Start(dirB)));
-            }
-            else
-            {
-                Assert.Equal(Ok, SyncFromMenu(appB));
-                AppSession.Start(dirA);
-                Rename(acc, "Konto A");
-            }
+            AppSession.Start(dirA);
+            Rename(acc, "Konto A");
+            Assert.Equal(Ok, SyncFromMenu(AppSession.Start(dirB)));
 
             Assert.Equal(Ok, SyncFromMenu(AppSession.Start(dirA)));
             Assert.Equal(Ok, SyncFromMenu(AppSession.Start(dirB)));

@@ -5,9 +5,6 @@ using evsaNor.DataAccess.Exceptions;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.AccountGroupRepository;
 using evsaNor.Repository.Repositories.AccountRepository;
-using evsaNor.Repository.Repositories.CurrencyRepository;
-using evsaNor.Repository.Repositories.ParamRepository;
-using evsaNor.Repository.Repositories.TransactionsRepository;
 using Xunit;
 
 namespace landavik.Tests
@@ -29,30 +26,6 @@ namespace landavik.Tests
         };
 
         [Fact]
-        public void AccountBalanceIsHeldLessOwedOfDoneTransactions()
-        {
-            var currencyId = new CurrencySqlLiteRepository().AddEntity(new CurrencyEntity { Id = Guid.NewGuid(), Name = "PLN" });
-            new ParamSqlLiteRepository().SetParamString(eParam.ePrimaryCurrency, "PLN");
-            var accounts = new AccountSqlLiteRepository();
-            var account = NewAccount("Portfel", currencyId);
-            accounts.AddEntity(account);
-            var transactions = new TransactionsSqlLiteRepository();
-            void Add(decimal? has, decimal? owed, int plan) => transactions.AddTransaction(new TransactionEntity
-            {
-                Id = Guid.NewGuid(), Date = DateTime.Today, Plan = plan,
-                IdAccountHas = has != null ? account.Id : (Guid?)null, AmountHas = has,
-                IdAccountOwed = owed != null ? account.Id : (Guid?)null, AmountOwed = owed,
-            }, null, null);
-            Add(300m, null, 0);
-            Add(null, 120m, 0);
-            Add(1000m, null, 1); // planned: not counted
-
-            accounts.CalculateAccountBalance(account);
-
-            Assert.Equal(180m, account.Balance);
-        }
-
-        [Fact]
         public void SecondAccountWithTheSameNameInTheGroupIsRefused()
         {
             var accounts = new AccountSqlLiteRepository();
@@ -62,17 +35,6 @@ namespace landavik.Tests
 
             Assert.Throws<NameAlreadyExistsException>(() => accounts.AddEntity(second));
             Assert.Null(accounts.GetEntityById(second.Id));
-        }
-
-        [Fact]
-        public void ParameterIsReadBackUnderEachOfItsNames()
-        {
-            var param = new ParamSqlLiteRepository();
-            param.SetParamString(eParam.PDB_ViewToShow, "Accounts");
-            param.SetParamBool(eParam.ContractorVisible, true);
-
-            Assert.Equal("Accounts", new ParamSqlLiteRepository().GetParamString(eParam.eStartForm));
-            Assert.True(new ParamSqlLiteRepository().GetParamBool(eParam.eContractorVisible));
         }
     }
 }

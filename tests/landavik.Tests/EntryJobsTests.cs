@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows.Input;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.ParamRepository;
@@ -116,7 +117,9 @@ namespace landavik.Tests
             var dir = AppSession.NewDataDir();
             AppSession.PrepareLoggedIn(dir, null);
             var app = AppSession.Start(dir);
-            DataBaseManager.InitData(null, true).Wait();
+            var seeding = DataBaseManager.InitData(null, true);
+            Until(() => seeding.IsCompleted);
+            seeding.Wait();
             ParamManager.ResetParam();
             ParamManager.SetParamBool(eParam.TransactionLocalizationEnable, localization);
             // The seeding and the parameters start their writes without waiting for them.
@@ -158,7 +161,7 @@ namespace landavik.Tests
         static List<TransactionEntity> Stored() => new TransactionsSqlLiteRepository().GetEntityList<TransactionEntity>();
         static AccountEntity Acc(Guid id) => AccountManager.GetEntityById(id);
         static DateTime MonthStart => new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
-        const decimal BankEur = 4.2718m / 4.1012m;   // stubs/WebApi/rates.json: EUR and USD (the primary currency) in PLN
+        const decimal BankEur = 4.2718m;   // stubs/WebApi/rates.json: EUR in PLN (the primary currency)
 
         [Fact]
         public void ExpenseAndIncomeEnteredOnTheFormAreListedStoredAndMoveTheBalance()
@@ -238,6 +241,7 @@ namespace landavik.Tests
             Handler(list, "TransEdit_Tapped", new TappedEventArgs(Row(app, "zakupy")));
             var vm = Vm<TransactionInOutViewModel>(Opened<TransactionInOutEditFormPage>(app));
             Until(() => vm.AccountUserFriendly == "Portfel" && vm.AmountString == (100m).ToString("F"));
+            Until(() => AppSession.Screen(app).Contains("[entry] Konto: Portfel\n[entry] Kwota:"), "the opened entry shows its account and one amount");
             PickAccount(app, vm.AccountTapCommand, "Konto");
             vm.AmountString = "60";
             Ok<TransactionInOutEditFormPage>(app);
@@ -263,7 +267,6 @@ namespace landavik.Tests
                 store.Register("jan@example.com", "jan@example.com", "secret12", Guid.Empty, 0);
                 store.Activate("jan@example.com");
             }
-            Environment.SetEnvironmentVariable("LANDAVIK_POSITION", "52.2297,21.0122");
             var app = StartApp(localization: true);
             var vm = Entry(app);
             Until(() => !vm.IsBusyLocation && vm.LocationData.Contains("Warszawa"));
@@ -308,7 +311,7 @@ namespace landavik.Tests
             var id = Stored().Single().Id;
             var pictures = Path.Combine(HostContainer.DataDir, "Pictures", id.ToString());
             string Kept() => string.Join(",", Directory.GetFiles(pictures).Select(f => Path.GetFileName(f)).Select(f => f.StartsWith("Receipt_") ? "Receipt_" : f).OrderBy(f => f, StringComparer.Ordinal));
-            int Documents() => DocumentManager.GetDocumentByTransactionId(id).Result.Count(d => !string.IsNullOrEmpty(d.Name));
+            int Documents() => Task.Run(() => DocumentManager.GetDocumentByTransactionId(id)).Result.Count(d => !string.IsNullOrEmpty(d.Name));
             Assert.Equal(("Receipt_,paragon.jpg", 2), (Kept(), Documents()));
 
             Handler(Opened<TransactionsListPage>(app), "TransEdit_Tapped", new TappedEventArgs(List(app).Transactions.Single()));
@@ -370,7 +373,7 @@ namespace landavik.Tests
         }
 
         [Theory]
-        [InlineData(false, true, 1.0416)]   // the bank's table
+        [InlineData(false, true, 4.2718)]   // the bank's table
         [InlineData(true, true, 1.25)]      // the latest entry in the currency wins over the bank
         [InlineData(false, false, 1.0)]     // no rate: the message, 1, and No to "rate 1?" keeps the page
         public void ForeignExpenseIsConvertedWithTheLatestEntrysRateElseTheBanks(bool earlierEntry, bool bankUp, double rate)

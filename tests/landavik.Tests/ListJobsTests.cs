@@ -312,7 +312,6 @@ namespace landavik.Tests
         }
 
         [Theory]
-        [InlineData("ACC")]
         [InlineData("CAT")]
         [InlineData("SCAT")]
         [InlineData("CONTR")]

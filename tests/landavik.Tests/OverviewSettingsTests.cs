@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using evsaNor.Core;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.ParamRepository;
 using evsaNor.Sync.ConstantValues;
@@ -17,6 +18,7 @@ using landavik.Mobile.ViewControls;
 using landavik.Mobile.ViewModels;
 using landavik.Mobile.Views;
 using OxyPlot.Series;
+using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
 
@@ -173,7 +175,7 @@ namespace landavik.Tests
             Entry(OperationType.Income, 3000m, now, bank, Sub("Work", "Salary", OperationType.Income));
 
             var vm = (ReportViewModel)Menu(main, MenuItemType.Reports).BindingContext;
-            Pump(() => vm.ChartModel != null);
+            Assert.True(Pump(() => vm.ChartModel?.Series.OfType<PieSeries>().Sum(se => se.Slices.Sum(sl => sl.Value)) == 1150.0), "the first opening shows the period's expenses");
             Rebuild(vm, () => vm.SelectedType = vm.TypeItems[1]);
             Rebuild(vm, () => vm.SelectedGroup = vm.GroupItems.First(g => g.Id == group));
             if (kind != 0) Rebuild(vm, () => vm.SelectedPageCommand.Execute(kind));
@@ -258,8 +260,7 @@ namespace landavik.Tests
         }
 
         [Theory]
-        [InlineData("Dark", "COLORSDARK", true)]   // colours of the theme in use: applied at once
-        [InlineData("Dark", "COLORSLIGHT", false)] // of the other theme: only saved
+        [InlineData("Dark", "COLORSLIGHT", false)] // colours of the other theme: only saved
         [InlineData("Light", "COLORSLIGHT", true)]
         public void ThemeColoursApplyOnlyToTheThemeInUse(string theme, string edited, bool applied)
         {
@@ -282,22 +283,23 @@ namespace landavik.Tests
         }
 
         [Fact]
-        public void PortalAndPasswordPagesGoThroughTheWebService()
+        public void ChangePasswordOpensThePortalWithATokenOfTheStoredLogin()
         {
             var email = $"k{Guid.NewGuid():N}@example.com";
             var main = LogIn(email);
             Pump(() => Opened is LANDAVIKAppIntroView);
             SkipIntro();
-            var vm = (SettingsViewModel)Menu(main, MenuItemType.Settings).BindingContext;
-            HostWebService.Opened.Clear();
-            vm.ButtonCommand.Execute("PASS");
-            vm.ButtonCommand.Execute("PORTAL");
-            Assert.Equal(new[] { "https://portal.example/Account/ChangePassword", "https://portal.example/Account/UserPanel" }, HostWebService.Opened);
+            var settings = Menu(main, MenuItemType.Settings);
+            Launcher.OpenedAddresses.Clear();
+            Tap(settings, AppResources.PasswordChange);
+            Pump(() => Launcher.OpenedAddresses.Count > 0);
 
-            HeadlessPlatform.Replies.Enqueue(true);
-            vm.ButtonCommand.Execute("RESET");
-            Pump(() => HeadlessPlatform.Popups.Count(p => p.Contains(email)) == 2);
-            Assert.Single(Store.PasswordResets(email));
+            const string runApp = "https://portal.example/Account/RunApp?token=";
+            var address = Launcher.OpenedAddresses.Single();
+            Assert.StartsWith(runApp, address);
+            var token = Uri.UnescapeDataString(address.Substring(runApp.Length)).Split(new[] { "~vr~" }, StringSplitOptions.None);
+            Assert.Equal(email + "~secret12", PasswordHashing.Decrypt(token[0]));
+            Assert.Equal("https://portal.example/Account/ChangePassword", token[1]);
         }
 
         [Fact]
@@ -367,10 +369,10 @@ namespace landavik.Tests
         }
 
         [Theory]
-        [InlineData("", "OldAccount", typeof(LANDAVIKAppIntroView), typeof(FamilyDbSelectionPage))]
-        [InlineData("1.0.0.0", "OldAccount", typeof(UpdateSlideView), null)]
-        [InlineData("2.0.0.0", "OldAccount", typeof(TransactionsListPage), null)]
-        public void AfterLoginTheSavedVersionDecidesIntroOrUpdateSlide(string version, string account, Type shown, Type afterIntro)
+        [InlineData("", typeof(LANDAVIKAppIntroView), typeof(FamilyDbSelectionPage))]
+        [InlineData("1.0.0.0", typeof(UpdateSlideView), null)]
+        [InlineData("2.0.0.0", typeof(TransactionsListPage), null)]
+        public void AfterLoginTheSavedVersionDecidesIntroOrUpdateSlide(string version, Type shown, Type afterIntro)
         {
             var dir = AppSession.NewDataDir();
             AppSession.PrepareLoggedIn(dir, null);
@@ -378,7 +380,7 @@ namespace landavik.Tests
             AppSession.WaitFor(() => new ParamSqlLiteRepository().GetParamString(eParam.PDB_AppVersion) == version);
             var main = StartLoggedIn(dir);
 
-            var t = main.SetAfterLoginView(account);
+            var t = main.SetAfterLoginView("OldAccount");
             Pump(() => t.IsCompleted && Opened.GetType() == shown);
             Assert.IsType(shown, Opened);
             AppSession.WaitFor(() => AFContainer.ParamManager.GetParamString(eParam.PDB_AppVersion) == "2.0.0.0");

@@ -188,7 +188,7 @@ namespace landavik.Tests
         }
 
         [Fact]
-        public async Task DiscoveryReplyComingAfterHalfASecondIsTaken()
+        public void DiscoveryReplyComingAfterHalfASecondIsTaken()
         {
             StartLoggedIn();
             var user = AFContainer.ParamManager.CurrentUserId;
@@ -199,10 +199,10 @@ namespace landavik.Tests
             {
                 Signal("STOP");
                 var found = Task.Run(() => AFContainer.BroadcastService.GetPcAdressByBroadcast(user, () => false));
-                await Task.Delay(1500);
+                System.Threading.Thread.Sleep(1500);
                 Signal("CONT");
 
-                Assert.Equal(PcAddress, await found);
+                Assert.Equal(PcAddress, found.Result);
                 // The answer to the first request, 1.5 s late, was taken: no second try.
                 Assert.Equal(new[] { "Discovery" }, pc.Calls);
             }

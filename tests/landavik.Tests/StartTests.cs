@@ -1,4 +1,6 @@
+using System.Globalization;
 using System.IO;
+using landavik.Common;
 using landavik.Host;
 using landavik.Mobile.Views;
 using Xunit;
@@ -36,6 +38,22 @@ namespace landavik.Tests
 
             Assert.IsType(page, Program.OpenedPage(app));
             Assert.Contains("-- menu", AppSession.Screen(app));
+        }
+
+        [Fact]
+        public void StartWithoutALocaleSeedsZlotyAsThePrimaryCurrency()
+        {
+            var dir = AppSession.NewDataDir();
+            AppSession.PrepareLoggedIn(dir, null);
+            // A process with no locale (LANG unset, C.UTF-8), the app's culture taken from it.
+            LANDAVIKCommon.AppCurrentCulture = CultureInfo.InvariantCulture;
+            LANDAVIKCommon.AppLanguage = "";
+            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = CultureInfo.InvariantCulture;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.InvariantCulture;
+
+            AppSession.Start(dir);
+
+            Assert.Equal("PLN", AFContainer.CurrencyManager.GetPrimaryCurrency().Name);
         }
 
         [Fact]

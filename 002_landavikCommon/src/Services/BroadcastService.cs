@@ -46,17 +46,23 @@ namespace landavik.Common.Services
         public static async Task<string> GetAddress(Guid currUserId, Func<bool> fCheckCancel, CancellationToken token)
         {
             var ipAddress = string.Empty;
+            UdpClient client = null;
             try
             {
-                using var client = new UdpClient(8766) {EnableBroadcast = true};
-                var iep = new IPEndPoint(Environment.GetEnvironmentVariable("LANDAVIK_BROADCAST") is string { Length: > 0 } bc ? IPAddress.Parse(bc) : IPAddress.Broadcast, 8766);
+                client = new UdpClient(8766) {EnableBroadcast = true};
+                var address = IPAddress.Broadcast;
+                var setting = Environment.GetEnvironmentVariable("LANDAVIK_BROADCAST");
+                if (!string.IsNullOrEmpty(setting))
+                    address = IPAddress.Parse(setting);
+                var iep = new IPEndPoint(address, 8766);
                 var sendBytes = Encoding.ASCII.GetBytes("LANDAVIK-TokenMobile;" + currUserId);
                 await client.SendAsync(sendBytes, sendBytes.Length, iep).ConfigureAwait(false);
 
                 Task<UdpReceiveResult> result = null;
                 while (!fCheckCancel() && !token.IsCancellationRequested)
                 {
-                    result ??= client.ReceiveAsync();
+                    if (result == null)
+                        result = client.ReceiveAsync();
                     result.Wait(500);
                     if (result.IsCompleted)
                     {
@@ -72,12 +78,15 @@ namespace landavik.Common.Services
                         }
                     }
                 }
-
-                client.Close();
             }
             catch (Exception ex)
             {
                 LogErrorManager.LogError(ex, "AndroidBroadcastService", "GetPcAdressByBroadcast");
+            }
+            finally
+            {
+                if (client != null)
+                    client.Close();
             }
 
             return ipAddress;

@@ -98,18 +98,18 @@ namespace landavik.Common.ViewModels
 
         public async Task ReloadData()
         {
+            // Polls every 100 ms until the initial background load has finished, so a reload
+            // and its progress display never start during that load.
+            while (InitVM == false)
+            {
+                await Task.Delay(100);
+            }
+
             var task = ReloadDataTask();
 
             // A null task from ReloadDataTask means the view model has nothing to reload.
             if (task != null)
             {
-                // Polls every 100 ms until the initial background load has finished, so the
-                // progress display for a reload never starts during that load.
-                while (InitVM == false)
-                {
-                    await Task.Delay(100);
-                }
-
                 await ShowProgressTask(task, CommonResources.DataPreparation);
             }
         }

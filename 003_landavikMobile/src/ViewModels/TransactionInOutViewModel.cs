@@ -221,6 +221,9 @@ namespace landavik.Mobile.ViewModels
             // right accounts when the amount fields are shown.
             _accountHas = await ReadAccount(_entity.IdAccountHas);
             _accountOwed = await ReadAccount(_entity.IdAccountOwed);
+            UpdateAccount();
+            UpdateAccountHas();
+            UpdateAccountOwed();
             // A transfer loads no amount here, so Amount stays null when an existing transfer is
             // opened.
             if (_transactionType == OperationType.Income)

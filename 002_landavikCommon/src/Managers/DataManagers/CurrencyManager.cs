@@ -204,7 +204,11 @@ namespace landavik.Common.Managers.DataManagers
             {
                 // The download is synchronous even though the method is async, so the caller waits
                 // on the network.
-                var A = client.DownloadString((Environment.GetEnvironmentVariable("LANDAVIK_NBPAPI") is string { Length: > 0 } nbp ? nbp.TrimEnd('/') : "https://api.nbp.pl") + "/api/exchangerates/tables/a/?format=json");
+                var address = "https://api.nbp.pl";
+                var setting = Environment.GetEnvironmentVariable("LANDAVIK_NBPAPI");
+                if (!string.IsNullOrEmpty(setting))
+                    address = setting.TrimEnd('/');
+                var A = client.DownloadString(address + "/api/exchangerates/tables/a/?format=json");
                 if (!string.IsNullOrEmpty(A))
                 {
                     // The response is a JSON array holding one table. Removing the outer brackets

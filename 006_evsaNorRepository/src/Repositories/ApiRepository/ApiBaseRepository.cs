@@ -32,7 +32,11 @@ namespace evsaNor.Repository.Repositories.ApiRepository
                 // saved session.
                 if (_client == null)
                 {
-                    _client = new WebApiHttpClient((System.Environment.GetEnvironmentVariable("LANDAVIK_WEBAPI") ?? "https://webapi.example").TrimEnd('/'), 
+                    var address = "https://webapi.example";
+                    var setting = Environment.GetEnvironmentVariable("LANDAVIK_WEBAPI");
+                    if (!string.IsNullOrEmpty(setting))
+                        address = setting.TrimEnd('/');
+                    _client = new WebApiHttpClient(address, 
                                                     "api");
 
                     ApiRequestManager.TOKEN = new LoginTokenContract()
