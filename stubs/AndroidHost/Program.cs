@@ -184,7 +184,7 @@ namespace landavik.Host
         {
             if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, list);
             var content = template?.CreateContent();
-            if (content is ViewCell cell) { cell.BindingContext = item; content = cell.View; }
+            if (content is ViewCell cell) content = cell.View;
             var texts = new StringBuilder();
             if (content is TextCell tc)
             {

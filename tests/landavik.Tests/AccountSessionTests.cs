@@ -16,6 +16,7 @@ using landavik.Mobile.ViewModels;
 using landavik.Mobile.Views;
 using Xamarin.Forms;
 using Xunit;
+using static landavik.Tests.AppSession;
 
 namespace landavik.Tests
 {
@@ -38,8 +39,6 @@ namespace landavik.Tests
             t.GetAwaiter().GetResult();
         }
 
-        static Page Opened(App app) => Program.OpenedPage(app) is NavigationPage n ? n.CurrentPage : Program.OpenedPage(app);
-
         static string LastPopup => HeadlessPlatform.Popups.LastOrDefault() ?? string.Empty;
 
         static App Start(string dir)
@@ -61,7 +60,7 @@ namespace landavik.Tests
         /// <summary>Fills the login form and taps "log in"; returns when the form is done.</summary>
         static LoginViewModel LogIn(App app, string email, string password)
         {
-            var vm = (LoginViewModel)Opened(app).BindingContext;
+            var vm = (LoginViewModel)Top(app).BindingContext;
             vm.Login = email;
             vm.Password = password;
             vm.LoginCommand.Execute(null);
@@ -73,8 +72,8 @@ namespace landavik.Tests
         /// <summary>Taps "skip" on the intro that the first login shows.</summary>
         static void SkipIntro(App app)
         {
-            Assert.True(Pump(() => Opened(app) is LANDAVIKAppIntroView), AppSession.Screen(app) + string.Join("\n", HeadlessPlatform.Popups));
-            var skip = Find<Button>(Opened(app), b => b.Text == CommonResources.WebViewSkipText);
+            Assert.True(Pump(() => Top(app) is LANDAVIKAppIntroView), AppSession.Screen(app) + string.Join("\n", HeadlessPlatform.Popups));
+            var skip = Find<Button>(Top(app), b => b.Text == CommonResources.WebViewSkipText);
             ((IButtonController)skip).SendClicked();
             HeadlessPlatform.Current.RunUntilIdle();
         }
@@ -90,8 +89,8 @@ namespace landavik.Tests
         /// <summary>The database selection, once it has loaded its list.</summary>
         static FamilyDbSelectionViewModel ShowDbSelection(App app)
         {
-            Assert.True(Pump(() => Opened(app) is FamilyDbSelectionPage));
-            var vm = (FamilyDbSelectionViewModel)Opened(app).BindingContext;
+            Assert.True(Pump(() => Top(app) is FamilyDbSelectionPage));
+            var vm = (FamilyDbSelectionViewModel)Top(app).BindingContext;
             Assert.True(Pump(() => vm.EntitiesList4Tree != null && !vm.IsBusy));
             HeadlessPlatform.Current.RunUntilIdle();
             return vm;
@@ -100,7 +99,7 @@ namespace landavik.Tests
         static SettingsViewModel OpenSettings(App app)
         {
             Run(((MainPage)app.MainPage).NavigateFromMenu(MenuItemType.Settings, true));
-            return (SettingsViewModel)Opened(app).BindingContext;
+            return (SettingsViewModel)Top(app).BindingContext;
         }
 
         static FamilyDbSelectionViewModel OpenDbSelectionFromSettings(App app)
@@ -130,17 +129,17 @@ namespace landavik.Tests
         public void RegisterSendsActivationMailAndShowsInstructions()
         {
             var app = Start(AppSession.NewDataDir());
-            var login = (LoginViewModel)Opened(app).BindingContext;
+            var login = (LoginViewModel)Top(app).BindingContext;
             login.RegisterCommand.Execute(null);
-            Assert.True(Pump(() => Opened(app) is RegisterPage));
-            var reg = (RegisterViewModel)Opened(app).BindingContext;
+            Assert.True(Pump(() => Top(app) is RegisterPage));
+            var reg = (RegisterViewModel)Top(app).BindingContext;
             string email = "r" + Guid.NewGuid().ToString("N").Substring(0, 10) + "@example.com";
 
             reg.Email = email.ToUpper();
             reg.Password = Pass;
             reg.RegisterCommand.Execute(null);
 
-            Assert.True(Pump(() => Opened(app) is LoginPage));
+            Assert.True(Pump(() => Top(app) is LoginPage));
             Assert.Contains(string.Format(AppResources.RegistrationMessage, email), LastPopup);
             Assert.False(Store.FindUser(email).Activated);
             Assert.Single(Store.Mails(email), m => m.Kind == "activation");
@@ -174,16 +173,16 @@ namespace landavik.Tests
         {
             string email = NewUser();
             var app = Start(AppSession.NewDataDir());
-            ((LoginViewModel)Opened(app).BindingContext).RegisterCommand.Execute(null);
-            Assert.True(Pump(() => Opened(app) is RegisterPage));
-            var reg = (RegisterViewModel)Opened(app).BindingContext;
+            ((LoginViewModel)Top(app).BindingContext).RegisterCommand.Execute(null);
+            Assert.True(Pump(() => Top(app) is RegisterPage));
+            var reg = (RegisterViewModel)Top(app).BindingContext;
 
             reg.Email = email;
             reg.Password = Pass;
             reg.RegisterCommand.Execute(null);
 
             Assert.True(Pump(() => LastPopup.Contains("Użytkownik o podanym loginie już istnieje!")));
-            Assert.IsType<RegisterPage>(Opened(app));
+            Assert.IsType<RegisterPage>(Top(app));
             Assert.Single(Store.Mails(email));
         }
 
@@ -207,12 +206,12 @@ namespace landavik.Tests
             SkipIntro(app);
             if (existingDatabase)
             {
-                Assert.True(Pump(() => HeadlessPlatform.Popups.Any(p => p.Contains(CommonResources.SyncInitializeLocally)) && Opened(app) is TransactionsListPage));
+                Assert.True(Pump(() => HeadlessPlatform.Popups.Any(p => p.Contains(CommonResources.SyncInitializeLocally)) && Top(app) is TransactionsListPage));
                 Assert.Contains(string.Format(AppResources.AfterInstalOldAccontMsg, email), string.Join("\n", HeadlessPlatform.Popups));
                 Assert.Contains(CommonResources.DatabaseIsEmpty, string.Join("\n", HeadlessPlatform.Popups));
             }
 
-            Assert.IsType<TransactionsListPage>(Opened(app));
+            Assert.IsType<TransactionsListPage>(Top(app));
             Assert.Contains(Menu(app).MenuList, x => x.ParentItem.Id == MenuItemType.Logout);
             Assert.True(Params.IsActiveLogin());
             Assert.Equal(Store.FindUser(email).Id, Params.CurrentUserId);
@@ -232,7 +231,7 @@ namespace landavik.Tests
 
             var vm = LogIn(app, email, password);
 
-            Assert.IsType<LoginPage>(Opened(app));
+            Assert.IsType<LoginPage>(Top(app));
             Assert.True(vm.IncorrectLoginDataVisible);
             Assert.Contains(AppResources.IncorrectLoginData, AppSession.Screen(app));
             Assert.Empty(HeadlessPlatform.Popups);
@@ -275,9 +274,9 @@ namespace landavik.Tests
             Assert.Equal(new[] { "Działka", WebApi.WebApiStore.DefaultFamilyDbName }, vm.EntitiesList4Tree.Select(x => x.Name));
             vm.CheckFamilyDb(vm.EntitiesList4Tree.First(x => x.Id != second));
             HeadlessPlatform.Replies.Enqueue(CommonResources.SyncInitializeLocally);
-            TapOk(Opened(app));
+            TapOk(Top(app));
 
-            Assert.True(Pump(() => !(Opened(app) is FamilyDbSelectionPage)));
+            Assert.True(Pump(() => !(Top(app) is FamilyDbSelectionPage)));
             Assert.Contains(CommonResources.DatabaseIsEmpty, string.Join("\n", HeadlessPlatform.Popups));
             Assert.NotEqual(second, Params.CurrentFamilyDbId);
             Assert.False(landavik.Common.AFContainer.DataBaseManager.IsEmptyDb(Params.CurrentFamilyDbId));
@@ -296,7 +295,7 @@ namespace landavik.Tests
 
             vm.AddEntityCommand.Execute(null);
 
-            Assert.True(Pump(() => !(Program.OpenedPage(app).Navigation.ModalStack.Any() || Opened(app) is FamilyDbSelectionPage)));
+            Assert.True(Pump(() => !(Program.OpenedPage(app).Navigation.ModalStack.Any() || Top(app) is FamilyDbSelectionPage)));
             Assert.Contains(string.Format(AppResources.ERR_NameDatabaseExist, WebApi.WebApiStore.DefaultFamilyDbName.ToUpper()), string.Join("\n", HeadlessPlatform.Popups));
             Assert.Equal("Działka", Params.GetCurrentFamilyDb().Name);
             Assert.True(Pump(() => Store.FamilyDbs(email).Any(d => d.Name == "Działka" && d.LastUsed && d.Id == Params.CurrentFamilyDbId)));
@@ -336,10 +335,10 @@ namespace landavik.Tests
 
             menu.GroupMenuTap(menu.MenuList.Single(x => x.ParentItem.Id == MenuItemType.Logout));
 
-            Assert.True(Pump(() => Opened(app) is LoginPage));
+            Assert.True(Pump(() => Top(app) is LoginPage));
             Assert.DoesNotContain(menu.MenuList, x => x.ParentItem.Id == MenuItemType.Logout);
             Assert.True(Pump(() => !Params.IsActiveLogin()));
-            Assert.IsType<LoginPage>(Opened(Start(dir)));
+            Assert.IsType<LoginPage>(Top(Start(dir)));
             Assert.False(Params.IsActiveLogin());
         }
 

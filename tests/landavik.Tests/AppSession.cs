@@ -1,12 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using evsaNor.DataAccess;
 using evsaNor.Repository.Repositories.ParamRepository;
 using evsaNor.Repository.Types;
+using landavik.Common.Controls;
 using landavik.Host;
 using landavik.Mobile;
+using Xamarin.Forms;
 
 namespace landavik.Tests
 {
@@ -68,6 +71,20 @@ namespace landavik.Tests
         }
 
         public static string Screen(App app) => Program.Screen(app.MainPage);
+
+        /// <summary>The page the user sees: inside a modal NavigationPage, else the detail's page.</summary>
+        public static Page Top(App app)
+        {
+            var p = Program.OpenedPage(app);
+            while (p is NavigationPage n) p = n.CurrentPage;
+            return p;
+        }
+
+        /// <summary>The element and the elements it holds, of the type asked for.</summary>
+        public static IEnumerable<T> All<T>(Element e) where T : Element =>
+            (e is T t ? new[] { t } : new T[0]).Concat(((IElementController)e).LogicalChildren.SelectMany(All<T>));
+
+        public static void Tap(LANDAVIKButton b) => b.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(b);
 
         /// <summary>The parameter cache is static, as one process holds one database on a device.</summary>
         static void ForgetCachedParams()

@@ -17,6 +17,7 @@ using landavik.Mobile.ViewModels;
 using landavik.Mobile.Views;
 using Xamarin.Forms;
 using Xunit;
+using static landavik.Tests.AppSession;
 
 namespace landavik.Tests
 {
@@ -70,8 +71,6 @@ namespace landavik.Tests
             Program.OpenedPage(app).SendAppearing();
             return FinishSync(app);
         }
-
-        static void Tap(LANDAVIKButton b) => b.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(b);
 
         /// <summary>Waits for the sync page's closing message, reads it and closes the page as the user does.</summary>
         static string FinishSync(App app)

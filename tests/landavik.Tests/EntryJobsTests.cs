@@ -21,6 +21,7 @@ using landavik.Mobile.ViewModels;
 using landavik.Mobile.Views;
 using Xamarin.Forms;
 using Xunit;
+using static landavik.Tests.AppSession;
 using static landavik.Common.AFContainer;
 using static landavik.Host.HeadlessPlatform;
 
@@ -32,14 +33,6 @@ namespace landavik.Tests
         static bool Pump(Func<bool> done) => Current.RunUntil(done, TimeSpan.FromSeconds(10));
         static void Until(Func<bool> done, string what = null) => Assert.True(Pump(done), what);
         static void Idle() => Current.RunUntilIdle();
-
-        static IEnumerable<T> All<T>(Element e) where T : Element
-        {
-            if (e is T t) yield return t;
-            foreach (var x in ((IElementController)e).LogicalChildren.SelectMany(All<T>)) yield return x;
-        }
-
-        static Page Top(App app) => Program.OpenedPage(app) is NavigationPage n ? n.CurrentPage : Program.OpenedPage(app);
 
         static T Opened<T>(App app) where T : Page
         {
@@ -54,7 +47,7 @@ namespace landavik.Tests
         /// <summary>A tap on the page's button with this text (the last one: the bottom bar).</summary>
         static void Tap(Page page, string text)
         {
-            All<LANDAVIKButton>(page).Last(b => b.Text == text).GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(null);
+            AppSession.Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
             Idle();
         }
 

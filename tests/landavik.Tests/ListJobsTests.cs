@@ -22,6 +22,7 @@ using landavik.Mobile.Views;
 using ListViewColors;
 using Xamarin.Forms;
 using Xunit;
+using static landavik.Tests.AppSession;
 
 namespace landavik.Tests
 {
@@ -69,17 +70,6 @@ namespace landavik.Tests
             Settle();
         }
 
-        /// <summary>The page the user sees: inside the top modal NavigationPage, else the detail's page.</summary>
-        static Page Top(App app)
-        {
-            var p = Program.OpenedPage(app);
-            while (p is NavigationPage n) p = n.CurrentPage;
-            return p;
-        }
-
-        static IEnumerable<Element> All(Element e) =>
-            new[] { e }.Concat(((IElementController)e).LogicalChildren.SelectMany(All));
-
         /// <summary>The top page's view model once its data is loaded.</summary>
         static T Vm<T>(App app, Func<T, bool> ready = null) where T : BaseViewModel
         {
@@ -92,7 +82,7 @@ namespace landavik.Tests
         static void TapRow(App app, Func<object, bool> which)
         {
             ListView list = null;
-            Wait(() => (list = All(Top(app)).OfType<ListView>().FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any(which) == true)) != null);
+            Wait(() => (list = All<ListView>(Top(app)).FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any(which) == true)) != null);
             list.NotifyRowTapped(list.ItemsSource.Cast<object>().ToList().FindIndex(x => which(x)));
             Settle();
         }
@@ -107,7 +97,7 @@ namespace landavik.Tests
         /// <summary>A tap on the OK button of the form on top.</summary>
         static void Ok(App app)
         {
-            var yes = All(Top(app)).OfType<YesNoViewPartial>().First().FindByName<LANDAVIKButton>("cYes");
+            var yes = All<YesNoViewPartial>(Top(app)).First().FindByName<LANDAVIKButton>("cYes");
             yes.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(yes);
             Settle();
         }
@@ -201,7 +191,7 @@ namespace landavik.Tests
             var cat = Vm<CategoryEditViewModel>(app);
             cat.Entity.Name = "Hobby";
             cat.ChangeColorCommand.Execute(null);
-            var select = All(Top(app)).OfType<SelectColor>().Single(c => c.IsVisible);
+            var select = All<SelectColor>(Top(app)).Single(c => c.IsVisible);
             var color = NamedColorList.List[3];
             // A tap on the colour's row (the list's rows are not drawn here).
             select.GetType().GetMethod("Color_Tapped", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
@@ -334,7 +324,7 @@ namespace landavik.Tests
             else
             {
                 ListView rows = null;
-                Wait(() => (rows = All(Top(app)).OfType<ListView>().FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any() == true)) != null);
+                Wait(() => (rows = All<ListView>(Top(app)).FirstOrDefault(l => l.ItemsSource?.Cast<object>().Any() == true)) != null);
                 chosen = rows.ItemsSource.Cast<INamedEntity>().First().Name;
                 Pick(app, chosen);
             }

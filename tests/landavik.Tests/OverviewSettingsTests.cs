@@ -21,6 +21,7 @@ using OxyPlot.Series;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xunit;
+using static landavik.Tests.AppSession;
 
 namespace landavik.Tests
 {
@@ -42,15 +43,7 @@ namespace landavik.Tests
         static App App => (App)Application.Current;
         static Page Opened => Program.OpenedPage(Application.Current);
 
-        static IEnumerable<T> All<T>(Element e) where T : Element
-        {
-            if (e is T t) yield return t;
-            foreach (var c in ((IElementController)e).LogicalChildren)
-                foreach (var x in All<T>(c)) yield return x;
-        }
-
-        static void Tap(LANDAVIKButton b) => b.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(b);
-        static void Tap(Page page, string text) => Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
+        static void Tap(Page page, string text) => AppSession.Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
 
         static void SkipIntro()
         {
@@ -360,7 +353,7 @@ namespace landavik.Tests
             Assert.Equal(7, intro.Slides.Count());
             Assert.IsType<WizardLangSlideView>(intro.Slides.First());
 
-            Tap(All<LANDAVIKButton>((Element)intro.Slides.First()).Last());  // the second button: "en"
+            AppSession.Tap(All<LANDAVIKButton>((Element)intro.Slides.First()).Last());  // the second button: "en"
             SkipIntro();
             Pump(() => App.MainPage != main && Opened != null);
 

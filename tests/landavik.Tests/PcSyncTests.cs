@@ -21,6 +21,7 @@ using landavik.Mobile.Views;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xunit;
+using static landavik.Tests.AppSession;
 
 namespace landavik.Tests
 {
@@ -91,12 +92,7 @@ namespace landavik.Tests
 
         static Label Label(Page page, string name) => page.FindByName<Label>(name);
 
-        static IEnumerable<LANDAVIKButton> Buttons(Element e) =>
-            (e is LANDAVIKButton b ? new[] { b } : Enumerable.Empty<LANDAVIKButton>()).Concat(((IElementController)e).LogicalChildren.SelectMany(Buttons));
-
-        static void Tap(LANDAVIKButton button) => button.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(button);
-
-        static void Tap(Page page, string text) => Tap(Buttons(page).Last(b => b.Text == text));
+        static void Tap(Page page, string text) => AppSession.Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
 
         /// <summary>Menu Sync > With PC; returns the message the sync page ends with, after its Close is tapped.</summary>
         static string SyncWithPc(App app, string broadcast = PcAddress)
@@ -110,7 +106,7 @@ namespace landavik.Tests
                     && page.FindByName<LANDAVIKButton>("cButt1").IsVisible && !page.FindByName<ActivityIndicator>("cIndicator").IsRunning,
                     TimeSpan.FromSeconds(60)), "no end dialog: " + AppSession.Screen(app));
                 var message = Label(page, "cMess1").Text;
-                Tap(page.FindByName<LANDAVIKButton>("cButt1"));
+                AppSession.Tap(page.FindByName<LANDAVIKButton>("cButt1"));
                 Assert.True(HeadlessPlatform.Current.RunUntil(() => sync.IsCompleted, TimeSpan.FromSeconds(10)));
                 HeadlessPlatform.Current.RunUntilIdle();
                 return message;
