@@ -369,6 +369,12 @@ namespace landavik.Tests
         {
             var dir = AppSession.NewDataDir();
             AppSession.PrepareLoggedIn(dir, null);
+            // A user of its own on the web API stand-in, whose database there is not the local one,
+            // so that the database choice has two to offer and stays open whatever other tests did.
+            var email = $"v{Guid.NewGuid():N}@example.com";
+            Store.Register(email, email, "secret12", Guid.NewGuid(), 0);
+            Store.Activate(email);
+            new ParamSqlLiteRepository().SetUserData(email, "secret12", "token");
             new ParamSqlLiteRepository().SetParamString(eParam.PDB_AppVersion, version);
             AppSession.WaitFor(() => new ParamSqlLiteRepository().GetParamString(eParam.PDB_AppVersion) == version);
             var main = StartLoggedIn(dir);
