@@ -44,14 +44,13 @@ namespace landavik.Tests
             param.SetParamGuid(eParam.eB2bUserId, Guid.NewGuid());
             param.SetCurrentFamilyDbList(new List<FamilyDbInfo> { new FamilyDbInfo { Id = Guid.NewGuid(), Name = "Dom", Active = true } });
             if (startView != null) param.SetParamString(eParam.PDB_ViewToShow, startView);
-            // The repository starts its writes without waiting for them.
-            WaitFor(() =>
-            {
-                ForgetCachedParams();
-                var stored = new ParamSqlLiteRepository();
-                return stored.IsActiveLogin() && (startView == null || stored.GetParamString(eParam.PDB_ViewToShow) == startView);
-            });
+            WaitForStored(stored => stored.IsActiveLogin() && (startView == null || stored.GetParamString(eParam.PDB_ViewToShow) == startView));
         }
+
+        /// <summary>Waits until the database holds the parameters: the repository starts its writes
+        /// without waiting for them, and its cache answers at once, so each try forgets the cache.</summary>
+        public static void WaitForStored(Func<ParamSqlLiteRepository, bool> stored) =>
+            WaitFor(() => { ForgetCachedParams(); return stored(new ParamSqlLiteRepository()); });
 
         public static void WaitFor(Func<bool> done, int seconds = 10)
         {

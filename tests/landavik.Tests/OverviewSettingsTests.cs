@@ -217,8 +217,10 @@ namespace landavik.Tests
             Assert.Equal(Color.Red, Application.Current.Resources["Primary"]);
 
             Menu(main, MenuItemType.Reports);
-            AppSession.WaitFor(() => AFContainer.ParamManager.GetParamString(eParam.PDB_ViewToShow) == "Reports"
-                && AFContainer.ParamManager.GetParamBool(eParam.RunSyncWithApiOnStart));
+            AppSession.WaitForStored(p => p.GetParamString(eParam.PDB_ViewToShow) == "Reports"
+                && p.GetParamBool(eParam.ContractorVisible) && p.GetParamBool(eParam.AllowedLocalization)
+                && p.GetParamBool(eParam.SynchronizationWithApiEnabled) && p.GetParamBool(eParam.RunSyncWithApiOnStart)
+                && p.GetParamInt(eParam.Theme) == (int)OSAppTheme.Dark && !string.IsNullOrEmpty(p.GetParamString(eParam.ColorsDark)));
 
             main = StartLoggedIn(dir);
             Assert.IsType<ReportsPage>(Opened);
@@ -236,8 +238,12 @@ namespace landavik.Tests
             var dir = AppSession.NewDataDir();
             AppSession.PrepareLoggedIn(dir, null);
             StartLoggedIn(dir);
-            AFContainer.ParamManager.SetParamString(eParam.ApplicationLanguage, saved);
-            AppSession.WaitFor(() => AFContainer.ParamManager.GetParamString(eParam.ApplicationLanguage) == saved);
+            // A new database holds "DEVICE": saving it again could leave a second row beside the first.
+            if (saved != "DEVICE")
+            {
+                AFContainer.ParamManager.SetParamString(eParam.ApplicationLanguage, saved);
+                AppSession.WaitForStored(p => p.GetParamString(eParam.ApplicationLanguage) == saved);
+            }
             var main = StartLoggedIn(dir);
             Assert.DoesNotContain("[button] " + text, AppSession.Screen(App));
 
@@ -247,7 +253,7 @@ namespace landavik.Tests
             Pump(() => App.MainPage != main && Opened != null);
             Assert.Contains("[button] " + text, AppSession.Screen(App));
 
-            AppSession.WaitFor(() => AFContainer.ParamManager.GetParamString(eParam.ApplicationLanguage) == chosen);
+            AppSession.WaitForStored(p => p.GetParamString(eParam.ApplicationLanguage) == chosen);
             StartLoggedIn(dir);
             Assert.Contains("[button] " + text, AppSession.Screen(App));
         }
@@ -376,7 +382,7 @@ namespace landavik.Tests
             Store.Activate(email);
             new ParamSqlLiteRepository().SetUserData(email, "secret12", "token");
             new ParamSqlLiteRepository().SetParamString(eParam.PDB_AppVersion, version);
-            AppSession.WaitFor(() => new ParamSqlLiteRepository().GetParamString(eParam.PDB_AppVersion) == version);
+            AppSession.WaitForStored(p => p.CurrentUserLogin == email && p.GetParamString(eParam.PDB_AppVersion) == version);
             var main = StartLoggedIn(dir);
 
             var t = main.SetAfterLoginView("OldAccount");
