@@ -24,7 +24,6 @@ namespace landavik.Host
 
         public static int Main(string[] args)
         {
-            UseDeviceCulture();
             if (args.Length < 1)
             {
                 Console.Error.WriteLine("usage: AndroidHost <data folder>");

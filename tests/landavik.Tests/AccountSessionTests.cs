@@ -73,7 +73,7 @@ namespace landavik.Tests
         static void SkipIntro(App app)
         {
             Assert.True(Pump(() => Top(app) is LANDAVIKAppIntroView), AppSession.Screen(app) + string.Join("\n", HeadlessPlatform.Popups));
-            var skip = Find<Button>(Top(app), b => b.Text == CommonResources.WebViewSkipText);
+            var skip = All<Button>(Top(app)).First(b => b.Text == CommonResources.WebViewSkipText);
             ((IButtonController)skip).SendClicked();
             HeadlessPlatform.Current.RunUntilIdle();
         }
@@ -108,17 +108,7 @@ namespace landavik.Tests
             return ShowDbSelection(app);
         }
 
-        static void TapOk(Page page)
-        {
-            var ok = Find<LANDAVIKButton>(page, b => b.Text == CommonResources.OKText);
-            ok.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(ok);
-        }
-
-        static T Find<T>(Element e, Func<T, bool> match) where T : Element
-        {
-            if (e is T t && match(t)) return t;
-            return ((IElementController)e).LogicalChildren.Select(c => Find(c, match)).FirstOrDefault(f => f != null);
-        }
+        static void TapOk(Page page) => Tap(All<LANDAVIKButton>(page).First(b => b.Text == CommonResources.OKText));
 
         static MenuPageViewModel Menu(App app) => (MenuPageViewModel)((MainPage)app.MainPage).Master.BindingContext;
 

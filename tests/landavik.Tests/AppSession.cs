@@ -85,6 +85,9 @@ namespace landavik.Tests
 
         public static void Tap(LANDAVIKButton b) => b.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(b);
 
+        /// <summary>A tap on the page's button with this text (the last one: the bottom bar).</summary>
+        public static void Tap(Page page, string text) => Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
+
         /// <summary>The parameter cache is static, as one process holds one database on a device.</summary>
         static void ForgetCachedParams()
         {

@@ -301,7 +301,7 @@ namespace landavik.Tests
             pm.SetParamBool(eParam.autoSyncSleep, onSleep);
             if (!loggedIn)
                 pm.ClearUserData();
-            AppSession.WaitFor(() => { pm.ResetParam(); return pm.GetParamBool(eParam.autoSyncEnabled) == onStart && string.IsNullOrEmpty(pm.GetParamString(eParam.eLogin)) != loggedIn; });
+            AppSession.WaitForStored(p => p.GetParamBool(eParam.autoSyncEnabled) == onStart && string.IsNullOrEmpty(p.GetParamString(eParam.eLogin)) != loggedIn);
             int runs = Runs(db);
 
             app = AppSession.Start(dir);

@@ -44,10 +44,10 @@ namespace landavik.Tests
         static TVm Vm<TVm>(Page page) => (TVm)page.BindingContext;
         static void Ok<T>(App app) where T : Page => Tap(Opened<T>(app), "OK");
 
-        /// <summary>A tap on the page's button with this text (the last one: the bottom bar).</summary>
+        /// <summary>The tap, then what it started on the main thread.</summary>
         static void Tap(Page page, string text)
         {
-            AppSession.Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
+            AppSession.Tap(page, text);
             Idle();
         }
 

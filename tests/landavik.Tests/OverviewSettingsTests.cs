@@ -43,7 +43,6 @@ namespace landavik.Tests
         static App App => (App)Application.Current;
         static Page Opened => Program.OpenedPage(Application.Current);
 
-        static void Tap(Page page, string text) => AppSession.Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
 
         static void SkipIntro()
         {
@@ -359,7 +358,7 @@ namespace landavik.Tests
             Assert.Equal(7, intro.Slides.Count());
             Assert.IsType<WizardLangSlideView>(intro.Slides.First());
 
-            AppSession.Tap(All<LANDAVIKButton>((Element)intro.Slides.First()).Last());  // the second button: "en"
+            Tap(All<LANDAVIKButton>((Element)intro.Slides.First()).Last());  // the second button: "en"
             SkipIntro();
             Pump(() => App.MainPage != main && Opened != null);
 

@@ -92,8 +92,6 @@ namespace landavik.Tests
 
         static Label Label(Page page, string name) => page.FindByName<Label>(name);
 
-        static void Tap(Page page, string text) => AppSession.Tap(All<LANDAVIKButton>(page).Last(b => b.Text == text));
-
         /// <summary>Menu Sync > With PC; returns the message the sync page ends with, after its Close is tapped.</summary>
         static string SyncWithPc(App app, string broadcast = PcAddress)
         {
@@ -106,7 +104,7 @@ namespace landavik.Tests
                     && page.FindByName<LANDAVIKButton>("cButt1").IsVisible && !page.FindByName<ActivityIndicator>("cIndicator").IsRunning,
                     TimeSpan.FromSeconds(60)), "no end dialog: " + AppSession.Screen(app));
                 var message = Label(page, "cMess1").Text;
-                AppSession.Tap(page.FindByName<LANDAVIKButton>("cButt1"));
+                Tap(page.FindByName<LANDAVIKButton>("cButt1"));
                 Assert.True(HeadlessPlatform.Current.RunUntil(() => sync.IsCompleted, TimeSpan.FromSeconds(10)));
                 HeadlessPlatform.Current.RunUntilIdle();
                 return message;
