@@ -163,6 +163,12 @@ namespace landavik.Common.Managers.DataManagers
                 {
                     ret = TransEntCur.AmountOwed.Value / TransEntCur.AmountCurrencyOwed.Value;
                 }
+                // The bank table gives currencyId1 per unit of currencyId2, so the primary-second
+                // direction takes the reciprocal.
+                if ((ret != 0) && (currencyId2 == pc) && (currencyId1 != pc))
+                {
+                    ret = 1 / ret;
+                }
             }
             // A zero rate means no usable transaction, so fall back to the bank table.
             if (ret == 0)
