@@ -141,7 +141,7 @@ namespace landavik.Common.Managers.DataManagers
                     string sMarkers;
                     DateTime dtNew;
                     sMarkers = mm.GetVisibleMarkers("PrzychodZnacznik", dtLastSynch, out dtNew);
-                    if (!string.IsNullOrEmpty(sMarkers))
+                    if (!string.IsNullOrEmpty(sMarkers) || dtNew > dtLastSynch)
                     {
                         Guid idParam = GetParamGuid(eParam.markerIncomesVisible);
                         if (idParam == Guid.Empty)
@@ -158,7 +158,7 @@ namespace landavik.Common.Managers.DataManagers
                     }
 
                     sMarkers = mm.GetVisibleMarkers("WydatkiZnacznik", dtLastSynch, out dtNew);
-                    if (!string.IsNullOrEmpty(sMarkers))
+                    if (!string.IsNullOrEmpty(sMarkers) || dtNew > dtLastSynch)
                     {
                         Guid idParam = GetParamGuid(eParam.markerSpendsVisible);
                         if (idParam == Guid.Empty)
