@@ -109,7 +109,10 @@ namespace landavik.Common.Managers.SynchronizationManager
                     // The in-progress flag is a stored parameter, so it can survive a crash; the
                     // Cancel button here clears it so the next attempt can start.
                     if (!DoInBackground)
+                    {
                         await _synchPage.ShowDialog(GlobalResource.Sync_AlreadyRunning, String.Empty, CommonResources.Close, null, GlobalResource.Sync_Cancel, () => { SetSynchronizationInProgress(false); });
+                        await _synchPage.Navigation.PopModalAsync();
+                    }
                 }
                 else
                 {
@@ -333,10 +336,15 @@ namespace landavik.Common.Managers.SynchronizationManager
                 {
                     // Documents are fetched only when the container is Ok; a null container is
                     // returned as is and rejected later in ProcessIncomingData.
-                    await SynchGetDocuments(data.Documents);
+                    if (!await SynchGetDocuments(data.Documents))
+                        throw new SynchronizationCanceledException();
                 }
 
                 return data;
+            }
+            catch (SynchronizationCanceledException)
+            {
+                throw;
             }
             catch (UnableToGetDocumentToSynchronizationException ex)
             {
