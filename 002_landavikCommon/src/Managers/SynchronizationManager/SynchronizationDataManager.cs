@@ -72,8 +72,8 @@ namespace landavik.Common.Managers.SynchronizationManager
 
                     var dd = this.Connection;
                     // Sync rows and the account balance recalculation run in one transaction with
-                    // a one-minute busy timeout. Errors inside are rolled back and logged but not
-                    // rethrown, so the method still returns true.
+                    // a one-minute busy timeout. Errors inside are rolled back, logged and
+                    // rethrown, so the method reports the save error.
                     Connection.RunInTransactionAsync(cn =>
                     {
                         try
@@ -90,6 +90,7 @@ namespace landavik.Common.Managers.SynchronizationManager
                         {
                             cn.Rollback();
                             LogErrorManager.LogError(ex.ToString());
+                            throw;
                         }
 
                     }).Wait();
