@@ -32,11 +32,11 @@ namespace landavik.Common.Models
         {
             get
             {
-                // Without its own colour the subcategory falls back to its category's; this needs
-                // Category set, which the parameterless constructor leaves null.
+                // Without its own colour the subcategory falls back to its category's; when
+                // Category is null, as after the parameterless constructor, it is transparent.
                 if (SubcatColor == null)
                 {
-                    if (Category.CatColor == null)
+                    if (Category?.CatColor == null)
                         return Color.Transparent;
 
                     return Color.FromArgb(Category.CatColor.Value);
