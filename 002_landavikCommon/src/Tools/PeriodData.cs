@@ -247,7 +247,7 @@ namespace landavik.Common.Tools
         public void SetYearFrom(int nYear)
         {
             DateFrom = new DateTime(nYear, 1, 1, 0, 0, 0);
-            dtFromEdit = new DateTime(DateFrom.Year, dtFromEdit.Month, dtFromEdit.Day, 0, 0, 0);
+            dtFromEdit = new DateTime(DateFrom.Year, dtFromEdit.Month, Math.Min(dtFromEdit.Day, DateTime.DaysInMonth(DateFrom.Year, dtFromEdit.Month)), 0, 0, 0);
             if (PeriodType != ePeriodType.eFromTo)
                 SetYearTo(nYear);
 
@@ -259,7 +259,7 @@ namespace landavik.Common.Tools
             DateTo = new DateTime(nYear, 1, 1, 0, 0, 0);
             DateTo = DateTo.AddYears(1);
             DateTo = DateTo.AddMilliseconds(-100);
-            dtToEdit = new DateTime(DateTo.Year, dtToEdit.Month, dtToEdit.Day, 0, 0, 0);
+            dtToEdit = new DateTime(DateTo.Year, dtToEdit.Month, Math.Min(dtToEdit.Day, DateTime.DaysInMonth(DateTo.Year, dtToEdit.Month)), 0, 0, 0);
 
             dtToEdit = dtToEdit.AddDays(1);
             dtToEdit = dtToEdit.AddMilliseconds(-100);
