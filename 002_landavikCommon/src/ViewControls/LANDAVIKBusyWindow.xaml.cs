@@ -11,7 +11,11 @@ namespace landavik.Common.ViewControls
         public static readonly BindableProperty TextProperty =
             BindableProperty.Create(nameof(Text), typeof(String), typeof(LANDAVIKBusyWindow), String.Empty, BindingMode.Default, null, TextPropertyChanged);
 
-        public String Text { get; set; }
+        public String Text
+        {
+            get => (String)GetValue(TextProperty);
+            set => SetValue(TextProperty, value);
+        }
 
         private static void TextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
