@@ -58,8 +58,8 @@ namespace landavik.Common.Views
 
             signal = new SemaphoreSlim(0, 1);
             // Completes only when Butt1_Clicked or Butt2_Clicked releases the semaphore; the
-            // semaphore starts at zero with a maximum of one, so a second click while the first
-            // release is pending would throw SemaphoreFullException.
+            // semaphore starts at zero with a maximum of one, and the click handlers take the field
+            // before releasing, so only the first click releases it.
             await signal.WaitAsync();
             // Clearing the field makes later clicks from a progress dialog skip the release.
             signal = null;
@@ -126,7 +126,7 @@ namespace landavik.Common.Views
             // The action runs before the release, so the awaiting caller resumes only after it has
             // finished.
             _firstButtonAction?.Invoke();
-            signal?.Release();
+            Interlocked.Exchange(ref signal, null)?.Release();
             // Clearing the action makes it fire once; a later dialog must supply it again.
             _firstButtonAction = null;
         }
@@ -134,7 +134,7 @@ namespace landavik.Common.Views
         void Butt2_Clicked(object sender, object e)
         {
             _secondButtonAction?.Invoke();
-            signal?.Release();
+            Interlocked.Exchange(ref signal, null)?.Release();
             _secondButtonAction = null;
         }
 
