@@ -70,19 +70,20 @@ namespace landavik.Mobile.AppIntro
                 var slideList = (List<object>)Slides;
 
                 // Index 0 is the language slide and is skipped; other slides load the image named
-                // after their index, e.g. index 2 gets "EkranyStartowe2_EN.jpg".
+                // after their index, except that indexes 2 and 3 keep their swapped images 3 and 2.
                 for (var i = 1; i < slideList.Count; i++)
                 {
+                    var n = i == 2 ? 3 : i == 3 ? 2 : i;
                     var s = slideList[i] as Wizard1SlideView;
                     if (s != null)
                     {
-                     s.SetImage($"EkranyStartowe{i}_{strLang}.jpg", strLang);
+                     s.SetImage($"EkranyStartowe{n}_{strLang}.jpg", strLang);
                     }
 
                     var img = slideList[i] as LANDAVIKImageSlideView;
                     if (img != null)
                     {
-                        img.SetImage($"EkranyStartowe{i}_{strLang}.jpg");
+                        img.SetImage($"EkranyStartowe{n}_{strLang}.jpg");
                     }
                 }
 
