@@ -16,7 +16,8 @@ namespace landavik.Mobile.ViewControls
 		);
 		public string Label
 		{
-			get; set;
+			get { return (string)this.GetValue(LabelProperty); }
+			set { this.SetValue(LabelProperty, value); }
 		}
 		public static readonly BindableProperty LabelFontSizeProperty = BindableProperty.Create(
 			propertyName: "LabelFontSize",
@@ -28,7 +29,8 @@ namespace landavik.Mobile.ViewControls
 		);
 		public double LabelFontSize
 		{
-			get; set;
+			get { return (double)this.GetValue(LabelFontSizeProperty); }
+			set { this.SetValue(LabelFontSizeProperty, value); }
 		}
 		public static readonly BindableProperty TextProperty = BindableProperty.Create(
 			propertyName: "Text",
@@ -40,7 +42,8 @@ namespace landavik.Mobile.ViewControls
 		);
 		public string Text
 		{
-			get; set;
+			get { return (string)this.GetValue(TextProperty); }
+			set { this.SetValue(TextProperty, value); }
 		}
 		public static readonly BindableProperty FontSizeProperty = BindableProperty.Create(
 			propertyName: "FontSize",
@@ -52,7 +55,8 @@ namespace landavik.Mobile.ViewControls
 		);
 		public double FontSize
 		{
-			get; set;
+			get { return (double)this.GetValue(FontSizeProperty); }
+			set { this.SetValue(FontSizeProperty, value); }
 		}
 		/// <summary>
 		/// This is two-way by default, so a plain binding from a page also receives the switch's
@@ -99,7 +103,8 @@ namespace landavik.Mobile.ViewControls
 		);
 		public string BorderColorRes
 		{
-			get; set;
+			get { return (string)this.GetValue(BorderColorResProperty); }
+			set { this.SetValue(BorderColorResProperty, value); }
 		}
 
 		public static readonly BindableProperty BackgroundColorResProperty = BindableProperty.Create(
@@ -112,7 +117,8 @@ namespace landavik.Mobile.ViewControls
 		);
 		public string BackgroundColorRes
 		{
-			get; set;
+			get { return (string)this.GetValue(BackgroundColorResProperty); }
+			set { this.SetValue(BackgroundColorResProperty, value); }
 		}
 
 		static private void LabelPropertyChanged(BindableObject bindable, object oldValue, object newValue)
