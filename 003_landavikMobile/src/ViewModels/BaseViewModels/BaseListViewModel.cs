@@ -238,7 +238,7 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
             }
             else
             {
-                AFContainer.PopupService.ShowInformation(AppResources.Deleting, string.Format(AppResources.DeleteItemUsed, record.Name, AppResources.OKText), "");
+                AFContainer.PopupService.ShowInformation(AppResources.Deleting, string.Format(AppResources.DeleteItemUsed, record.Name), AppResources.OKText);
             }
         }
 

@@ -85,6 +85,7 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
 
                 _parentEntitiesAll = parentEntities;
                 _childEntitiesAll = _dataManager.GetModelEntities(_showActive, ChildCheckFilter);
+                _filterText = string.Empty;
                 FilterChanged(string.Empty);
             }
             catch (Exception e)
@@ -249,7 +250,7 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
                             {
                                 // AddChildren recomputes Expanded, so a group with no matching
                                 // children stays collapsed after the tap.
-                                AddChildren(entity, _filterText);
+                                AddChildren(entity, _filterText?.ToUpper());
                             }
                             else
                             {
@@ -409,7 +410,7 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
                 else
                 {
                     AFContainer.PopupService.ShowInformation(AppResources.Deleting,
-                        string.Format(AppResources.DeleteItemUsed, record.Name, AppResources.OKText), "");
+                        string.Format(AppResources.DeleteItemUsed, record.Name), AppResources.OKText);
                 }
             }
         }
