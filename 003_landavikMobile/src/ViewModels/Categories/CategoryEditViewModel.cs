@@ -106,7 +106,7 @@ namespace landavik.Mobile.ViewModels.Categories
             get => this._selectedCategoryType;
             set
             {
-                if (this.Entity != null)
+                if (this.Entity != null && value != null)
                     this.Entity.Type = (byte)value.Id;
                 SetProperty(ref this._selectedCategoryType, value);
             }
