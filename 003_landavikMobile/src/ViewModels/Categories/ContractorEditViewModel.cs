@@ -66,9 +66,9 @@ namespace landavik.Mobile.ViewModels.Categories
             set
             {
                 _selectedContractorGroup = value;
-                // Entity and value must both be non-null here, since the group Id is copied
-                // without a check.
-                this.Entity.GroupId = value.Id;
+                // Entity must be non-null here; the group Id is copied only when a group is set.
+                if (value != null)
+                    this.Entity.GroupId = value.Id;
                 OnPropertyChanged(nameof(SelectedContractorGroup));
             }
         }
