@@ -351,6 +351,8 @@ namespace landavik.Mobile.ViewModels
                         nextDb = familyDbsAll.FirstOrDefault(x => x.Id == EntitiesList4Tree[1].Id);
                         bActiveSrcDb = true;
                     }
+                    else
+                        nextDb = null;
                 }
                 // This fallback reads familyDbsAll[1], which relies on the delete prompt being
                 // offered only when more than one database exists.
