@@ -34,10 +34,11 @@ namespace landavik.Mobile.ViewModels
                 System.Net.HttpWebRequest request = System.Net.WebRequest.Create(url) as System.Net.HttpWebRequest;
                 request.Method = "HEAD";
                 System.Net.HttpWebResponse response = request.GetResponse() as System.Net.HttpWebResponse;
+                System.Net.HttpStatusCode statusCode = response.StatusCode;
                 response.Close();
                 // Any status other than 200 counts as not existing, including 3xx codes that are
                 // not followed and other 2xx codes.
-                return (response.StatusCode == System.Net.HttpStatusCode.OK);
+                return (statusCode == System.Net.HttpStatusCode.OK);
             }
             catch (System.Net.WebException)
             {
