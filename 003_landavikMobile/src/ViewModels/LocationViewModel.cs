@@ -361,9 +361,11 @@ namespace landavik.Mobile.ViewModels
                 {
                     // A latitude or longitude of exactly 0 counts as unset, so the map app is not
                     // opened for it.
-                    if (_place != null && _place.Geo != null && _place.Geo.Location != null && _place.Geo.Location.Latitude != 0 && _place.Geo.Location.Longitude != 0)
+                    SavePosition(GeoLocation);
+                    var loc = _positionMap != null ? new Location() { Latitude = _positionMap.Value.Latitude, Longitude = _positionMap.Value.Longitude } : _place?.Geo?.Location;
+                    if (loc != null && loc.Latitude != 0 && loc.Longitude != 0)
                     {
-                        AFContainer.LocationService.OpenMapApplication(_place.Geo.Location.Latitude, _place.Geo.Location.Longitude, _place.Name);
+                        AFContainer.LocationService.OpenMapApplication(loc.Latitude, loc.Longitude, Name);
                     }
                 });
             }
