@@ -40,9 +40,10 @@ namespace landavik.Mobile.ViewModels
         {
             base.InitializeData(parameters);
 
-            // Binds the element to its tag; if no MarkerEntity was passed, _marker is null and
-            // this line throws.
-            Entity.MarkerId = _marker.Id;
+            // Binds the element to its tag; if no MarkerEntity was passed, the element keeps its
+            // own tag.
+            if (_marker != null)
+                Entity.MarkerId = _marker.Id;
         }
 
         #region Private property methods
