@@ -52,8 +52,10 @@ namespace landavik.Mobile.ViewModels.Markers
 
             // Flags are stored as bytes; only the value 1 counts as true, any other value reads as
             // false.
-            this.Income = this.Entity.Income == 1;
-            this.Expense = this.Entity.Expense == 1;
+            this.income = this.Entity.Income == 1;
+            this.OnPropertyChanged("Income");
+            this.expense = this.Entity.Expense == 1;
+            this.OnPropertyChanged("Expense");
             this.IsActive = this.Entity.Active == 1;
 
             // Elements load after the flags so the tree is built for the entity just assigned by
