@@ -443,7 +443,7 @@ namespace landavik.Mobile.ViewModels
 			{
 				// The data is written only on a real change, so the echo from DateFromChanged does
 				// not write it again.
-				if(_selectedMonthFrom?.Id != value?.Id)
+				if(value != null && _selectedMonthFrom?.Id != value.Id)
 				{
 					periodData.SetMonthFrom(value.Id);
 				}
@@ -458,7 +458,7 @@ namespace landavik.Mobile.ViewModels
 			}
 			set
 			{
-				if(_selectedYearFrom?.Id != value?.Id)
+				if(value != null && _selectedYearFrom?.Id != value.Id)
 				{
 					periodData.SetYearFrom(value.Id);
 				}
@@ -514,7 +514,7 @@ namespace landavik.Mobile.ViewModels
 			}
 			set
 			{
-				if(_selectedMonthTo?.Id != value?.Id)
+				if(value != null && _selectedMonthTo?.Id != value.Id)
 				{
 					periodData.SetMonthTo(value.Id);
 				}
@@ -529,7 +529,7 @@ namespace landavik.Mobile.ViewModels
 			}
 			set
 			{
-				if(_selectedYearTo.Id != value.Id)
+				if(value != null && _selectedYearTo?.Id != value.Id)
 				{
 					periodData.SetYearTo(value.Id);
 				}
