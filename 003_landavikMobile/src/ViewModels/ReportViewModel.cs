@@ -531,13 +531,14 @@ namespace landavik.Mobile.ViewModels
         if (reportCommand == null)
           reportCommand = new Command(() =>
           {
-            // This changes the Id of the selected item in place instead of assigning a new
-            // SelectedType. So the saved parameter and the getters all read the toggled value.
-            if (selectedType.Id == (int)TypeEnum.Chart)
-              selectedType.Id = (int)TypeEnum.Table;
+            // This selects the other item of TypeItems. So the saved parameter and the getters all
+            // read the toggled value.
+            if (SelectedType.Id == (int)TypeEnum.Chart)
+              selectedType = TypeItems.First(f => f.Id == (int)TypeEnum.Table);
             else
-              selectedType.Id = (int)TypeEnum.Chart;
+              selectedType = TypeItems.First(f => f.Id == (int)TypeEnum.Chart);
 
+            OnPropertyChanged("SelectedType");
             OnPropertyChanged("ButtonIcon");
             OnPropertyChanged("IsChartVisible");
             OnPropertyChanged("IsTableVisible");
