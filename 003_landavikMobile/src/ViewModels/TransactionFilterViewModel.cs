@@ -340,15 +340,18 @@ namespace landavik.Mobile.ViewModels
 			ContractorName = filter.ContractorName;
 			SubCategoryName = filter.SubCategoryName;
 			Markers = filter.Markers;
-			// Flags are set in pairs or triples, and the setters reject any state with all of a
-			// group off. If the incoming filter has a whole group false, that state is refused
-			// here and the view model keeps its current values, while the filter object keeps the
-			// false values.
-			IsPlan = filter.IsPlan;
-			IsExecuted = filter.IsExecuted;
-			IsExpences = filter.IsExpences;
-			IsIncomes = filter.IsIncomes;
-			IsTransactions = filter.IsTransactions;				
+			// Flags are copied straight into the fields, so the setters' all-off guards do not
+			// run against the view model's initial values, and the view model mirrors the filter.
+			isPlan = filter.IsPlan;
+			isExecuted = filter.IsExecuted;
+			isExpences = filter.IsExpences;
+			isIncomes = filter.IsIncomes;
+			isTransactions = filter.IsTransactions;
+			OnPropertyChanged(nameof(IsPlan));
+			OnPropertyChanged(nameof(IsExecuted));
+			OnPropertyChanged(nameof(IsExpences));
+			OnPropertyChanged(nameof(IsIncomes));
+			OnPropertyChanged(nameof(IsTransactions));
 		}
 
 		private void OnClear()
