@@ -248,7 +248,7 @@ namespace landavik.Mobile.ViewModels
 
         public async Task DeleteTransaction(Transaction record)
         {
-            await Task.Run(() =>
+            await Task.Run(async () =>
             {
                 try
                 {
@@ -272,11 +272,14 @@ namespace landavik.Mobile.ViewModels
 
                     // The record is removed from both lists, so a later search does not bring the
                     // deleted row back.
-                    _transactionsAll.Remove(record);
-                    Transactions.Remove(record);
+                    await Device.InvokeOnMainThreadAsync(() =>
+                    {
+                        _transactionsAll.Remove(record);
+                        Transactions.Remove(record);
 
-                    // przewinięcie listy
-                    ctrList.ScrollTo(LastEditTransaction);
+                        // przewinięcie listy
+                        ctrList.ScrollTo(LastEditTransaction);
+                    });
                 }
                 catch (Exception)
                 {
