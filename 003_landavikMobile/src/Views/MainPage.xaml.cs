@@ -63,9 +63,9 @@ namespace landavik.Mobile.Views
                     }
                     else
                     {
-                        await AFContainer.DataBaseManager.InitData(null, true).ConfigureAwait(false);
+                        await AFContainer.DataBaseManager.InitData(null, true).ConfigureAwait(true);
 
-                        SetStartupView();
+                        await SetStartupView();
                     }
                 });
             }
@@ -212,6 +212,10 @@ namespace landavik.Mobile.Views
 
                         // Go to NavigationPage
                         newPage = MenuPages[idPage];
+                        if (idPage == MenuItemType.Home)
+                            savePage = "Home";
+                        else if (idPage == MenuItemType.Accounts)
+                            savePage = "Accounts";
                     }
                     else
                     {
