@@ -34,7 +34,7 @@ namespace landavik.Mobile.Droid
 
                 // Numeric entries get a listener that accepts only digits, comma, dot, space and
                 // minus, so either decimal separator can be typed.
-                if (Control.KeyListener.InputType.HasFlag(InputTypes.ClassNumber))
+                if ((Control.KeyListener.InputType & InputTypes.MaskClass) == InputTypes.ClassNumber)
                 {
                     Control.KeyListener = DigitsKeyListener.GetInstance("1234567890,. -");
                 }
