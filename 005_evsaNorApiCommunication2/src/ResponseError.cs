@@ -41,8 +41,8 @@ namespace evsaNor.ApiCommunication2
             LANDAVIKApplicationError resultCode = LANDAVIKApplicationError.WebApiUndefined;
             string[] parameters = NormalizeMessage(errorMessage)
                                 .Split(',');
-            // Throws IndexOutOfRangeException if the first field has no colon.
-            if (parameters.Length > 1 && Enum.TryParse(parameters[0].Split(':')[1], out LANDAVIKApplicationError result))
+            // A first field without a colon leaves WebApiUndefined.
+            if (parameters.Length > 1 && Enum.TryParse(parameters[0].Split(':').ElementAtOrDefault(1), out LANDAVIKApplicationError result))
             {
                 resultCode = result;
             }
@@ -62,7 +62,7 @@ namespace evsaNor.ApiCommunication2
                                     .Split(',');
             if (parameters.Length > 1)
             {
-                res = parameters[1].Split(':')[1];
+                res = parameters[1].Split(':').ElementAtOrDefault(1) ?? res;
             }
 
             return res;
