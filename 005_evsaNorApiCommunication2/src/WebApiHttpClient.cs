@@ -38,8 +38,8 @@ namespace evsaNor.ApiCommunication2
         public async Task<TaskStatus> GetJobStatus(Guid jobId)
         {
             JobQueueContext context = await GetJobContext(jobId).ConfigureAwait(false);            
-            // Throws NullReferenceException if the request failed and returned no context.
-            return context.Status;
+            // Returns Faulted if the request failed and returned no context; Error holds the failure.
+            return context?.Status ?? TaskStatus.Faulted;
         }
         
         public async Task<T> GetJobResult<T>(Guid jobId)
