@@ -132,7 +132,7 @@ namespace evsaNor.Repository.Repositories.AccountRepository
                 TransactionsSqlLiteRepository trRepo = new TransactionsSqlLiteRepository();
                 var range = trRepo.GetTransactions(new TransactionsRepository.GetTransactionsCriteria() { AccountId = id });
                 // Any transaction on the account, planned or completed, blocks deletion.
-                return !range.Any();
+                return !range.Any() && !HasChildren(id);
             }
             catch (Exception ex)
             {
