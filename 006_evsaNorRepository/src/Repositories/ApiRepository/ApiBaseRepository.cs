@@ -134,6 +134,8 @@ namespace evsaNor.Repository.Repositories.ApiRepository
             {
                 //jeżeli konto się nie usunęło lub nie rozpoczęło procesu usuwania
                 var ret1 = await GetBaseDataFromApi<B2BGetAccountToUpdate>("GetUser/" + Guid.Empty.ToString()).ConfigureAwait(false);
+                if (ret1 == null)
+                    return false;
                 // A successful login on an account being deleted throws instead of saving the
                 // credentials and token.
                 if (!ret1.DeleteRequest)
