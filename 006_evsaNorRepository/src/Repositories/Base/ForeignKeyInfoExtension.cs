@@ -61,9 +61,10 @@ namespace evsaNor.Repository.Repositories.Base
         public static Guid GetForeignKeyId<T>(this ForeignKeyInfo parent, Guid familyDb, bool bDelete) where T : class, INamedEntity, new()
         {
             SQLite.AsyncTableQuery<T> pm = DataAccess.Global.landavikConnection.Table<T>();
-            // Guid.Parse throws when Id is not a GUID. A name-only reference still needs a
-            // parseable Id to reach the name search.
-            var parentId = Guid.Parse(parent.Id);
+            // An Id that is not a GUID becomes Guid.Empty, so a name-only reference goes on to
+            // the name search.
+            Guid parentId;
+            Guid.TryParse(parent.Id, out parentId);
 
             var par = pm.Where(f => f.Id == parentId);
             var parr = par.ToListAsync();
