@@ -48,7 +48,7 @@ namespace evsaNor.Repository.Repositories.BudgetRepository
         }
 
         /// <summary>
-        /// Deleting a budget line removes only that row, and it runs without _dbLock.
+        /// Deleting a budget line removes only that row, and it runs under _dbLock.
         /// </summary>
         public Task DeleteEntity(Guid idBudgetElem)
         {
@@ -57,7 +57,10 @@ namespace evsaNor.Repository.Repositories.BudgetRepository
                 {
                     try
                     {
-                        this.DeleteEntiyBase(idBudgetElem);
+                        lock (SQLiteBaseRepository._dbLock)
+                        {
+                            this.DeleteEntiyBase(idBudgetElem);
+                        }
                     }
                     catch (Exception ex)
                     {
@@ -117,7 +120,10 @@ namespace evsaNor.Repository.Repositories.BudgetRepository
                     {
                         try
                         {
-                            this.UpdateEntityBase(budgetElem);
+                            lock (SQLiteBaseRepository._dbLock)
+                            {
+                                this.UpdateEntityBase(budgetElem);
+                            }
                         }
                         catch (Exception ex)
                         {

@@ -111,7 +111,7 @@ namespace evsaNor.Repository.Repositories.BudgetRepository
         }
 
         /// <summary>
-        /// Failures are rethrown without being logged, and the update runs outside _dbLock.
+        /// Failures are rethrown without being logged, and the update runs under _dbLock.
         /// </summary>
         public Task UpdateEntity(BudgetEntity budget)
         {
@@ -120,7 +120,10 @@ namespace evsaNor.Repository.Repositories.BudgetRepository
                     {
                         try
                         {
-                            this.UpdateEntityBase(budget);
+                            lock (SQLiteBaseRepository._dbLock)
+                            {
+                                this.UpdateEntityBase(budget);
+                            }
                         }
                         catch (Exception ex)
                         {
