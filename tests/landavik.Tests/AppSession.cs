@@ -47,8 +47,8 @@ namespace landavik.Tests
             WaitForStored(stored => stored.IsActiveLogin() && (startView == null || stored.GetParamString(eParam.PDB_ViewToShow) == startView));
         }
 
-        /// <summary>Waits until the database holds the parameters: the repository starts its writes
-        /// without waiting for them, and its cache answers at once, so each try forgets the cache.</summary>
+        /// <summary>Waits until the database holds the parameters: the app makes many of its writes on
+        /// tasks that it doesn't wait for, and the cache answers at once, so each try forgets the cache.</summary>
         public static void WaitForStored(Func<ParamSqlLiteRepository, bool> stored) =>
             WaitFor(() => { ForgetCachedParams(); return stored(new ParamSqlLiteRepository()); });
 

@@ -437,8 +437,8 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         }
 
         /// <summary>
-        /// The insert or update is started but not awaited, so failures in the write itself are not
-        /// caught here. The lock covers only starting the call.
+        /// The insert or update is waited for, so failures in the write itself are logged and
+        /// rethrown here. The lock covers the whole write.
         /// </summary>
         protected virtual void SaveParam(eParam param, ParamEntity val) {
             try {
@@ -450,10 +450,10 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
                     if (val.Id == Guid.Empty) {
                         val.Created = val.Updated;
                         val.CreatedBy = val.UpdatedBy;
-                        _ = Global.landavikConnection.InsertAsync(val);
+                        Global.landavikConnection.InsertAsync(val).Wait();
                     }
                     else {
-                        _ = Global.landavikConnection.UpdateAsync(val);
+                        Global.landavikConnection.UpdateAsync(val).Wait();
                     }
                 }
             }
