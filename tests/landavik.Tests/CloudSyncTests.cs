@@ -258,7 +258,8 @@ namespace landavik.Tests
 
         /// <summary>
         /// A photo the device cannot store ends the sync with the app's message and applies nothing;
-        /// the next sync, once it can, brings everything.
+        /// the next sync, once it can, brings everything. A sync still marked as running is only
+        /// reported, and its page closes.
         /// </summary>
         [Fact]
         public void FailedSyncShowsTheMessageAndLeavesTheDataAsItWas()
@@ -283,6 +284,9 @@ namespace landavik.Tests
             Assert.Equal(Ok, SyncFromMenu(app));
             Assert.Equal(7m, AFContainer.TransactionManager.GetTransactionById(tr2.Id)?.AmountOwed);
             Assert.Equal(Photo, File.ReadAllBytes(PhotoPath(tr2.Id)));
+
+            pm.SetParamBool(eParam.Synchronization_InProgress, true);   // as a sync that stopped halfway leaves it
+            Assert.Equal(GlobalResource.Sync_AlreadyRunning, SyncFromMenu(app));
         }
 
         /// <summary>The settings "sync on start" and "sync on close" run the sync in the background, only when logged in.</summary>

@@ -447,6 +447,35 @@ namespace landavik.Tests
             Assert.Equal("rower", Shown(app));
         }
 
+        /// <summary>A year picked while the edited day is the 29th of February starts on that year's 1st of January.</summary>
+        [Fact]
+        public void YearPickedAfterTheTwentyNinthOfFebruaryIsTaken()
+        {
+            var app = StartApp();
+            var period = (PeriodFilterViewModel)All<StackLayout>(All<PeriodFilterPartial>(Opened<TransactionsListPage>(app)).Single()).First().BindingContext;
+            period.DateTapCommand.Execute(null);
+            var pvm = Vm<PeriodViewModel>(Opened<PeriodPage>(app));
+            pvm.DayActive = true;
+            pvm.DateFrom = new DateTime(2024, 2, 29);
+            pvm.YearActive = true;
+            pvm.SelectedYearFrom = pvm.YearItems.First(y => y.Id == 2025);
+            Ok<PeriodPage>(app);
+            Assert.Equal(new DateTime(2025, 1, 1), ParamManager.GetPeriodData().DateFrom);
+        }
+
+        /// <summary>A filter left with the expenses off opens again as it was, with no message.</summary>
+        [Fact]
+        public void FilterWithTheExpensesOffOpensAsItWasLeft()
+        {
+            var app = StartApp();
+            List(app).FilterChanged(new TransactionFilterInfo { IsExpences = false });
+            List(app).FilterPanelCommand.Execute(null);
+            var filter = Vm<TransactionFilterViewModel>(Opened<TransactionFilterPage>(app));
+            Assert.False(filter.IsExpences);
+            Assert.True(filter.IsIncomes && filter.IsTransactions);
+            Assert.DoesNotContain(Popups, p => p.Contains(AppResources.ERR_DisableAllOperations));
+        }
+
         [Theory]
         [InlineData(false, 0, true)]    // the first second of the month
         [InlineData(false, -1, false)]  // the last second of the month before

@@ -1,7 +1,9 @@
 using System.Globalization;
 using System.IO;
+using evsaNor.Repository.Repositories.ParamRepository;
 using landavik.Common;
 using landavik.Host;
+using landavik.Mobile.Models;
 using landavik.Mobile.Views;
 using Xunit;
 
@@ -38,6 +40,23 @@ namespace landavik.Tests
 
             Assert.IsType(page, Program.OpenedPage(app));
             Assert.Contains("-- menu", AppSession.Screen(app));
+        }
+
+        /// <summary>The menu's last choice of the views that a start can open is the next start's view, also when its page is already made.</summary>
+        [Fact]
+        public void MenuChoiceIsTheNextStartView()
+        {
+            var dir = AppSession.NewDataDir();
+            AppSession.PrepareLoggedIn(dir, null);
+            var main = (MainPage)AppSession.Start(dir).MainPage;
+            foreach (var (id, saved) in new[] { (MenuItemType.Accounts, "Accounts"), (MenuItemType.Summary, "Info"), (MenuItemType.Accounts, "Accounts") })
+            {
+                var shown = main.NavigateFromMenu(id, true);
+                Assert.True(HeadlessPlatform.Current.RunUntil(() => shown.IsCompleted, System.TimeSpan.FromSeconds(10)));
+                AppSession.WaitForStored(stored => stored.GetParamString(eParam.PDB_ViewToShow) == saved);
+            }
+
+            Assert.IsType<AccountsPage>(Program.OpenedPage(AppSession.Start(dir)));
         }
 
         [Fact]
