@@ -1,4 +1,4 @@
-// Stand-in for part 004's AFContainerAndroid: the shared registrations, part 004's own web, keyboard
+// Stand-in for landavik.Mobile.Android's AFContainerAndroid: the shared registrations, landavik.Mobile.Android's own web, keyboard
 // and notification services, then plain stand-ins for the device services that need Android.
 using System;
 using System.IO;

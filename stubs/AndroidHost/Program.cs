@@ -1,4 +1,4 @@
-// Stand-in for the Android host's start (part 004's SplashActivity and the missing MainActivity):
+// Stand-in for the Android host's start (landavik.Mobile.Android's SplashActivity and the missing MainActivity):
 // Global.Init on the data folder, the platform stand-in, new App(container), the app's start, then
 // the page that opens, printed as a screen would show it.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the web API's error replies (stubs/WebApi): an error the client parses, see
-// ResponseError (005) and shared/gaps/webapi.md §3.
+// ResponseError (evsaNor.ApiCommunication2).
 using System;
 using evsaNor.Sync.ConstantValues;
 using Newtonsoft.Json;

@@ -1,6 +1,6 @@
 // Stand-in for the web API's job queue (stubs/WebApi): long calls answer at once with a JobId
 // header; the client polls api/jobs/{id} for a JobQueueContext and fetches api/jobresult/{id}
-// (see WebApiManager.PostDataLongTime in 002).
+// (see WebApiManager.PostDataLongTime in landavik.Common).
 using System;
 using System.Collections.Concurrent;
 using System.Linq;

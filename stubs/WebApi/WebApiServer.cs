@@ -1,4 +1,4 @@
-// Stand-in for the web API the app talks to (shared/gaps/webapi.md), and for the exchange-rate
+// Stand-in for the web API the app talks to, and for the exchange-rate
 // table of api.nbp.pl that CurrencyManager reads: an ASP.NET Core server on 127.0.0.1. Point the
 // app at it with LANDAVIK_WEBAPI=http://127.0.0.1:<port> (and LANDAVIK_NBPAPI, same value).
 using System;

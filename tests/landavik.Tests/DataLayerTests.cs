@@ -9,7 +9,7 @@ using Xunit;
 
 namespace landavik.Tests
 {
-    /// <summary>The repositories of 006 on a real SQLite file made with Global.Init.</summary>
+    /// <summary>The repositories of evsaNor.Repository on a real SQLite file made with Global.Init.</summary>
     public class DataLayerTests
     {
         public DataLayerTests()

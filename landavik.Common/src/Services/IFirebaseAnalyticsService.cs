@@ -1,7 +1,7 @@
 namespace landavik.Common.Services
 {
     /// <summary>
-    /// Analytics events (004 registers the Firebase implementation).
+    /// Analytics events (landavik.Mobile.Android registers the Firebase implementation).
     /// </summary>
     public interface IFirebaseAnalyticsService
     {
