@@ -118,8 +118,7 @@ namespace ListViewColors
 		{
 			// The int is reinterpreted as an unsigned ARGB value, so a negative int keeps its bit
 			// pattern.
-			var nRGB = Xamarin.Forms.Color.FromUint((uint)nColor);
-			return NamedColorList.GetNameByColor(nRGB);
+			return NamedColorList.GetNameByColor(Xamarin.Forms.Color.FromUint((uint)nColor));
 		}
 
 		public static Color GetByName(string name)

@@ -267,12 +267,12 @@ namespace landavik.Common.Tools
 
         public void PeriodChanged()
         {
-            var dtNow = PeriodType == ePeriodType.eCurr ? new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0) : dtFromEdit;
+            var startDate = PeriodType == ePeriodType.eCurr ? new DateTime(DateTime.Now.Year, DateTime.Now.Month, DateTime.Now.Day, 0, 0, 0) : dtFromEdit;
 
             switch (Period)
             {
                 case ePeriod.eDay:
-                    DateFrom = dtNow;
+                    DateFrom = startDate;
                     if (PeriodType == ePeriodType.eFromTo)
                         DateTo = dtToEdit;
                     else
@@ -283,12 +283,12 @@ namespace landavik.Common.Tools
 
                     break;
                 case ePeriod.eWeek:
-                    DateFrom = GetFirstWeekDay(dtNow);
+                    DateFrom = GetFirstWeekDay(startDate);
                     DateTo = DateFrom.AddDays(7);
                     DateTo = DateTo.AddMilliseconds(-100);
                     break;
                 case ePeriod.eMonth:
-                    DateFrom = new DateTime(dtNow.Year, dtNow.Month, 1, 0, 0, 0);
+                    DateFrom = new DateTime(startDate.Year, startDate.Month, 1, 0, 0, 0);
                     if (PeriodType == ePeriodType.eFromTo)
                         DateTo = new DateTime(dtToEdit.Year, dtToEdit.Month, 1, 0, 0, 0);
                     else
@@ -297,7 +297,7 @@ namespace landavik.Common.Tools
                     DateTo = DateTo.AddMilliseconds(-100);
                     break;
                 case ePeriod.eYear:
-                    DateFrom = new DateTime(dtNow.Year, 1, 1, 0, 0, 0);
+                    DateFrom = new DateTime(startDate.Year, 1, 1, 0, 0, 0);
                     if (PeriodType == ePeriodType.eFromTo)
                         DateTo = new DateTime(dtToEdit.Year, 1, 1, 0, 0, 0);
                     else

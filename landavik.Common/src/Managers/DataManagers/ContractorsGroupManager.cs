@@ -146,8 +146,8 @@ namespace landavik.Common.Managers.DataManagers
         {
             // The seed list doubles as the translation dictionary. With no seed data there is
             // nothing to translate, so no row is changed.
-            var tmp = JsonConvert.DeserializeObject<List<ContractorGroup>>(ContractorGroup.InitData);
-            if (tmp == null || tmp.Count() == 0)
+            var seedGroups = JsonConvert.DeserializeObject<List<ContractorGroup>>(ContractorGroup.InitData);
+            if (seedGroups == null || seedGroups.Count() == 0)
                 return;
 
             // Inactive groups are included, so they are translated too.
@@ -156,10 +156,10 @@ namespace landavik.Common.Managers.DataManagers
                 var change = false;
                 // Find the seed row by the stored name in the old language. If the user renamed
                 // the group, nothing matches and the name stays as it is.
-                var r = tmp.FirstOrDefault(x => x.GetLangName(fromLang, false) == row.Name);
-                if (r != null)
+                var seedGroup = seedGroups.FirstOrDefault(x => x.GetLangName(fromLang, false) == row.Name);
+                if (seedGroup != null)
                 {
-                    var name = r.GetLangName(toLang, false);
+                    var name = seedGroup.GetLangName(toLang, false);
                     if (!string.IsNullOrWhiteSpace(name))
                     {
                         row.Name = name;
@@ -170,13 +170,13 @@ namespace landavik.Common.Managers.DataManagers
                 {
                     // If the name did not match, try the comment instead. A renamed group keeps
                     // its name but can still get its comment translated.
-                    r = tmp.FirstOrDefault(x => x.GetLangDescription(fromLang, false) == row.Comments);
+                    seedGroup = seedGroups.FirstOrDefault(x => x.GetLangDescription(fromLang, false) == row.Comments);
                 }
                 // This runs after either kind of match. A name match also brings the comment over
                 // to the new language.
-                if (r != null)
+                if (seedGroup != null)
                 {
-                    var desc = r.GetLangDescription(toLang, false);
+                    var desc = seedGroup.GetLangDescription(toLang, false);
                     // A blank translation never overwrites existing text.
                     if (!string.IsNullOrWhiteSpace(desc))
                     {

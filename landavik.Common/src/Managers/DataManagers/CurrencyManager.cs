@@ -92,9 +92,9 @@ namespace landavik.Common.Managers.DataManagers
         public string GetCurrencyFormat(string langid)
         {
             var culture = new System.Globalization.CultureInfo(langid);
-            var VALUEN = (1.22m).ToString("N", culture);
-            var VALUEC = (1.22m).ToString("C", culture);
-            return VALUEC.Replace(VALUEN, "{0:N2}");
+            var numberText = (1.22m).ToString("N", culture);
+            var currencyText = (1.22m).ToString("C", culture);
+            return currencyText.Replace(numberText, "{0:N2}");
         }
 
         /// <summary>
@@ -214,13 +214,13 @@ namespace landavik.Common.Managers.DataManagers
                 var setting = Environment.GetEnvironmentVariable("LANDAVIK_NBPAPI");
                 if (!string.IsNullOrEmpty(setting))
                     address = setting.TrimEnd('/');
-                var A = client.DownloadString(address + "/api/exchangerates/tables/a/?format=json");
-                if (!string.IsNullOrEmpty(A))
+                var responseText = client.DownloadString(address + "/api/exchangerates/tables/a/?format=json");
+                if (!string.IsNullOrEmpty(responseText))
                 {
                     // The response is a JSON array holding one table. Removing the outer brackets
                     // lets it be parsed as a single object.
-                    A = A.TrimStart('[').TrimEnd(']');
-                    var json = JObject.Parse(A);
+                    responseText = responseText.TrimStart('[').TrimEnd(']');
+                    var json = JObject.Parse(responseText);
                     if (json != null && json["rates"].Count() > 0)
                     {
                         var currencyTable = GetEntityList<CurrencyEntity>();
@@ -244,13 +244,13 @@ namespace landavik.Common.Managers.DataManagers
                     }
                     else
                     {
-                        var msg = CommonResources.Error_DownloadingData + Environment.NewLine + CommonResources.Error_NBP + Environment.NewLine + A;
+                        var msg = CommonResources.Error_DownloadingData + Environment.NewLine + CommonResources.Error_NBP + Environment.NewLine + responseText;
                         LogManager.LogError(msg, "UpdateDbExchangeRate", msg, "");
                     }
                 }
                 else
                 {
-                    var msg = CommonResources.Error_DownloadingData + Environment.NewLine + CommonResources.Error_NBP + Environment.NewLine + A;
+                    var msg = CommonResources.Error_DownloadingData + Environment.NewLine + CommonResources.Error_NBP + Environment.NewLine + responseText;
                     LogManager.LogError(msg, "UpdateDbExchangeRate", msg, "");
                 }
             }
@@ -361,16 +361,16 @@ namespace landavik.Common.Managers.DataManagers
         /// </summary>
         public void ChangeDictionaryLanguage(string fromLang, string toLang)
         {
-            var tmp = JsonConvert.DeserializeObject<List<CurrencyDb>>(CurrencyDb.InitData);
-            if (tmp == null || tmp.Count() == 0)
+            var seedCurrencies = JsonConvert.DeserializeObject<List<CurrencyDb>>(CurrencyDb.InitData);
+            if (seedCurrencies == null || seedCurrencies.Count() == 0)
                 return;
 
             foreach (var row in GetEntities(false))
             {
-                var r = tmp.FirstOrDefault(x => x.GetLangNameLong(fromLang, false) == row.NameLong);
-                if (r != null)
+                var seedCurrency = seedCurrencies.FirstOrDefault(x => x.GetLangNameLong(fromLang, false) == row.NameLong);
+                if (seedCurrency != null)
                 {
-                    var name = r.GetLangNameLong(toLang, false);
+                    var name = seedCurrency.GetLangNameLong(toLang, false);
                     if (!string.IsNullOrWhiteSpace(name))
                     {
                         row.NameLong = name;

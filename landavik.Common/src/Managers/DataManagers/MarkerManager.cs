@@ -236,12 +236,12 @@ namespace landavik.Common.Managers.DataManagers
                 InitMarker jsonItem = lst.FirstOrDefault(x => x.GetLangName(fromLang, false) == entity.Name);
                 if (jsonItem != null)
                 {
-                    var parentTest = jsonItem.GetLangName(toLang, false);
+                    var translatedName = jsonItem.GetLangName(toLang, false);
                     // A missing or blank translation keeps the existing name.
-                    if (!string.IsNullOrWhiteSpace(parentTest))
+                    if (!string.IsNullOrWhiteSpace(translatedName))
                     {
-                        entity.Name = parentTest;
-                        entity.NameWys = parentTest;
+                        entity.Name = translatedName;
+                        entity.NameWys = translatedName;
                         base.UpdateSync(entity);
                     }
 
@@ -256,10 +256,10 @@ namespace landavik.Common.Managers.DataManagers
 
                         if (jsonElem != null)
                         {
-                            var childTest = jsonElem.GetLangName(toLang, false);
-                            if (!string.IsNullOrWhiteSpace(childTest))
+                            var translatedElemName = jsonElem.GetLangName(toLang, false);
+                            if (!string.IsNullOrWhiteSpace(translatedElemName))
                             {
-                                elemEntity.Name = childTest;
+                                elemEntity.Name = translatedElemName;
                                 repo.UpdateSync(elemEntity);
                             }
                         }

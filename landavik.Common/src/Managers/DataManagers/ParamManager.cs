@@ -186,17 +186,17 @@ namespace landavik.Common.Managers.DataManagers
         /// Returns null when the parameter has no row changed since dtLastSynch and none could be
         /// created, so callers skip it.
         /// </summary>
-        ParamDb GetParam2Sync(eParam param, string paramSync, List<ParamEntity> paramList, DateTime dtLastSynch)
+        ParamDb GetParam2Sync(eParam param, string syncName, List<ParamEntity> paramList, DateTime dtLastSynch)
         {
-            ParamDb paramSync4T = null;
+            ParamDb result = null;
             ParamEntity item = paramList.FirstOrDefault(x => x.Param == (int)param);
             if (item == null)
             {
                 // When newSynchAvailable is at or after the last sync, a parameter with no changed
                 // row is written back with its current value. That gives it a fresh timestamp so
                 // the next query finds it and a full sync still sends it.
-                var dm = GetParamDateTime(eParam.newSynchAvailable);
-                if (dm >= dtLastSynch)
+                var newSynchAvailableDate = GetParamDateTime(eParam.newSynchAvailable);
+                if (newSynchAvailableDate >= dtLastSynch)
                 {
 
                     switch (param)
@@ -256,9 +256,9 @@ namespace landavik.Common.Managers.DataManagers
                 }
                 // The row's own id and audit fields are reused, so the server sees the same record
                 // on each sync.
-                paramSync4T = NewParam(paramSync, item.Id, strParam, item.Created, item.Updated, item.CreatedBy, item.UpdatedBy);
+                result = NewParam(syncName, item.Id, strParam, item.Created, item.Updated, item.CreatedBy, item.UpdatedBy);
             }
-            return paramSync4T;
+            return result;
         }
 
 

@@ -413,10 +413,10 @@ namespace landavik.Common.Managers.DataManagers
             if (!string.IsNullOrWhiteSpace(criteria.FilterInfo.Markers))
             {
                 // Filtr na znaczniki wykonywany aplikacyjnie bo w sql trudny do wykonania ze wzgledu na subselect
-                var lstMarkers = criteria.FilterInfo.Markers.ToUpper();
+                var markerFilter = criteria.FilterInfo.Markers.ToUpper();
                 // The whole filter text must appear in the joined names, so "A, B" only matches
                 // those markers adjacent in name order.
-                var isMarkers = trans.MarkerNameList.ToUpper().Contains(lstMarkers);
+                var isMarkers = trans.MarkerNameList.ToUpper().Contains(markerFilter);
                 if (!isMarkers)
                 {
                     return false;
@@ -435,19 +435,19 @@ namespace landavik.Common.Managers.DataManagers
             // is reported as empty.
             Guid idDB = AFContainer.ParamManager.CurrentFamilyDbId;
 
-            bool isValue = true;
+            bool isEmpty = true;
 
             try
             {
                 var transFromDb = Connection.Table<TransactionEntity>().FirstOrDefaultAsync(x => x.FamilyDb == idDB && x.ObjectState != ObjectState.Deleted).Result;
-                isValue = transFromDb == null;
+                isEmpty = transFromDb == null;
             }
             catch (Exception ex)
             {
                 var message = ex.Message;
             }
 
-            return isValue;
+            return isEmpty;
         }
     }
 }

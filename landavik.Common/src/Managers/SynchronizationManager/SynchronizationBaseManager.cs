@@ -100,7 +100,7 @@ namespace landavik.Common.Managers.SynchronizationManager
                     await Application.Current.MainPage.Navigation.PushModalAsync(_synchPage);
                 }
 
-                bool endResatus = false;
+                bool succeeded = false;
                 //----------------------------------------------------
                 //Empezando sincronizacion a nivel de base de datos
                 //----------------------------------------------------
@@ -119,7 +119,7 @@ namespace landavik.Common.Managers.SynchronizationManager
                     //----------------------------------------------------
                     //Marcando estatus de syncro en progreso
                     //----------------------------------------------------
-                    endResatus = false;
+                    succeeded = false;
                     SyncStatus status = SyncStatus.Failed;
 
                     if (!DoInBackground)
@@ -201,9 +201,9 @@ namespace landavik.Common.Managers.SynchronizationManager
 
                     // Any status other than SystemError, Ok or Cancaled gives false, which shows
                     // the end-of-sync error message.
-                    endResatus = await ProcessStatus(status);
+                    succeeded = await ProcessStatus(status);
 
-                    await CloseSynchronization(endResatus ? GlobalResource.Sync_Successfully : GlobalResource.Sync_Error_End);
+                    await CloseSynchronization(succeeded ? GlobalResource.Sync_Successfully : GlobalResource.Sync_Error_End);
                 }
                 // Also reached when another sync was already running, so true does not mean data
                 // was exchanged.
@@ -372,31 +372,31 @@ namespace landavik.Common.Managers.SynchronizationManager
             if (data == null || data.FAMILY_DB != paramManager.CurrentFamilyDbId)
                 throw new Exception(GlobalResource.Sync_Error_InvalidDataReceived);
 
-            var syncNeeded = data.Status;
+            var resultStatus = data.Status;
 
             switch (data.Status)
             {
                 case SyncStatus.SendToSync:
-                    syncNeeded = SyncStatus.SendToSync;
+                    resultStatus = SyncStatus.SendToSync;
                     break;
 
                 case SyncStatus.Ok:
                     if (await synchronizationDataManager.SaveData(data))
-                        syncNeeded = SyncStatus.Ok;
+                        resultStatus = SyncStatus.Ok;
                     else
-                        syncNeeded = SyncStatus.SystemError;
+                        resultStatus = SyncStatus.SystemError;
                     break;
 
                 case SyncStatus.SystemError:
-                    syncNeeded = SyncStatus.SystemError;
+                    resultStatus = SyncStatus.SystemError;
                     break;
 
                 case SyncStatus.Cancaled:
-                    syncNeeded = SyncStatus.Cancaled;
+                    resultStatus = SyncStatus.Cancaled;
                     break;
             }
 
-            return syncNeeded;
+            return resultStatus;
         }
 
         protected abstract Task<SyncObjectContainer> GetDataFromSynchronizationBase(SyncGetData syncData);

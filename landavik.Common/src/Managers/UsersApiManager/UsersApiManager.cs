@@ -183,7 +183,7 @@ namespace landavik.Common.Managers.UsersApiManager
                 familyDbs = await GetMyFamilyDbs();
             }
 
-            var sCurGuid = paramRepository.CurrentFamilyDbId;
+            var currentFamilyDbId = paramRepository.CurrentFamilyDbId;
             var dbList = paramRepository.GetCurrentFamilyDbList();
 
             // The local list is trimmed only when the server returned at least one database, so an
@@ -201,7 +201,7 @@ namespace landavik.Common.Managers.UsersApiManager
 
                     // A database with no local accounts that is not the current one is dropped; it
                     // is added back below if the server still lists it.
-                    if (dbList[i].Id != sCurGuid && cnt.Result <= 0)
+                    if (dbList[i].Id != currentFamilyDbId && cnt.Result <= 0)
                     {
                         dbList.RemoveAt(i);
                     }
@@ -213,7 +213,7 @@ namespace landavik.Common.Managers.UsersApiManager
                     {
                         dbList.Add(new FamilyDbInfo()
                         {
-                            Active = sCurGuid == Guid.Empty ? familyDb.LastUsed : sCurGuid == familyDb.FamilyDb,
+                            Active = currentFamilyDbId == Guid.Empty ? familyDb.LastUsed : currentFamilyDbId == familyDb.FamilyDb,
                             Id = familyDb.FamilyDb,
                             Name = familyDb.FamilyDbName,
                         });
