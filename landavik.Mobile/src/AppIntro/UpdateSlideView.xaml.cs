@@ -15,10 +15,10 @@ namespace landavik.Mobile.AppIntro
             // Carriage returns are stripped before splitting, so CRLF and LF text both break into
             // rows on Environment.NewLine. With None, empty rows are kept and become blank lines.
             string[] data = AppResources.UpdateSildeDescription.Replace("\r", "").Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.None);
-            foreach (string i in data)
+            foreach (string rawLine in data)
             {
                 int tabCount = 1;
-                string line = i;
+                string line = rawLine;
                 // Only a tab in the first position indents; Replace then drops every tab on the
                 // line, so "\tA\tB" becomes "AB" at depth 2.
                 if (line.IndexOf("\t") == 0)

@@ -148,8 +148,8 @@ namespace landavik.Mobile.Themes
 
             // Keys are copied one by one so Application resources absent from the theme stay in
             // place.
-            foreach (var pair in resourceDictionary.Keys)
-                Application.Current.Resources[pair] = resourceDictionary[pair];
+            foreach (var key in resourceDictionary.Keys)
+                Application.Current.Resources[key] = resourceDictionary[key];
 
             if (!bInit)
             {

@@ -76,13 +76,13 @@ namespace landavik.Mobile.ViewControls
     }
     private static void AddButtonVisibilityChanged(BindableObject bindable, object oldValue, object newValue)
     {
-      FilteringAndAddPartial checkBox = (FilteringAndAddPartial)bindable;
+      FilteringAndAddPartial thePartial = (FilteringAndAddPartial)bindable;
 
       // Values that are not bool leave the button's visibility unchanged.
       if (newValue is bool)
       {
         bool value = (bool)newValue;
-        checkBox.AddButton.IsVisible = value;
+        thePartial.AddButton.IsVisible = value;
       }
     }
   }

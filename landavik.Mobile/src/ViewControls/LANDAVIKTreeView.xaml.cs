@@ -26,13 +26,13 @@ namespace landavik.Mobile.ViewControls
 
         private static void ItemTemplatePropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var ths = bindable as LANDAVIKTreeView;
-            if (ths != null)
+            var treeView = bindable as LANDAVIKTreeView;
+            if (treeView != null)
             {
                 var template = newValue as DataTemplate;
                 // Assigning replaces the level selector set in XAML, so every row then uses this
                 // one template. A value that is not a DataTemplate becomes null.
-                ths.colView.ItemTemplate = template;
+                treeView.colView.ItemTemplate = template;
             }
         }
 
@@ -82,23 +82,23 @@ namespace landavik.Mobile.ViewControls
         {
             // Each row's recognizer binds CommandParameter to the row item, so Parameter is the
             // tapped group entry.
-            var model = e as TappedEventArgs;
+            var args = e as TappedEventArgs;
             // Group taps have no fallback, so the tap does nothing while no command is set.
-            GroupTapCommand?.Execute(model.Parameter);
+            GroupTapCommand?.Execute(args.Parameter);
         }
 
         private void SubItem_Tapped(object sender, EventArgs e)
         {
-            var model = e as TappedEventArgs;
+            var args = e as TappedEventArgs;
             // A sub-entry tap prefers SubItemTapCommand and falls back to SubItemEditCommand, so a
             // host that sets only the edit command still reacts to taps.
             if (SubItemTapCommand != null)
             {
-                SubItemTapCommand.Execute(model.Parameter);
+                SubItemTapCommand.Execute(args.Parameter);
                 return;
             }
 
-            SubItemEditCommand?.Execute(model.Parameter);
+            SubItemEditCommand?.Execute(args.Parameter);
         }
 
         private void SubItemEdit_Clicked(object sender, EventArgs e)

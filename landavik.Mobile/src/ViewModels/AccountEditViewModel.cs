@@ -191,8 +191,8 @@ namespace landavik.Mobile.ViewModels
                         {
                             // Transactions are filtered by account name, not id.
                             var filterInfo = new TransactionFilterInfo() { AccountName = Entity.Name };
-                            var vm = new TransactionsListPage(new Common.ViewModels.Base.InitParamBundle("FilterInfo", filterInfo));
-                            await NavigationPushAsync(vm);
+                            var page = new TransactionsListPage(new Common.ViewModels.Base.InitParamBundle("FilterInfo", filterInfo));
+                            await NavigationPushAsync(page);
                         }
                         catch (Exception ex)
                         {

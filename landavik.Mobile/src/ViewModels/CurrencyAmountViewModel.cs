@@ -49,9 +49,9 @@ namespace landavik.Mobile.ViewModels
             _targetCurrencyCode = parameters.GetString("TargetCurrencyCode");
             // If OpenedFrom is missing or does not parse, _openedFrom keeps its default value and
             // Title is left unchanged.
-            if (parameters.TryGetString("OpenedFrom", out var veryString))
+            if (parameters.TryGetString("OpenedFrom", out var openedFromText))
             {
-                if (Enum.TryParse(veryString, out CurrencyAmountOpenedFromEnum openedFrom))
+                if (Enum.TryParse(openedFromText, out CurrencyAmountOpenedFromEnum openedFrom))
                 {
                     _openedFrom = openedFrom;
                     if (_openedFrom == CurrencyAmountOpenedFromEnum.NotConvertible)                    

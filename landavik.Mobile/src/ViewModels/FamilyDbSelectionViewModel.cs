@@ -25,7 +25,7 @@ namespace landavik.Mobile.ViewModels
     public class FamilyDbSelectionViewModel : BaseViewModel
     {
         readonly IParamManager paramManager;
-        readonly IUsersApiManager userRepository;
+        readonly IUsersApiManager usersApiManager;
 
         public List<FamilyDbItem> EntitiesList4Tree { get; set; }
 
@@ -39,7 +39,7 @@ namespace landavik.Mobile.ViewModels
         public FamilyDbSelectionViewModel() : base()
         {
             paramManager = AFContainer.ParamManager;
-            userRepository = AFContainer.UsersApiManager;
+            usersApiManager = AFContainer.UsersApiManager;
         }
 
         protected override void InitializeData(InitParamBundle parameters = null)
@@ -59,7 +59,7 @@ namespace landavik.Mobile.ViewModels
                 {
                     // This blocks on .Result inside Task.Run, so the UI thread stays free. A
                     // failure arrives wrapped in an AggregateException.
-                    familyDbsAll = userRepository.GetCloudFamilyDbList(false).Result;
+                    familyDbsAll = usersApiManager.GetCloudFamilyDbList(false).Result;
 
                     // Rebuilds the list with no filter and ignores the stored _filterTxt, so a
                     // reload shows all databases.
@@ -190,7 +190,7 @@ namespace landavik.Mobile.ViewModels
                             AFContainer.NotificationHubService.RefreshRegistration(userId);
                         });
 
-                    userRepository.UpdateUserInfo(true);
+                    usersApiManager.UpdateUserInfo(true);
                 }
             }
             catch (Exception ex)
@@ -215,7 +215,6 @@ namespace landavik.Mobile.ViewModels
                 IsBusy = true;
 
                 IDataBaseManager dataBaseManager = AFContainer.DataBaseManager;
-                IParamManager paramManager = AFContainer.ParamManager;
 
                 if (dataBaseManager.IsEmptyDb())
                 {
@@ -327,7 +326,7 @@ namespace landavik.Mobile.ViewModels
         private async Task DeleteDatabaseDb(FamilyDbInfo db)
         {
             // próba skasowania
-            if (await userRepository.DeleteDatabase(db.Id).ConfigureAwait(true))
+            if (await usersApiManager.DeleteDatabase(db.Id).ConfigureAwait(true))
             {
                 // bieżąca DB
                 bool bActiveSrcDb = false;

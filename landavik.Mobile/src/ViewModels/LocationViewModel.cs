@@ -206,9 +206,9 @@ namespace landavik.Mobile.ViewModels
             {
                 var geoloc = geoLocation.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
 
-                if (geoloc.Count() == 2 && double.TryParse(geoloc[0], out double lat) && double.TryParse(geoloc[1], out double lang))
+                if (geoloc.Count() == 2 && double.TryParse(geoloc[0], out double lat) && double.TryParse(geoloc[1], out double longitude))
                 {
-                    _positionMap = new Position(lat, lang);
+                    _positionMap = new Position(lat, longitude);
 
                     isCorrect = true;
                 }

@@ -38,7 +38,7 @@ namespace landavik.Mobile.ViewModels
 
         public string LoginErrorMessage = string.Empty;
 
-        readonly IUsersApiManager _usersRepository;
+        readonly IUsersApiManager _usersApiManager;
         readonly IParamManager _paramManager;
         readonly IWebService _webService;
 
@@ -46,7 +46,7 @@ namespace landavik.Mobile.ViewModels
 
         public LoginViewModel()
         {
-            _usersRepository = AFContainer.UsersApiManager;
+            _usersApiManager = AFContainer.UsersApiManager;
             _paramManager = AFContainer.ParamManager;
             _webService = AFContainer.WebService;
         }
@@ -72,10 +72,10 @@ namespace landavik.Mobile.ViewModels
                     throw new UnauthorizedAccessException();
                 }
 
-                if (await _usersRepository.TryLoginAsync(Login, Password))
+                if (await _usersApiManager.TryLoginAsync(Login, Password))
                 {
                     // Sprobujemy połączyć się a bazą
-                    var familyList = await _usersRepository.GetCloudFamilyDbList(true);
+                    var familyList = await _usersApiManager.GetCloudFamilyDbList(true);
                     // A successful sign-in with no family databases is treated as incorrect login
                     // data; the later steps run only when this flag stays false.
                     if (familyList == null || !familyList.Any())
@@ -115,7 +115,7 @@ namespace landavik.Mobile.ViewModels
                         _paramManager.ResetParam();
                         await RefreshNotificationRegistration();
 
-                        _usersRepository.UpdateUserInfo(true);
+                        _usersApiManager.UpdateUserInfo(true);
 
                         // Sent last, after parameters and notifications are refreshed, because
                         // subscribers rebuild the menu and switch pages from this state.
@@ -321,7 +321,7 @@ namespace landavik.Mobile.ViewModels
                             return;
                         }
 
-                        var returnMail = await _usersRepository.ResendMailActivity(login);
+                        var returnMail = await _usersApiManager.ResendMailActivity(login);
                         // An empty result means the mail was sent; any other text is a server
                         // message shown to the user.
                         if (string.IsNullOrEmpty(returnMail))

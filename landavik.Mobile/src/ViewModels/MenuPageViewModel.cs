@@ -150,8 +150,8 @@ namespace landavik.Mobile.ViewModels
         {
             // A parent with children toggles open or closed; a parent without children navigates
             // like a leaf item.
-            var children = _childAll.Any(x => x.ParentId == parent.ParentItem.Id);
-            if (children)
+            var hasChildren = _childAll.Any(x => x.ParentId == parent.ParentItem.Id);
+            if (hasChildren)
             {
                 parent.Expanded = !parent.Expanded;
 

@@ -19,7 +19,7 @@ namespace landavik.Mobile.ViewModels
 	public class RegisterViewModel : BaseViewModel
 	{
 		#region Fields
-		private readonly IUsersApiManager usersRepository;
+		private readonly IUsersApiManager usersApiManager;
 		private readonly IPopupService popupService;
 
 		string _email = string.Empty;
@@ -38,7 +38,7 @@ namespace landavik.Mobile.ViewModels
 		#region Public methods
 		public RegisterViewModel() : base()
 		{
-			usersRepository = Common.AFContainer.UsersApiManager;
+			usersApiManager = Common.AFContainer.UsersApiManager;
 			popupService = Common.AFContainer.PopupService;
 		}
 
@@ -65,7 +65,7 @@ namespace landavik.Mobile.ViewModels
 				// The email is already lower-cased by its setter. Trimming here also drops spaces
 				// around the address.
 				var sEmail = Email.ToLower().Trim();
-				var registerResponse = await usersRepository.Register(sEmail, Password);
+				var registerResponse = await usersApiManager.Register(sEmail, Password);
 				// An empty reply means success. Any other text is the server's error message and
 				// is shown to the user.
 				if (string.IsNullOrEmpty(registerResponse))

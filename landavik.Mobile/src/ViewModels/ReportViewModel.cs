@@ -474,8 +474,8 @@ namespace landavik.Mobile.ViewModels
           var markerManager = AFContainer.MarkerManager;
           // This blocks the calling thread until the markers are loaded, because the list must be
           // complete before it is returned to the picker.
-          var tmGrMarkers = Task.Run(() => markerManager.GetEntities(true));
-          tmGrMarkers.Wait();
+          var markersTask = Task.Run(() => markerManager.GetEntities(true));
+          markersTask.Wait();
           // Marker ids are numbered from 1000 upward in the order GetEntities returns them. With
           // three markers, for example, the ids are 1000, 1001 and 1002. The saved grouping id
           // therefore only points to the same marker while that order holds.
@@ -484,7 +484,7 @@ namespace landavik.Mobile.ViewModels
           // The map is rebuilt only together with groupItems. Entries are never added twice, since
           // this block runs only while groupItems is null.
           markerGroup.Clear();
-          foreach (var marker in tmGrMarkers.Result)
+          foreach (var marker in markersTask.Result)
           {
             markerGroup.Add(i, marker.Id);
             groupItems.Add(new IdNamePair2

@@ -23,7 +23,7 @@ namespace landavik.Mobile.ViewModels
     /// </summary>
     public class SettingsViewModel : BaseViewModel
     {
-        readonly IParamManager _settingsRepository;
+        readonly IParamManager _paramManager;
         readonly ICurrencyManager _currencyManager;
         readonly IPopupService _popupService;
         readonly IWebService _webService;
@@ -50,7 +50,7 @@ namespace landavik.Mobile.ViewModels
         public SettingsViewModel()
         {
             _popupService = AFContainer.PopupService;
-            _settingsRepository = AFContainer.ParamManager;
+            _paramManager = AFContainer.ParamManager;
             _currencyManager = AFContainer.CurrencyManager;
             _webService = AFContainer.WebService;
         }
@@ -65,7 +65,7 @@ namespace landavik.Mobile.ViewModels
         {
             // Must run first, because the PC sync, API sync and localization flags read below are
             // ANDed with UserLoggedIn. A stored true shows as off while nobody is logged in.
-            UserLoggedIn = _settingsRepository.IsActiveLogin();
+            UserLoggedIn = _paramManager.IsActiveLogin();
             
             // Sets the backing field directly, so the change notification is raised by hand on the
             // next line. The same pattern follows for each flag below, which also skips the
@@ -73,34 +73,34 @@ namespace landavik.Mobile.ViewModels
             primaryCurrency = _currencyManager.GetPrimaryCurrency();
             OnPropertyChanged(nameof(CurrencyUserFriendly));
 
-            planVisible = _settingsRepository.GetParamBool(eParam.PlanVisible);
+            planVisible = _paramManager.GetParamBool(eParam.PlanVisible);
             OnPropertyChanged(nameof(PlanVisible));
 
-            _synchronizationWithPcEnabled = _settingsRepository.GetParamBool(eParam.SynchronizationWithPcEnabled) && UserLoggedIn;
+            _synchronizationWithPcEnabled = _paramManager.GetParamBool(eParam.SynchronizationWithPcEnabled) && UserLoggedIn;
             OnPropertyChanged(nameof(SynchronizationWithPcEnabled));
 
-            _synchronizationWithApiEnabled = _settingsRepository.GetParamBool(eParam.SynchronizationWithApiEnabled) && UserLoggedIn;
+            _synchronizationWithApiEnabled = _paramManager.GetParamBool(eParam.SynchronizationWithApiEnabled) && UserLoggedIn;
             OnPropertyChanged(nameof(SynchronizationWithApiEnabled));
 
-            _runSyncWithApiOnStart = _settingsRepository.GetParamBool(eParam.RunSyncWithApiOnStart);
+            _runSyncWithApiOnStart = _paramManager.GetParamBool(eParam.RunSyncWithApiOnStart);
             OnPropertyChanged(nameof(RunSyncWithApiOnStart));
 
-            _runSyncWithApiOnClose = _settingsRepository.GetParamBool(eParam.RunSyncWithApiOnClose);
+            _runSyncWithApiOnClose = _paramManager.GetParamBool(eParam.RunSyncWithApiOnClose);
             OnPropertyChanged(nameof(RunSyncWithApiOnClose));
 
-            contractorVisible = _settingsRepository.GetParamBool(eParam.ContractorVisible);
+            contractorVisible = _paramManager.GetParamBool(eParam.ContractorVisible);
             OnPropertyChanged(nameof(ContractorVisible));
 
-            _localizationEnabled = _settingsRepository.GetParamBool(eParam.AllowedLocalization) && UserLoggedIn;
+            _localizationEnabled = _paramManager.GetParamBool(eParam.AllowedLocalization) && UserLoggedIn;
             OnPropertyChanged(nameof(LocalizationEnabled));
 
             // The stored int is cast straight to OSAppTheme. UpdateTheme then applies it and
             // writes the same value back to the parameter store.
-            var theme = (OSAppTheme)(_settingsRepository.GetParamInt(eParam.Theme));
+            var theme = (OSAppTheme)(_paramManager.GetParamInt(eParam.Theme));
             UpdateTheme(theme);
 
             // Goes through the setter so CurrentCultureTxt is refreshed too.
-            CurrentCulture = _settingsRepository.GetParamString(eParam.ApplicationLanguage);
+            CurrentCulture = _paramManager.GetParamString(eParam.ApplicationLanguage);
 
             SetLastSynchronizationDateUserFriendly();
 
@@ -116,12 +116,12 @@ namespace landavik.Mobile.ViewModels
             LastSynchronizationPcDateUserFriendly = String.Empty;
             LastSynchronizationApiDateUserFriendly = String.Empty;
 
-            var dt = _settingsRepository.GetParamDateTime(eParam.LastSynchronizationPcDate);
+            var dt = _paramManager.GetParamDateTime(eParam.LastSynchronizationPcDate);
             if (dt > MinSyncDate)
             {
                 LastSynchronizationPcDateUserFriendly = dt.ToString("dd.MM.yyyy HH:mm");
             }
-            dt = _settingsRepository.GetParamDateTime(eParam.LastSynchronizationApiDate);
+            dt = _paramManager.GetParamDateTime(eParam.LastSynchronizationApiDate);
             if (dt > MinSyncDate)
             {
                 LastSynchronizationApiDateUserFriendly = dt.ToString("dd.MM.yyyy HH:mm");
@@ -209,7 +209,7 @@ namespace landavik.Mobile.ViewModels
             {
                 if (contractorVisible != value)
                 {
-                    _settingsRepository.SetParamBool(eParam.ContractorVisible, value);
+                    _paramManager.SetParamBool(eParam.ContractorVisible, value);
                 }
                 SetProperty(ref contractorVisible, value);
             }
@@ -222,7 +222,7 @@ namespace landavik.Mobile.ViewModels
             {
                 if (planVisible != value)
                 {
-                    _settingsRepository.SetParamBool(eParam.PlanVisible, value);
+                    _paramManager.SetParamBool(eParam.PlanVisible, value);
                 }
                 SetProperty(ref planVisible, value);
             }
@@ -247,7 +247,7 @@ namespace landavik.Mobile.ViewModels
 
                 if (_localizationEnabled != value)
                 {
-                    _settingsRepository.SetParamBool(eParam.AllowedLocalization, value);
+                    _paramManager.SetParamBool(eParam.AllowedLocalization, value);
                 }
                 SetProperty(ref _localizationEnabled, value);
             }
@@ -269,7 +269,7 @@ namespace landavik.Mobile.ViewModels
 
                 if (_synchronizationWithPcEnabled != value)
                 {
-                    _settingsRepository.SetParamBool(eParam.SynchronizationWithPcEnabled, value);
+                    _paramManager.SetParamBool(eParam.SynchronizationWithPcEnabled, value);
                 }
                 SetProperty(ref _synchronizationWithPcEnabled, value);
             }
@@ -291,7 +291,7 @@ namespace landavik.Mobile.ViewModels
 
                 if (_synchronizationWithApiEnabled != value)
                 {
-                    _settingsRepository.SetParamBool(eParam.SynchronizationWithApiEnabled, value);
+                    _paramManager.SetParamBool(eParam.SynchronizationWithApiEnabled, value);
                 }
                 SetProperty(ref _synchronizationWithApiEnabled, value);
             }
@@ -307,7 +307,7 @@ namespace landavik.Mobile.ViewModels
             {
                 if (_runSyncWithApiOnStart != value)
                 {
-                    _settingsRepository.SetParamBool(eParam.RunSyncWithApiOnStart, value);
+                    _paramManager.SetParamBool(eParam.RunSyncWithApiOnStart, value);
                 }
                 SetProperty(ref _runSyncWithApiOnStart, value);
             }
@@ -322,7 +322,7 @@ namespace landavik.Mobile.ViewModels
             {
                 if (_runSyncWithApiOnClose != value)
                 {
-                    _settingsRepository.SetParamBool(eParam.RunSyncWithApiOnClose, value);
+                    _paramManager.SetParamBool(eParam.RunSyncWithApiOnClose, value);
                 }
                 SetProperty(ref _runSyncWithApiOnClose, value);
             }
@@ -421,7 +421,7 @@ namespace landavik.Mobile.ViewModels
                     {
                         LANDAVIKGlobal.SetCurrentLanguage(lang, false);
 
-                        _settingsRepository.SetParamString(eParam.ApplicationLanguage, lang);
+                        _paramManager.SetParamString(eParam.ApplicationLanguage, lang);
                         // Assigned from the background task, so the CurrentCulture change
                         // notification is raised off the UI thread.
                         CurrentCulture = lang;
@@ -472,7 +472,7 @@ namespace landavik.Mobile.ViewModels
         private void Page_SelectCurrency(Currency currency)
         {
             primaryCurrency = currency;
-            _settingsRepository.SetParamString(eParam.PrimaryCurrency, currency.Name);
+            _paramManager.SetParamString(eParam.PrimaryCurrency, currency.Name);
 
             AFContainer.AccountManager.ChangePrimaryCurrency();
             OnPropertyChanged(nameof(CurrencyUserFriendly));
@@ -549,13 +549,13 @@ namespace landavik.Mobile.ViewModels
 
             if (bPc)
             {
-                _settingsRepository.SetParamDateTime(eParam.LastSynchronizationPcDate, MinSyncDate);
+                _paramManager.SetParamDateTime(eParam.LastSynchronizationPcDate, MinSyncDate);
                 LastSynchronizationPcDateUserFriendly = string.Empty;
                 OnPropertyChanged(nameof(LastSynchronizationPcDateUserFriendly));
             }
             else
             {
-                _settingsRepository.SetParamDateTime(eParam.LastSynchronizationApiDate, MinSyncDate);
+                _paramManager.SetParamDateTime(eParam.LastSynchronizationApiDate, MinSyncDate);
                 LastSynchronizationApiDateUserFriendly = string.Empty;
                 OnPropertyChanged(nameof(LastSynchronizationApiDateUserFriendly));
 
@@ -564,7 +564,7 @@ namespace landavik.Mobile.ViewModels
         
         private void RunResetPassword()
         {
-            var _apiManager = new WebApiManager();
+            var apiManager = new WebApiManager();
             var sEmail = AFContainer.ParamManager.CurrentUserLogin;
             var sMessage =  $"Czy chcesz zresetować hasło dla konta '{sEmail}'?"+ Environment.NewLine+ Environment.NewLine +
                 $"Na konto '{sEmail}' zostanie wysłany mail z linkiem do resetu hasła.";
@@ -579,7 +579,7 @@ namespace landavik.Mobile.ViewModels
                 try
                 {
                     IsBusy = true;
-                    bRes = await _apiManager.PostDataToApi("ResetPassword", "");
+                    bRes = await apiManager.PostDataToApi("ResetPassword", "");
                 }
                 finally
                 {
@@ -593,7 +593,7 @@ namespace landavik.Mobile.ViewModels
                 {
                     // When the request fails, the API manager's ErrorMessage is shown in place of
                     // the confirmation.
-                    await _popupService.ShowInformation("Uwaga", $"{_apiManager.ErrorMessage}{Environment.NewLine}{Environment.NewLine}Spróbuj ponownie później.", "");
+                    await _popupService.ShowInformation("Uwaga", $"{apiManager.ErrorMessage}{Environment.NewLine}{Environment.NewLine}Spróbuj ponownie później.", "");
 
                 }
 

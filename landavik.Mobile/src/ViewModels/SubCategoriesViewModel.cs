@@ -52,10 +52,10 @@ namespace landavik.Mobile.ViewModels
                 bundle.Add("Open4Group", true);
             }
 
-            var open = GetEditFormPage(bundle);
-            if (open != null)
+            var page = GetEditFormPage(bundle);
+            if (page != null)
             {
-                await NavigationPushModalAsync(new NavigationPage(open));
+                await NavigationPushModalAsync(new NavigationPage(page));
             }
         }
 

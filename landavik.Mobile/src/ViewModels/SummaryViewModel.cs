@@ -183,12 +183,12 @@ namespace landavik.Mobile.ViewModels
             PeriodData period = _paramManager.GetPeriodData();
             // GetSum must return exactly two values, income first and expenses second; any other
             // length leaves the previous chart in place.
-            decimal[] d = _transactionManager.GetSum(period);
+            decimal[] sums = _transactionManager.GetSum(period);
 
-            if (d.Length != 2)  return;
+            if (sums.Length != 2)  return;
 
             // Balance is income minus expenses. Example: 3000 income and 1800 expenses give 1200.
-            double dBalance = Convert.ToDouble(d[0] - d[1]);
+            double dBalance = Convert.ToDouble(sums[0] - sums[1]);
 
             OxyColor oxyColorIn = GetOxyColorRes("IncomeTextColor");
 
@@ -203,8 +203,8 @@ namespace landavik.Mobile.ViewModels
             {
                 ItemsSource = new List<BarItem>
                 {
-                    new BarItem { Value = Convert.ToDouble(d[0]), CategoryIndex= 2, Color = oxyColorIn},
-                    new BarItem { Value = Convert.ToDouble(d[1]), CategoryIndex= 1, Color = oxyColorOut},
+                    new BarItem { Value = Convert.ToDouble(sums[0]), CategoryIndex= 2, Color = oxyColorIn},
+                    new BarItem { Value = Convert.ToDouble(sums[1]), CategoryIndex= 1, Color = oxyColorOut},
                     new BarItem { Value = dBalance, CategoryIndex= 0, Color = oxyColorBal}
                 },
                 LabelPlacement = LabelPlacement.Base,

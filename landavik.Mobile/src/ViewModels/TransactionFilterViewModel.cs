@@ -368,7 +368,7 @@ namespace landavik.Mobile.ViewModels
 		/// The argument comes from the view's command parameter and chooses the selection page. An
 		/// unknown value does nothing.
 		/// </summary>
-		async void OnAccountTap(string arg)
+		async void OnTripleDotTap(string arg)
 		{
 			var bundle = new InitParamBundle("AddVisible", false);
 			switch (arg)
@@ -433,7 +433,7 @@ namespace landavik.Mobile.ViewModels
 		}
 
 		public ICommand tripleDotTapCommand;
-		public ICommand TripleDotTapCommand => tripleDotTapCommand ?? (tripleDotTapCommand = new Command<string>(OnAccountTap));
+		public ICommand TripleDotTapCommand => tripleDotTapCommand ?? (tripleDotTapCommand = new Command<string>(OnTripleDotTap));
 
 		public ICommand okCommand;
 		/// <summary>

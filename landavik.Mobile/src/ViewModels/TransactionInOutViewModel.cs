@@ -491,29 +491,29 @@ namespace landavik.Mobile.ViewModels
         /// Balances are worked out again for every account the entry uses now and every account it
         /// used before the edit, so moving an entry from one account to another updates both.
         /// </summary>
-        public static void UpdateBalances(TransactionEntity _transaction, TransactionEntity _transactionBackup)
+        public static void UpdateBalances(TransactionEntity transaction, TransactionEntity transactionBackup)
         {
             List<Guid> listAcc = new List<Guid>();
-            if (_transaction != null)
+            if (transaction != null)
             {
-                if (_transaction.IdAccountOwed.HasValue)
+                if (transaction.IdAccountOwed.HasValue)
                 {
-                    listAcc.Add(_transaction.IdAccountOwed.Value);
+                    listAcc.Add(transaction.IdAccountOwed.Value);
                 }
-                if (_transaction.IdAccountHas.HasValue)
+                if (transaction.IdAccountHas.HasValue)
                 {
-                    listAcc.Add(_transaction.IdAccountHas.Value);
+                    listAcc.Add(transaction.IdAccountHas.Value);
                 }
             }
-            if (_transactionBackup != null)
+            if (transactionBackup != null)
             {
-                if (_transactionBackup.IdAccountOwed.HasValue)
+                if (transactionBackup.IdAccountOwed.HasValue)
                 {
-                    listAcc.Add(_transactionBackup.IdAccountOwed.Value);
+                    listAcc.Add(transactionBackup.IdAccountOwed.Value);
                 }
-                if (_transactionBackup.IdAccountHas.HasValue)
+                if (transactionBackup.IdAccountHas.HasValue)
                 {
-                    listAcc.Add(_transactionBackup.IdAccountHas.Value);
+                    listAcc.Add(transactionBackup.IdAccountHas.Value);
                 }
             }
             // Income and expense both fill each account side, and an unchanged account appears in
@@ -521,13 +521,13 @@ namespace landavik.Mobile.ViewModels
             // once.
             IEnumerable<Guid> listAccD = listAcc.Distinct();
 
-            IAccountManager _accountManager = Common.AFContainer.AccountManager;
+            IAccountManager accountManager = Common.AFContainer.AccountManager;
             foreach (Guid iAcc in listAccD)
             {
                 // Every id here came from an account picked in this screen or stored on the entry;
                 // the account manager is not asked whether it still exists.
-                AccountEntity acc = _accountManager.GetEntityById(iAcc);
-                _accountManager.CalculateAccountBalance(acc);
+                AccountEntity acc = accountManager.GetEntityById(iAcc);
+                accountManager.CalculateAccountBalance(acc);
             }
         }
         #endregion   MODIFY DATA =======
@@ -1108,7 +1108,7 @@ namespace landavik.Mobile.ViewModels
 
         private ObservableCollection<TransactionsMarker> GetMarkers(TransactionEntity tx)
         {
-            bool fnc_mark_filter(TransactionsMarker tm)
+            bool MatchesTransactionType(TransactionsMarker tm)
             {
                 if (_transactionType == OperationType.Expense)
                 {
@@ -1126,25 +1126,25 @@ namespace landavik.Mobile.ViewModels
             ObservableCollection<TransactionsMarker> lstMarkers;
             lstMarkers = new ObservableCollection<TransactionsMarker>();
 
-            List<TransactionsMarker> l_TM = _markerManager.GetEntities(true).Select(x => new TransactionsMarker(x)).ToList();
+            List<TransactionsMarker> allMarkers = _markerManager.GetEntities(true).Select(x => new TransactionsMarker(x)).ToList();
 
             List<MarkerElemEntity> colElems = GetMarkerElems(tx);
-            foreach (var markerItem in l_TM)
+            foreach (var markerItem in allMarkers)
             {
-                var elemNA = colElems.FirstOrDefault(f => f.MarkerId == markerItem.Id);
+                var storedElem = colElems.FirstOrDefault(f => f.MarkerId == markerItem.Id);
 
                 // For an entry in the Added state no stored marker element is attached, so a new
                 // entry starts with every marker empty.
-                if (elemNA != null && tx.ObjectState != ObjectStateEnum.Added)
+                if (storedElem != null && tx.ObjectState != ObjectStateEnum.Added)
                 {
-                    markerItem.MarkerElem = elemNA;
+                    markerItem.MarkerElem = storedElem;
                 }
                 else
                 {
                     markerItem.MarkerElem = null;
                 }
 
-                if (fnc_mark_filter(markerItem))
+                if (MatchesTransactionType(markerItem))
                 {
                     lstMarkers.Add(markerItem);
                 }
@@ -1304,8 +1304,8 @@ namespace landavik.Mobile.ViewModels
             {
                 // The timestamp has second precision, so two camera photos of the same type within
                 // one second get the same file name.
-                string sRadName = (docType == DocumentTypesEnum.ReceiptInvoice ? "Receipt_" : "Product_") + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
-                string sPhotoPath = await _pictureManager.TakePhotoFromCamera(_entity.Id.ToString(), sRadName);
+                string fileName = (docType == DocumentTypesEnum.ReceiptInvoice ? "Receipt_" : "Product_") + DateTime.Now.ToString("yyyyMMddHHmmss") + ".jpg";
+                string sPhotoPath = await _pictureManager.TakePhotoFromCamera(_entity.Id.ToString(), fileName);
 
                 if (!string.IsNullOrEmpty(sPhotoPath))
                 {

@@ -40,7 +40,7 @@ namespace landavik.Mobile.Views
 			}
 		}
 
-		async void SaveToolbarItem_Clicked( object f, EventArgs e )
+		async void SaveToolbarItem_Clicked( object sender, EventArgs e )
 		{
 			var result = await _vm.SaveEntity();
 

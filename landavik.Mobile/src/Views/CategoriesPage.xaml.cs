@@ -44,9 +44,9 @@ namespace landavik.Mobile.Views
             if(e.Item is Category)
             {
                 var category = new CategoryEntity((CategoryEntity)e.Item);
-                var _bundle = new InitParamBundle();
-                _bundle.Add("Entity", category);
-                await Navigation.PushModalAsync(new NavigationPage(new CategoryEditFormPage(_bundle)));
+                var bundle = new InitParamBundle();
+                bundle.Add("Entity", category);
+                await Navigation.PushModalAsync(new NavigationPage(new CategoryEditFormPage(bundle)));
             }
         }
     }

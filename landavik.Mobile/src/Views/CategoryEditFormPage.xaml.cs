@@ -46,7 +46,7 @@ namespace landavik.Mobile.Views
         /// Event after Toolbar Save
         /// Event po kliknuti na save tolbaru
         /// </summary>
-        private async void SaveToolbarItem_Clicked(object f, EventArgs e)
+        private async void SaveToolbarItem_Clicked(object sender, EventArgs e)
         {
             if (await _vm.SaveEntity())
             {

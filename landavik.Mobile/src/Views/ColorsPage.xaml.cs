@@ -40,7 +40,7 @@ namespace landavik.Mobile.Views
         }
         #endregion
 
-        private async void SaveToolbarItem_Clicked(object f, EventArgs e)
+        private async void SaveToolbarItem_Clicked(object sender, EventArgs e)
         {
             // The modal stays open when Save returns false, so the user can correct the flagged
             // colours.

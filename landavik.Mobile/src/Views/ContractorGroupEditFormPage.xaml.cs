@@ -31,7 +31,7 @@ namespace landavik.Mobile.Views
             // here.
             if (Parent == null) _vm.UnsubscribeMsg();
         }
-        private async void SaveToolbarItem_Clicked(object f, EventArgs e)
+        private async void SaveToolbarItem_Clicked(object sender, EventArgs e)
         {
             if (await _vm.SaveEntity())
             {

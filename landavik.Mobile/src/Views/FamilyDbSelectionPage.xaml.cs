@@ -84,12 +84,12 @@ namespace landavik.Mobile.Views
         {
             var dbManager = AFContainer.DataBaseManager;
 
-            var newAssetInfo = _vm.EntitiesList4Tree.FirstOrDefault(x => x.Active);
+            var activeDb = _vm.EntitiesList4Tree.FirstOrDefault(x => x.Active);
             int nSynch = 0; // no Synchronization
             
             // Only an empty database needs a choice of initial data source; a database that
             // already has data is saved with no synchronization.
-            if (newAssetInfo != null && dbManager.IsEmptyDb(newAssetInfo.Id))
+            if (activeDb != null && dbManager.IsEmptyDb(activeDb.Id))
             {
                 List<string> actions = new List<string>();
                 actions.Add(Common.Resources.CommonResources.SyncDownloadDataFromPortal);

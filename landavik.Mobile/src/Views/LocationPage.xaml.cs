@@ -53,7 +53,7 @@ namespace landavik.Mobile.Views
 			PlaceChanged?.Invoke(this, _vm.GetPlaceEventArgs());
 		}
 
-		private void AddToContractors_Clicked(object f, object e)
+		private void AddToContractors_Clicked(object sender, object e)
 		{
 			//https://stackoverflow.com/questions/44548484/can-you-set-a-navigation-bar-on-formsapplicationpage
 			InitParamBundle Param = new InitParamBundle("AddEntity", true);
@@ -72,7 +72,7 @@ namespace landavik.Mobile.Views
 			eventParams.contractorEntity = contractor;
 			PlaceChanged?.Invoke(this, eventParams);
 		}
-		private void DeleteLocation_Clicked(object f, object e)
+		private void DeleteLocation_Clicked(object sender, object e)
 		{
 			PopupService.Show(AppResources.Deleting, AppResources.LocalizationDeleteQuestion, AppResources.BtnYes, async () =>
 			{

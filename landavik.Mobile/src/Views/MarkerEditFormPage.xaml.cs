@@ -34,7 +34,7 @@ namespace landavik.Mobile.Views
             }
         }
 
-        private async void SaveToolbarItem_Clicked(object f, EventArgs e)
+        private async void SaveToolbarItem_Clicked(object sender, EventArgs e)
         {
             if (await _vm.SaveEntity())
             {

@@ -39,7 +39,7 @@ namespace landavik.Mobile.Views
 				_vm.UnsubscribeMsg();
 		}
 
-		async void SaveToolbarItem_Clicked(object f, EventArgs e)
+		async void SaveToolbarItem_Clicked(object sender, EventArgs e)
 		{
 			if (await _vm.SaveEntity())
 			{

@@ -61,7 +61,7 @@ namespace landavik.Mobile.Views
         private void ViewCell_Appearing(object sender, EventArgs e)
         {
             var cell = sender as ViewCell;
-            var markerBounds =
+            var markerRowHeight =
                 cell.View.Bounds.Height + cell.View.Margin.Top + cell.View.Margin.Bottom +
                 1;
             // The list sits inside a ScrollView, so it gets an explicit height: one cell's
@@ -69,7 +69,7 @@ namespace landavik.Mobile.Views
             // a 40-unit cell and a 15 bottom margin, 3 markers give (40+0+15+1)*3 = 168.
             if (MarkersListView.ItemsSource is ObservableCollection<TransactionsMarker> markersList)
             {
-                MarkersListView.HeightRequest = markerBounds * markersList.Count();
+                MarkersListView.HeightRequest = markerRowHeight * markersList.Count();
             }
             else
             {

@@ -69,10 +69,10 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
 
             return null;
         }
-        private async void EntityAddedAction(TEntity account)
+        private async void EntityAddedAction(TEntity entity)
         {
             if (this.SelectEntityAction != null)
-                this.SelectEntityAction(this._dataManager.CreateModelFromEntity(account));
+                this.SelectEntityAction(this._dataManager.CreateModelFromEntity(entity));
 
             // Closes this list after the new item is selected, so adding also completes the
             // selection.

@@ -121,7 +121,7 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
         {
 
             string filterTxtUpper = filterTxt.ToUpper();
-            var filteredBtns = new List<TreeItem<TParentModel, TChildModel>>();
+            var treeItems = new List<TreeItem<TParentModel, TChildModel>>();
             foreach (var p in SortParent(_parentEntitiesAll))
             {
                 var tree = new TreeItem<TParentModel, TChildModel>(p);
@@ -136,16 +136,16 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
 
                     AddChildren(tree, filterTxtUpper);
                 }
-                filteredBtns.Add(tree);
+                treeItems.Add(tree);
             }
 
             if (!string.IsNullOrEmpty(filterTxt))
             {
                 // With a filter, groups that have no matching children are hidden.
-                filteredBtns = filteredBtns.Where(p => p.Count > 0).ToList();
+                treeItems = treeItems.Where(p => p.Count > 0).ToList();
             }
 
-            EntitiesList = new ObservableCollection<TreeItem<TParentModel, TChildModel>>(filteredBtns);
+            EntitiesList = new ObservableCollection<TreeItem<TParentModel, TChildModel>>(treeItems);
             OnPropertyChanged(nameof(EntitiesList));
             OnPropertyChanged(nameof(EntitiesList4Tree));
         }

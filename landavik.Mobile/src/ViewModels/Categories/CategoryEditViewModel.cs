@@ -46,10 +46,10 @@ namespace landavik.Mobile.ViewModels.Categories
         {
             // CategoryType must be read before the base call, because the base initialisation
             // creates the new entity through InitNewEntity, which uses it.
-            if (parameters != null && parameters.TryGetValue("CategoryType", out object a))
+            if (parameters != null && parameters.TryGetValue("CategoryType", out object categoryTypeValue))
             {
                 // A value of any other type is ignored and the entity keeps its default type.
-                if (a is OperationType operationType)
+                if (categoryTypeValue is OperationType operationType)
                 {
                     _categoryType = operationType;
                 }

@@ -71,10 +71,10 @@ namespace landavik.Mobile.ViewModels.Markers
                 if (this.Entity != null && this.Entity.Id != Guid.Empty)
                 {
 
-                    var markerElems = _markerElemManager.GetMarkerElems(this.Entity.Id, false);
+                    var storedElems = _markerElemManager.GetMarkerElems(this.Entity.Id, false);
                     // Elements are sorted by name and each one is wrapped with a Marker built from
                     // this entity, so the tree shows them under this marker.
-                    this.MarkerElems = new ObservableCollection<Common.Models.MarkerElem>(markerElems.OrderBy(o => o.Name).Select(s => new Common.Models.MarkerElem(s, new Marker(this.Entity))).ToList());
+                    this.MarkerElems = new ObservableCollection<Common.Models.MarkerElem>(storedElems.OrderBy(o => o.Name).Select(s => new Common.Models.MarkerElem(s, new Marker(this.Entity))).ToList());
                 }
                 else
                 {
