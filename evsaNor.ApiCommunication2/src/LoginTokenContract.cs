@@ -26,9 +26,9 @@ namespace evsaNor.ApiCommunication2
         /// <summary>
         /// Throws NullReferenceException on a null token; callers check for null first.
         /// </summary>
-        public static implicit operator string(LoginTokenContract ct)
+        public static implicit operator string(LoginTokenContract token)
         {
-            return ct.ToString();
+            return token.ToString();
         }
 
         #endregion Public Methods

@@ -83,9 +83,9 @@ namespace evsaNor.ApiCommunication2
             }
             else
             {
-                string[] tParams = errorMessage.Split(',');
+                string[] fields = errorMessage.Split(',');
                 // SingleOrDefault throws if more than one field contains the name.
-                string pErrorCode = tParams.SingleOrDefault(p => p.Contains("InternalErrorCode"));
+                string pErrorCode = fields.SingleOrDefault(p => p.Contains("InternalErrorCode"));
                 if (pErrorCode != null)
                 {
                     LANDAVIKApplicationError resultCode = LANDAVIKApplicationError.WebApiUndefined;
@@ -96,7 +96,7 @@ namespace evsaNor.ApiCommunication2
                     }
 
                     string resMessage = string.Empty;
-                    string pMessage = tParams.SingleOrDefault(p => p.Contains("Message"));
+                    string pMessage = fields.SingleOrDefault(p => p.Contains("Message"));
                     if (pMessage != null)
                     {
                         // Throws if the Message field has no colon.

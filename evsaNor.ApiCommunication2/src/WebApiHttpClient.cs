@@ -56,9 +56,9 @@ namespace evsaNor.ApiCommunication2
 
         #region Constructors
 
-        public WebApiHttpClient(string baseAdressPrefix)
+        public WebApiHttpClient(string baseAddress)
         {
-            Init(baseAdressPrefix, string.Empty);
+            Init(baseAddress, string.Empty);
         }
 
         public WebApiHttpClient(string baseAddress, string apiPrefix)

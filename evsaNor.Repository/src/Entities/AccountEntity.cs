@@ -128,11 +128,11 @@ namespace evsaNor.Repository.Entities
         {
             // Blocks on the shared connection. It returns null when the group row is missing,
             // unlike ContractorEntity.GetGroup, which returns an empty string.
-            var accountsTask = DataAccess.Global.landavikConnection.FindAsync<AccountGroupEntity>(this.GroupId);
+            var groupTask = DataAccess.Global.landavikConnection.FindAsync<AccountGroupEntity>(this.GroupId);
 
-            accountsTask.Wait();
+            groupTask.Wait();
 
-            return accountsTask.Result?.Name;
+            return groupTask.Result?.Name;
         }
 
         /// <summary>

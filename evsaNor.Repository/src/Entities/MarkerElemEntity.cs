@@ -76,9 +76,9 @@ namespace evsaNor.Repository.Entities
         {
             // Blocks on the asynchronous lookup through the shared global connection, so the call
             // waits for the database to answer.
-            Task<MarkerEntity> rM = Global.landavikConnection.FindAsync<MarkerEntity>( MarkerId );
-            rM.Wait();
-            return rM.Result?.Name ?? string.Empty;
+            Task<MarkerEntity> markerTask = Global.landavikConnection.FindAsync<MarkerEntity>( MarkerId );
+            markerTask.Wait();
+            return markerTask.Result?.Name ?? string.Empty;
         }
 
         /// <summary>

@@ -16,14 +16,14 @@ namespace evsaNor.Repository.Repositories.AccountRepository
 	{
         public AccountSqlLiteRepository() : base() { }
 
-        public Guid AddEntity(AccountEntity Account)
+        public Guid AddEntity(AccountEntity account)
         {
             try
             {
                 lock (_dbLock)
                 {
-                    AddEntityBase<AccountEntity>(Account);
-                    return Account.Id;
+                    AddEntityBase<AccountEntity>(account);
+                    return account.Id;
                 }
             }
             catch (NameAlreadyExistsException ex)
@@ -108,11 +108,11 @@ namespace evsaNor.Repository.Repositories.AccountRepository
             }
         }
 
-        public void UpdateEntity(AccountEntity Account)
+        public void UpdateEntity(AccountEntity account)
         {
             try
             {
-                UpdateEntityBase<AccountEntity>(Account);
+                UpdateEntityBase<AccountEntity>(account);
             }
             catch (Exception ex)
             {

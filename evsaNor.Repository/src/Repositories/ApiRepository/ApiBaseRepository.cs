@@ -133,12 +133,12 @@ namespace evsaNor.Repository.Repositories.ApiRepository
             if (Client.IsRequestSuccess)
             {
                 //jeżeli konto się nie usunęło lub nie rozpoczęło procesu usuwania
-                var ret1 = await GetBaseDataFromApi<B2BGetAccountToUpdate>("GetUser/" + Guid.Empty.ToString()).ConfigureAwait(false);
-                if (ret1 == null)
+                var account = await GetBaseDataFromApi<B2BGetAccountToUpdate>("GetUser/" + Guid.Empty.ToString()).ConfigureAwait(false);
+                if (account == null)
                     return false;
                 // A successful login on an account being deleted throws instead of saving the
                 // credentials and token.
-                if (!ret1.DeleteRequest)
+                if (!account.DeleteRequest)
                 {
                     // login is trimmed here and when sent; a null login passes the ?. above but
                     // throws at this Trim.

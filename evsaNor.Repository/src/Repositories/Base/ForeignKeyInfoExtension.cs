@@ -29,16 +29,16 @@ namespace evsaNor.Repository.Repositories.Base
             // Every other type must also match familyDb.
             if (typeof(T) == typeof(AccountGroupEntity))
             {
-                var pq = DataAccess.Global.landavikConnection.Table<T>().FirstOrDefaultAsync(f => f.Id == parentId);
-                pq.Wait();
-                parentEntity = pq.Result;
+                var parentTask = DataAccess.Global.landavikConnection.Table<T>().FirstOrDefaultAsync(f => f.Id == parentId);
+                parentTask.Wait();
+                parentEntity = parentTask.Result;
 
             }
             else
             {
-                var pq = DataAccess.Global.landavikConnection.Table<T>().FirstOrDefaultAsync(f => f.Id == parentId && f.FamilyDb == familyDb);
-                pq.Wait();
-                parentEntity = pq.Result;
+                var parentTask = DataAccess.Global.landavikConnection.Table<T>().FirstOrDefaultAsync(f => f.Id == parentId && f.FamilyDb == familyDb);
+                parentTask.Wait();
+                parentEntity = parentTask.Result;
             }
             // Returns null when no parent row matches. Callers must handle that before using the
             // result.
@@ -60,30 +60,30 @@ namespace evsaNor.Repository.Repositories.Base
         /// </summary>
         public static Guid GetForeignKeyId<T>(this ForeignKeyInfo parent, Guid familyDb, bool bDelete) where T : class, INamedEntity, new()
         {
-            SQLite.AsyncTableQuery<T> pm = DataAccess.Global.landavikConnection.Table<T>();
+            SQLite.AsyncTableQuery<T> table = DataAccess.Global.landavikConnection.Table<T>();
             // An Id that is not a GUID becomes Guid.Empty, so a name-only reference goes on to
             // the name search.
             Guid parentId;
             Guid.TryParse(parent.Id, out parentId);
 
-            var par = pm.Where(f => f.Id == parentId);
-            var parr = par.ToListAsync();
-            parr.Wait();
+            var byIdQuery = table.Where(f => f.Id == parentId);
+            var byIdTask = byIdQuery.ToListAsync();
+            byIdTask.Wait();
 
             // The state and household filters run in memory on the rows matched by id.
-            var parres = parr.Result.Where(w=>((!bDelete && w.ObjectState != ObjectStateEnum.deleted) || bDelete) && w.FamilyDb == familyDb).FirstOrDefault();
+            var byIdMatch = byIdTask.Result.Where(w=>((!bDelete && w.ObjectState != ObjectStateEnum.deleted) || bDelete) && w.FamilyDb == familyDb).FirstOrDefault();
 
-            Guid result = parres?.Id ?? Guid.Empty;
+            Guid result = byIdMatch?.Id ?? Guid.Empty;
 
             if (result == Guid.Empty)
             {
                 // Search by Name
-                var pq = DataAccess.Global.landavikConnection.Table<T>().Where(x => ((!bDelete && x.ObjectState != ObjectStateEnum.deleted) || bDelete) && x.FamilyDb == familyDb).ToListAsync();
-                pq.Wait();
+                var allRowsTask = DataAccess.Global.landavikConnection.Table<T>().Where(x => ((!bDelete && x.ObjectState != ObjectStateEnum.deleted) || bDelete) && x.FamilyDb == familyDb).ToListAsync();
+                allRowsTask.Wait();
 
                 // Matching ignores case and outer spaces, so " Food " matches "FOOD". When several
                 // rows match, the first one returned wins. A null Name on either side throws.
-                result = pq.Result.FirstOrDefault(f => f.Name.ToUpper().Trim() == parent.Name.ToUpper().Trim())?.Id ?? Guid.Empty;
+                result = allRowsTask.Result.FirstOrDefault(f => f.Name.ToUpper().Trim() == parent.Name.ToUpper().Trim())?.Id ?? Guid.Empty;
             }
             return result;
         }
@@ -94,21 +94,21 @@ namespace evsaNor.Repository.Repositories.Base
         /// </summary>
         public static Guid GetGroupedForeignKeyId<T>(this ForeignKeyInfo parent, Guid familyDb, bool bDelete) where T : class, INamedGroupedEntity, new()
         {
-            SQLite.AsyncTableQuery<T> pm = DataAccess.Global.landavikConnection.Table<T>();
+            SQLite.AsyncTableQuery<T> table = DataAccess.Global.landavikConnection.Table<T>();
             var parentId = Guid.Parse(parent.Id);
-            var pq = pm.FirstOrDefaultAsync(f => f.Id == parentId && ((!bDelete && f.ObjectState != ObjectStateEnum.deleted) || bDelete) && f.FamilyDb == familyDb);
-            pq.Wait();
-            var parRes = pq.Result;
+            var byIdTask = table.FirstOrDefaultAsync(f => f.Id == parentId && ((!bDelete && f.ObjectState != ObjectStateEnum.deleted) || bDelete) && f.FamilyDb == familyDb);
+            byIdTask.Wait();
+            var parRes = byIdTask.Result;
 
             Guid result = parRes?.Id ?? Guid.Empty;
 
             if (result == Guid.Empty)
             {
                 // Search by Name, Group
-                var pq1 = DataAccess.Global.landavikConnection.Table<T>().Where(x => ((!bDelete && x.ObjectState != ObjectStateEnum.deleted) || bDelete) && x.FamilyDb == familyDb).ToListAsync();
-                pq1.Wait();
+                var allRowsTask = DataAccess.Global.landavikConnection.Table<T>().Where(x => ((!bDelete && x.ObjectState != ObjectStateEnum.deleted) || bDelete) && x.FamilyDb == familyDb).ToListAsync();
+                allRowsTask.Wait();
 
-                result = pq1.Result.FirstOrDefault(f => f.Name.ToUpper().Trim() == parent.Name.ToUpper().Trim() && f.GetGroup().ToUpper().Trim() == parent.Group.ToUpper().Trim())?.Id ?? Guid.Empty;
+                result = allRowsTask.Result.FirstOrDefault(f => f.Name.ToUpper().Trim() == parent.Name.ToUpper().Trim() && f.GetGroup().ToUpper().Trim() == parent.Group.ToUpper().Trim())?.Id ?? Guid.Empty;
             }
             return result;
         }

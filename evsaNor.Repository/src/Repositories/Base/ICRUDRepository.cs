@@ -15,7 +15,7 @@ namespace evsaNor.Repository.Repositories.Base
 
         TEntity GetEntityById(Guid id);
 
-        Guid AddEntity(TEntity Entity);
+        Guid AddEntity(TEntity entity);
 
         void UpdateEntity(TEntity entity);
 

@@ -401,7 +401,7 @@ namespace evsaNor.Repository.Repositories.Base
                 // The group is compared in memory, ignoring case and outer spaces, after the query
                 // has selected rows by exact name.
                 string entityGroup = entity.GetGroup().ToUpper().Trim();
-                Func<T, bool> wherep;
+                Func<T, bool> groupMatches;
 
                 if (CheckIfIgnoreFamilyDb(typeof(T)))
                 {
@@ -409,17 +409,17 @@ namespace evsaNor.Repository.Repositories.Base
                                 && ((!synchronization && w.ObjectState != ObjectStateEnum.deleted)
                                     || (synchronization && w.ObjectState == entity.ObjectState)));
 
-                    wherep = f => f.GetGroup().ToUpper().Trim() == entityGroup;
+                    groupMatches = f => f.GetGroup().ToUpper().Trim() == entityGroup;
 
                     if (IsSyncMode())
                     {
-                        existEntity = Connection4Sync.Table<T>().Where(pred).FirstOrDefault(wherep);
+                        existEntity = Connection4Sync.Table<T>().Where(pred).FirstOrDefault(groupMatches);
                     }
                     else
                     {
                         var task = Connection.Table<T>().Where(pred).ToListAsync();
                         task.Wait();
-                        existEntity = task.Result.FirstOrDefault(wherep);
+                        existEntity = task.Result.FirstOrDefault(groupMatches);
                     }
                 }
                 else
@@ -430,17 +430,17 @@ namespace evsaNor.Repository.Repositories.Base
                                     || (synchronization && w.ObjectState == entity.ObjectState))
                                 && w.FamilyDb == currentUserFamilyDb);
 
-                    wherep = f => f.GetGroup().ToUpper().Trim() == entityGroup;
+                    groupMatches = f => f.GetGroup().ToUpper().Trim() == entityGroup;
 
                     if (IsSyncMode())
                     {
-                        existEntity = Connection4Sync.Table<T>().Where(pred).FirstOrDefault(wherep);
+                        existEntity = Connection4Sync.Table<T>().Where(pred).FirstOrDefault(groupMatches);
                     }
                     else
                     {
                         var task = Connection.Table<T>().Where(pred).ToListAsync();
                         task.Wait();
-                        existEntity = task.Result.FirstOrDefault(wherep);
+                        existEntity = task.Result.FirstOrDefault(groupMatches);
                     }
                 }
 

@@ -157,9 +157,9 @@ namespace evsaNor.Repository.Repositories.BudgetRepository
         {
             // Counts rows in the BudgetElem table whose BudgetId is this budget. Any count above
             // zero means the budget has children.
-            var lstBudgLine = this.Connection.Table<BudgetElem>().CountAsync(x => x.BudgetId == idParent);
-            lstBudgLine.Wait();
-            return lstBudgLine.Result > 0;
+            var budgetLineCountTask = this.Connection.Table<BudgetElem>().CountAsync(x => x.BudgetId == idParent);
+            budgetLineCountTask.Wait();
+            return budgetLineCountTask.Result > 0;
         }
 
         #endregion

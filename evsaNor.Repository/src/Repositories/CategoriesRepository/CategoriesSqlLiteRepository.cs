@@ -32,12 +32,12 @@ namespace evsaNor.Repository.Repositories.CategoriesRepository
         /// <summary>
         /// The add entity.
         /// </summary>
-        /// <param name="Category">
+        /// <param name="category">
         /// The category.
         /// </param>
         /// <returns>
         /// A new identifier for Category </returns>
-        public Guid AddEntity(CategoryEntity Category)
+        public Guid AddEntity(CategoryEntity category)
         {
             // A duplicate name raises NameAlreadyExistsException, which is rethrown without
             // logging. Any other failure is logged before it is rethrown.
@@ -45,8 +45,8 @@ namespace evsaNor.Repository.Repositories.CategoriesRepository
             {
                 lock (_dbLock)
                 {
-                    this.AddEntityBase<CategoryEntity>(Category);
-                    return Category.Id;
+                    this.AddEntityBase<CategoryEntity>(category);
+                    return category.Id;
                 }
             }
             catch (NameAlreadyExistsException ex)
@@ -250,9 +250,9 @@ namespace evsaNor.Repository.Repositories.CategoriesRepository
         /// </summary>
         public override bool HasChildren(Guid idParent, bool bAny = false)
         {
-            var lstCat = this.Connection.Table<BudgetElemEntity>().Where(x => x.CategoryId == idParent).ToListAsync();
-            lstCat.Wait();
-            var bRet = lstCat.Result.Count > 0;
+            var budgetElemsTask = this.Connection.Table<BudgetElemEntity>().Where(x => x.CategoryId == idParent).ToListAsync();
+            budgetElemsTask.Wait();
+            var bRet = budgetElemsTask.Result.Count > 0;
 
             if (!bRet)
             {

@@ -31,12 +31,12 @@ namespace evsaNor.Repository.Repositories.ContractorsGroupsRepository
         /// <summary>
         /// The add entity.
         /// </summary>
-        /// <param name="ContractorsGroup">
+        /// <param name="contractorsGroup">
         /// The contractors group.
         /// </param>
         /// <returns>
         /// A new identifier for ContractorsGroup </returns>
-        public Guid AddEntity(ContractorGroupEntity ContractorsGroup)
+        public Guid AddEntity(ContractorGroupEntity contractorsGroup)
         {
             // A duplicate name raises NameAlreadyExistsException, which is rethrown without
             // logging; any other failure is logged and rethrown.
@@ -44,10 +44,10 @@ namespace evsaNor.Repository.Repositories.ContractorsGroupsRepository
             {
                 lock (_dbLock)
                 {
-                    this.AddEntityBase<ContractorGroupEntity>(ContractorsGroup);
+                    this.AddEntityBase<ContractorGroupEntity>(contractorsGroup);
                     // The Id is read after AddEntityBase returns, so callers get the identifier
                     // held on the entity once it has been stored.
-                    return ContractorsGroup.Id;
+                    return contractorsGroup.Id;
                 }
             }
             catch (NameAlreadyExistsException ex)
@@ -247,16 +247,16 @@ namespace evsaNor.Repository.Repositories.ContractorsGroupsRepository
         /// </summary>
         public override bool HasChildren(Guid idParent, bool bAny = false)
         {
-            var lstCat = this.Connection.Table<ContractorEntity>().Where(x => x.GroupId == idParent).ToListAsync();
+            var contractorsTask = this.Connection.Table<ContractorEntity>().Where(x => x.GroupId == idParent).ToListAsync();
             // The SQLite-net async query is blocked on here, so this method runs synchronously.
-            lstCat.Wait();
-            var bRet = lstCat.Result.Count > 0;
+            contractorsTask.Wait();
+            var bRet = contractorsTask.Result.Count > 0;
 
             if (bRet)
             {
                 using (var contractorRepository = new ContractorsSqlLiteRepository())
                 {
-                    bRet = lstCat.Result.Any(
+                    bRet = contractorsTask.Result.Any(
                         x =>
                             (!bAny && x.UpdatedBy != "System") || contractorRepository.HasChildren(x.Id, false));
                 }

@@ -15,13 +15,13 @@ namespace evsaNor.Repository.Repositories.ContractorsRepository {
 
         #region IContractorsRepository Implementation
 
-        public Guid AddEntity(ContractorEntity Contractor) {
+        public Guid AddEntity(ContractorEntity contractor) {
             try {
                 lock (_dbLock) {
                     // Generica metoda dodajaca
-                    AddEntityBase<ContractorEntity>(Contractor);
+                    AddEntityBase<ContractorEntity>(contractor);
 
-                    return Contractor.Id;
+                    return contractor.Id;
                 }
             } catch(NameAlreadyExistsException ex) {
                 throw ex;
@@ -162,24 +162,24 @@ namespace evsaNor.Repository.Repositories.ContractorsRepository {
         #region Metoda converujaca z ContractorEntity do Contractor
 
         protected override Contractor ToSynchConvert(ContractorEntity recMobile) {
-            Contractor contractorEntity = base.ToSynchConvert(recMobile);
-            contractorEntity.Active = recMobile.Active > 0;
-            contractorEntity.ParentGroup = recMobile.GroupId.GetForeignKeyInfo<ContractorGroupEntity>(GetCurrentFamilyDb());
-            contractorEntity.Name = recMobile.Name;
-            contractorEntity.AccountNumber = recMobile.AccountNumber;
-            contractorEntity.BirdthYear = recMobile.BirdthYear;
-            contractorEntity.Description = recMobile.Comments;
+            Contractor contractorSynch = base.ToSynchConvert(recMobile);
+            contractorSynch.Active = recMobile.Active > 0;
+            contractorSynch.ParentGroup = recMobile.GroupId.GetForeignKeyInfo<ContractorGroupEntity>(GetCurrentFamilyDb());
+            contractorSynch.Name = recMobile.Name;
+            contractorSynch.AccountNumber = recMobile.AccountNumber;
+            contractorSynch.BirdthYear = recMobile.BirdthYear;
+            contractorSynch.Description = recMobile.Comments;
             // A null subcategory yields null category info on the synchronisation record.
-            contractorEntity.CategoryInfo = recMobile.SubCategoryId?.GetForeignKeyInfo<SubCategoryEntity>(GetCurrentFamilyDb());
-            contractorEntity.Gender = recMobile.Gender;
-            contractorEntity.Receiver = recMobile.Customer > 0;
-            contractorEntity.Supplier = recMobile.Supplier > 0;
-            contractorEntity.CategoryStat = recMobile.CategoryStat;
-            contractorEntity.Latitude = recMobile.Latitude;
-            contractorEntity.Longitude = recMobile.Longitude;
-			contractorEntity.PlaceId = recMobile.PlaceId;
-			contractorEntity.PlaceJson = recMobile.PlaceJson;
-            return contractorEntity;
+            contractorSynch.CategoryInfo = recMobile.SubCategoryId?.GetForeignKeyInfo<SubCategoryEntity>(GetCurrentFamilyDb());
+            contractorSynch.Gender = recMobile.Gender;
+            contractorSynch.Receiver = recMobile.Customer > 0;
+            contractorSynch.Supplier = recMobile.Supplier > 0;
+            contractorSynch.CategoryStat = recMobile.CategoryStat;
+            contractorSynch.Latitude = recMobile.Latitude;
+            contractorSynch.Longitude = recMobile.Longitude;
+			contractorSynch.PlaceId = recMobile.PlaceId;
+			contractorSynch.PlaceJson = recMobile.PlaceJson;
+            return contractorSynch;
         }
         #endregion
 
@@ -189,8 +189,8 @@ namespace evsaNor.Repository.Repositories.ContractorsRepository {
         /// </summary>
         public override bool HasChildren(Guid idParent, bool bAny = false)
         {
-            List<AccountEntity> AccountChildren = Connection.Table<AccountEntity>().Where(x => x.ContractorId == idParent).ToListAsync().Result;
-            bool result = AccountChildren.Count > 0;
+            List<AccountEntity> accountChildren = Connection.Table<AccountEntity>().Where(x => x.ContractorId == idParent).ToListAsync().Result;
+            bool result = accountChildren.Count > 0;
 
             if (result)
             {
@@ -198,7 +198,7 @@ namespace evsaNor.Repository.Repositories.ContractorsRepository {
                 {
                     // With bAny false, an account not updated by "System" counts at once;
                     // otherwise only accounts with their own children count.
-                    result = AccountChildren.Any(x => (!bAny && x.UpdatedBy != "System") || accountRepository.HasChildren(x.Id));
+                    result = accountChildren.Any(x => (!bAny && x.UpdatedBy != "System") || accountRepository.HasChildren(x.Id));
                 }
             }
 

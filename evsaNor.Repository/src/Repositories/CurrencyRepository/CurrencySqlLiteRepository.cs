@@ -52,7 +52,7 @@ namespace evsaNor.Repository.Repositories.CurrencyRepository
 
 
 
-        public Guid AddEntity(CurrencyEntity Currency)
+        public Guid AddEntity(CurrencyEntity currency)
         {
             try
             {
@@ -61,9 +61,9 @@ namespace evsaNor.Repository.Repositories.CurrencyRepository
 
 
                     // Generica metoda dodajaca
-                    AddEntityBase<CurrencyEntity>(Currency);
+                    AddEntityBase<CurrencyEntity>(currency);
 
-                    return Currency.Id;
+                    return currency.Id;
                 }
             }
             catch(NameAlreadyExistsException ex)
@@ -121,12 +121,12 @@ namespace evsaNor.Repository.Repositories.CurrencyRepository
             }
         }
 
-        public void UpdateEntity(CurrencyEntity Currency)
+        public void UpdateEntity(CurrencyEntity currency)
         {
             try
             {
                 // Generica metoda update
-                UpdateEntityBase<CurrencyEntity>(Currency);
+                UpdateEntityBase<CurrencyEntity>(currency);
             }
             catch (Exception ex)
             {
@@ -192,14 +192,14 @@ namespace evsaNor.Repository.Repositories.CurrencyRepository
 
         protected override CurrencyDb ToSynchConvert(CurrencyEntity recMobile)
         {
-            CurrencyDb currencyEntity = base.ToSynchConvert(recMobile);
-            currencyEntity.NameLong = recMobile.NameLong;
-            currencyEntity.Name = recMobile.Name;
-            currencyEntity.RateOfExchange = recMobile.ExchangeRate;
-            currencyEntity.DateROE = recMobile.ExchangeRateDate;
-            currencyEntity.LangId = recMobile.LangId;
-            currencyEntity.Order = recMobile.Order;
-            return currencyEntity;
+            CurrencyDb currencySynch = base.ToSynchConvert(recMobile);
+            currencySynch.NameLong = recMobile.NameLong;
+            currencySynch.Name = recMobile.Name;
+            currencySynch.RateOfExchange = recMobile.ExchangeRate;
+            currencySynch.DateROE = recMobile.ExchangeRateDate;
+            currencySynch.LangId = recMobile.LangId;
+            currencySynch.Order = recMobile.Order;
+            return currencySynch;
         }
 
         #endregion
@@ -211,8 +211,8 @@ namespace evsaNor.Repository.Repositories.CurrencyRepository
         /// </summary>
         public override bool HasChildren(Guid idParent, bool bAny = false)
         {
-            List<AccountEntity> AccountChildren = Connection.Table<AccountEntity>().Where(x => x.CurrencyId == idParent).ToListAsync().Result;
-            bool result = AccountChildren.Count > 0;
+            List<AccountEntity> accountChildren = Connection.Table<AccountEntity>().Where(x => x.CurrencyId == idParent).ToListAsync().Result;
+            bool result = accountChildren.Count > 0;
 
             if (result)
             {
@@ -220,7 +220,7 @@ namespace evsaNor.Repository.Repositories.CurrencyRepository
                 {
                     // With bAny false, any account not updated by "System" is enough; otherwise
                     // the decision falls to the account's own HasChildren.
-                    result = AccountChildren.Any(x => (!bAny && x.UpdatedBy != "System") || accountRepository.HasChildren(x.Id));
+                    result = accountChildren.Any(x => (!bAny && x.UpdatedBy != "System") || accountRepository.HasChildren(x.Id));
                 }
             }
 

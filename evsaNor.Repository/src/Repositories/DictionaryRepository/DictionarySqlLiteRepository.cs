@@ -130,19 +130,19 @@ namespace evsaNor.Repository.Repositories.DictionaryRepository {
         #region Metoda converujaca z DictionaryEntity do Dictionary
 
         protected override Dictionary ToSynchConvert(DictionaryEntity recMobile) {
-            Dictionary dictionaryEntity = base.ToSynchConvert(recMobile);
-            dictionaryEntity.ParentGroup = recMobile.GroupId.GetForeignKeyInfo();
+            Dictionary dictionarySynch = base.ToSynchConvert(recMobile);
+            dictionarySynch.ParentGroup = recMobile.GroupId.GetForeignKeyInfo();
             // Any non-zero byte counts as active here, while GetEntities filters on exactly 1.
-            dictionaryEntity.Active = recMobile.Active > 0;
-            dictionaryEntity.Description = recMobile.Description;
-            dictionaryEntity.Order = recMobile.Order;
-            dictionaryEntity.Value = recMobile.Name;
-            dictionaryEntity.Deflaut = recMobile.DefaultVal;
-            dictionaryEntity.Name = recMobile.ShortName;
-            dictionaryEntity.ForeColor = recMobile.ForeColor;
-            dictionaryEntity.BackColor = recMobile.BackColor;
+            dictionarySynch.Active = recMobile.Active > 0;
+            dictionarySynch.Description = recMobile.Description;
+            dictionarySynch.Order = recMobile.Order;
+            dictionarySynch.Value = recMobile.Name;
+            dictionarySynch.Deflaut = recMobile.DefaultVal;
+            dictionarySynch.Name = recMobile.ShortName;
+            dictionarySynch.ForeColor = recMobile.ForeColor;
+            dictionarySynch.BackColor = recMobile.BackColor;
 
-            return dictionaryEntity;
+            return dictionarySynch;
         }
         #endregion
 

@@ -152,18 +152,18 @@ namespace evsaNor.Repository.Repositories.GoalRepository
         /// </summary>
         public override bool HasChildren(Guid idParent, bool bAny = false)
         {
-            var res = this.Connection.Table<BudgetElemEntity>().CountAsync(x => x.GoalId == idParent);
-            res.Wait();
-            bool b_ok = (res.Result > 0);
+            var budgetElemCountTask = this.Connection.Table<BudgetElemEntity>().CountAsync(x => x.GoalId == idParent);
+            budgetElemCountTask.Wait();
+            bool hasChildren = (budgetElemCountTask.Result > 0);
 
             // The payment table is queried only when no budget element was found.
-            if (!(b_ok))
+            if (!(hasChildren))
             {
-                var res2 = this.Connection.Table<GoalPaymentEntity>().CountAsync(x => x.GoalId == idParent);
-                res2.Wait();
-                b_ok = (res2.Result > 0);
+                var paymentCountTask = this.Connection.Table<GoalPaymentEntity>().CountAsync(x => x.GoalId == idParent);
+                paymentCountTask.Wait();
+                hasChildren = (paymentCountTask.Result > 0);
             }
-            return (b_ok);
+            return (hasChildren);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace evsaNor.Repository.Repositories.GoalRepository
             throw new NotSupportedException();
         }
 
-        Guid ICRUDRepository<GoalEntity>.AddEntity(GoalEntity Entity)
+        Guid ICRUDRepository<GoalEntity>.AddEntity(GoalEntity entity)
         {
             throw new NotSupportedException();
         }

@@ -24,14 +24,14 @@ namespace evsaNor.Repository.Repositories.MarkerElemsRepository
         /// The insert runs under the shared database lock, so the returned Id is the one the base
         /// insert left on the entity.
         /// </summary>
-        public Guid AddEntity(MarkerElemEntity MarkerElem)
+        public Guid AddEntity(MarkerElemEntity markerElem)
         {
             try
             {
                 lock (_dbLock)
                 {
-                    base.AddEntityBase(MarkerElem, false);
-                    return MarkerElem.Id;
+                    base.AddEntityBase(markerElem, false);
+                    return markerElem.Id;
                 }
             }
             catch (Exception ex)
@@ -136,15 +136,15 @@ namespace evsaNor.Repository.Repositories.MarkerElemsRepository
         {
             try
             {
-                var connWithTransactions = Connection.Table<TransactionMarkerElemLinkEntity>().Where(w => w.MarkerElemId == idMarkerElem).ToListAsync();
+                var linksTask = Connection.Table<TransactionMarkerElemLinkEntity>().Where(w => w.MarkerElemId == idMarkerElem).ToListAsync();
                 // Blocks on the async query; calling this from a context that the query needs to
                 // resume on could deadlock.
-                connWithTransactions.Wait();
+                linksTask.Wait();
 
-                foreach (var cwt in connWithTransactions.Result)
+                foreach (var link in linksTask.Result)
                 {
 
-                    base.DeleteEntiyBase<TransactionMarkerElemLinkEntity>(cwt.Id, false);
+                    base.DeleteEntiyBase<TransactionMarkerElemLinkEntity>(link.Id, false);
                 }
             }
             catch (Exception ex)

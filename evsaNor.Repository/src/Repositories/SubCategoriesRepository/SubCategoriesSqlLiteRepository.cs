@@ -32,14 +32,14 @@ namespace evsaNor.Repository.Repositories.SubCategoriesRepository
 
 
 
-        public Guid AddEntity(SubCategoryEntity SubCategory)
+        public Guid AddEntity(SubCategoryEntity subCategory)
         {
             try
             {
                 lock (SQLiteBaseRepository._dbLock)
                 {
-                    this.AddEntityBase<SubCategoryEntity>(SubCategory);
-                    return SubCategory.Id;
+                    this.AddEntityBase<SubCategoryEntity>(subCategory);
+                    return subCategory.Id;
                 }
             }
             catch (NameAlreadyExistsException ex)
@@ -136,9 +136,9 @@ namespace evsaNor.Repository.Repositories.SubCategoriesRepository
                 var arrTransactions = transactionsSqlLiteRepository.GetTransactions(new GetTransactionsCriteria { SubCategoryId = id });
 
                 var contractorsSqlLiteRepository = new ContractorsSqlLiteRepository();
-                var arrContractorspods = contractorsSqlLiteRepository.GetEntities(new GetContractorsCriteria { SubCategoryId = id });
+                var contractors = contractorsSqlLiteRepository.GetEntities(new GetContractorsCriteria { SubCategoryId = id });
 
-                return !arrTransactions.Any() && !arrContractorspods.Any();
+                return !arrTransactions.Any() && !contractors.Any();
             }
             catch (Exception ex)
             {

@@ -47,13 +47,13 @@ namespace evsaNor.Repository.Repositories.TransactionsRepository
             ret.IdTransaction = recMobile.TransactionId;
 
                 // Looks up both ends of the link to decide whether it is still worth sending.
-                var tmp = Connection.FindAsync<TransactionEntity>(ret.IdTransaction);
-                tmp.Wait();
-                TransactionEntity mobTran = tmp.Result;
+                var transactionTask = Connection.FindAsync<TransactionEntity>(ret.IdTransaction);
+                transactionTask.Wait();
+                TransactionEntity mobTran = transactionTask.Result;
 
-                var tmp1 = Connection.FindAsync<MarkerElemEntity>(ret.MarkElemInfo?.Id);
-                tmp1.Wait();
-                MarkerElemEntity mobMarkElem = tmp1.Result;
+                var markerElemTask = Connection.FindAsync<MarkerElemEntity>(ret.MarkElemInfo?.Id);
+                markerElemTask.Wait();
+                MarkerElemEntity mobMarkElem = markerElemTask.Result;
                 if ((mobTran == null) || (mobTran.ObjectState == Types.ObjectStateEnum.deleted)
                     || (mobMarkElem == null) || (mobMarkElem.ObjectState == Types.ObjectStateEnum.deleted))
                 {

@@ -186,14 +186,14 @@ namespace evsaNor.Repository.Repositories.UserRepository
             bool ret = false;
 
              //sprawdź wykorzystanie w projektach
-            var tmp = Connection.Table<ProjectEntity>().CountAsync(x => x.UserId == idParent);
-            tmp.Wait();
-            ret = tmp.Result > 0;
+            var projectCountTask = Connection.Table<ProjectEntity>().CountAsync(x => x.UserId == idParent);
+            projectCountTask.Wait();
+            ret = projectCountTask.Result > 0;
             if (!ret) //i w kontach
             {
-                var tmp1 = Connection.Table<AccountEntity>().CountAsync(x => x.UserId == idParent);
-                tmp1.Wait();
-                ret = tmp1.Result > 0;
+                var accountCountTask = Connection.Table<AccountEntity>().CountAsync(x => x.UserId == idParent);
+                accountCountTask.Wait();
+                ret = accountCountTask.Result > 0;
             }
 
             return ret;

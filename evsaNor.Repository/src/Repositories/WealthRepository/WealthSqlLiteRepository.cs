@@ -184,10 +184,10 @@ namespace evsaNor.Repository.Repositories.WealthRepository
         public override bool HasChildren(Guid idParent, bool bAny = false)
         {
             //sprawdź wykorzystanie w transakcjach
-            var tmp = Connection.Table<TransactionEntity>().CountAsync(x => x.IdWealth == idParent);
-            tmp.Wait();
+            var transactionCountTask = Connection.Table<TransactionEntity>().CountAsync(x => x.IdWealth == idParent);
+            transactionCountTask.Wait();
 
-            return tmp.Result > 0;
+            return transactionCountTask.Result > 0;
         }
         /// <summary>
         /// Repoints the transaction foreign-key column from the old wealth id to the new one, so

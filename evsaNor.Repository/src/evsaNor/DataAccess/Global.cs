@@ -35,19 +35,19 @@ namespace evsaNor.DataAccess
         public static Boolean CheckVersion(string verFile, string verApp)
         {
             var bResult = true;
-            var ftmpStr = verFile.Split('.');
-            var appStr = verApp.Split('.');
-            var loopTo = Math.Min(ftmpStr.Count(), appStr.Count());
+            var fileParts = verFile.Split('.');
+            var appParts = verApp.Split('.');
+            var loopTo = Math.Min(fileParts.Count(), appParts.Count());
             for (int j = 0; j < loopTo; j++)
             {
-                var ftmp = Convert.ToInt32(ftmpStr[j]);
-                var App = Convert.ToInt32(appStr[j]);
-                if (ftmp < App)
+                var filePart = Convert.ToInt32(fileParts[j]);
+                var appPart = Convert.ToInt32(appParts[j]);
+                if (filePart < appPart)
                 {
                     break;
                 }
 
-                if (ftmp > App)
+                if (filePart > appPart)
                 {
                     bResult = false;
                     break;
