@@ -137,7 +137,7 @@ namespace landavik.Common.Managers.DataManagers
             try
             {
                 var actDllVersion = Global.GetDllVersion();
-                var lastUpdDBVersion = (string)paramManager.GetParamString(ParamRepository.eParam.ProgramVerName);
+                var lastUpdDBVersion = paramManager.GetParamString(ParamRepository.eParam.ProgramVerName);
                 // A missing stored version is treated as the oldest one, so every upgrade step
                 // runs.
                 if (string.IsNullOrEmpty(lastUpdDBVersion))

@@ -49,9 +49,7 @@ namespace landavik.Common.Managers.DataManagers
 
         public bool CheckPermission(Guid userId)
         {
-            bool ret = true;
-
-            return ret;
+            return true;
         }
         #region "Normal stuff"
 
@@ -215,10 +213,9 @@ namespace landavik.Common.Managers.DataManagers
 
                     var fill = Global.landavikConnection.Table<ParamEntity>().Where(w => (w.Created > dtLastSynch || w.Updated > dtLastSynch) && w.FamilyDb == CurrentFamilyDbId).ToListAsync();
                     fill.Wait();
-                    List<ParamEntity> localParams2family = fill.Result;
                     // The caller's list is replaced only inside this method; Fill keeps its own
                     // list for later parameters.
-                    paramList = localParams2family;
+                    paramList = fill.Result;
                 }
             }
             item = paramList.FirstOrDefault(x => x.Param == (int)param);

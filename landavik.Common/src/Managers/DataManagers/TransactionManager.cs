@@ -442,9 +442,8 @@ namespace landavik.Common.Managers.DataManagers
                 var transFromDb = Connection.Table<TransactionEntity>().FirstOrDefaultAsync(x => x.FamilyDb == idDB && x.ObjectState != ObjectState.Deleted).Result;
                 isEmpty = transFromDb == null;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var message = ex.Message;
             }
 
             return isEmpty;

@@ -119,7 +119,6 @@ namespace landavik.Common.Managers.SynchronizationManager
                     //----------------------------------------------------
                     //Marcando estatus de syncro en progreso
                     //----------------------------------------------------
-                    succeeded = false;
                     SyncStatus status = SyncStatus.Failed;
 
                     if (!DoInBackground)

@@ -70,7 +70,6 @@ namespace landavik.Common.Managers.SynchronizationManager
                     if (dataToSynchronize == null)
                         return false;
 
-                    var dd = this.Connection;
                     // Sync rows and the account balance recalculation run in one transaction with
                     // a one-minute busy timeout. Errors inside are rolled back, logged and
                     // rethrown, so the method reports the save error.

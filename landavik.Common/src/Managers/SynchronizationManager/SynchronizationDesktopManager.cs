@@ -1,7 +1,6 @@
 using System;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using Newtonsoft.Json;
 
 using evsaNor.Sync.Communication;
 using evsaNor.Sync.Types;
@@ -151,7 +150,6 @@ namespace landavik.Common.Managers.SynchronizationManager
                 {
                     try
                     {
-                        int sz = JsonConvert.SerializeObject(container).Length;
                         chanel.PushData(container);
                         SyncStatus st = await GetSynchronizationStatus();
                         if (st == SyncStatus.SynchInProgres || st == SyncStatus.DocumentFailed)
@@ -166,10 +164,8 @@ namespace landavik.Common.Managers.SynchronizationManager
                         this.synchronizationStatus = SyncStatus.Failed;
                         sAsyncErr = evsaNor.Sync.GlobalResource.Sync_Error_SendDoc;
                     }
-                    catch(Exception ex)
+                    catch(Exception)
                     {
-                        string str = ex.Message;
-
                         this.synchronizationStatus = SyncStatus.Failed;
                         sAsyncErr = evsaNor.Sync.GlobalResource.Sync_Error_FailedSendData;
                     }

@@ -258,7 +258,7 @@ namespace landavik.Common.Managers.UsersApiManager
             try
             {
                 // The server's bool reply is ignored; true only means the call did not throw.
-                var response = await PostDataToApi<bool>("DeleteFamilyDbsMobile", id);
+                await PostDataToApi<bool>("DeleteFamilyDbsMobile", id);
                 return true;
             }
             catch (Exception ex)
