@@ -21,9 +21,7 @@ namespace landavik.Mobile.ExtensionMethods
             }
 
             // Resource names are resolved in this assembly.
-            var imageSource = ImageSource.FromResource("landavik.Mobile.Resources." + Source, typeof(ImageResourceExtension).GetTypeInfo().Assembly);
-
-            return imageSource;
+            return ImageSource.FromResource("landavik.Mobile.Resources." + Source, typeof(ImageResourceExtension).GetTypeInfo().Assembly);
         }
     }
 }

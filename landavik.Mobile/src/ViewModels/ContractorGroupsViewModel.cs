@@ -27,11 +27,9 @@ namespace landavik.Mobile.ViewModels
             // no value, is passed on unchanged.
             if (parameters.TryGetValue("Entity", out object val))
             {
-                if (val is ContractorsGroup)
+                if (val is ContractorsGroup group)
                 {
-                    ContractorsGroup backed = val as ContractorsGroup;
-                    ContractorGroupEntity newval = new ContractorGroupEntity((ContractorGroupEntity)backed);
-                    parameters["Entity"] = newval;
+                    parameters["Entity"] = new ContractorGroupEntity(group);
                 }
             }
 

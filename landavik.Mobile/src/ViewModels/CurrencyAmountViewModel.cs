@@ -302,10 +302,8 @@ namespace landavik.Mobile.ViewModels
                 IsBusy = true;
                 // Requests the bank rate and replaces any rate the user typed. A result of 0 is
                 // treated as a failure and reset to 1 after the popup is closed.
-                var exchangeRate = await AFContainer.CurrencyManager.GetBankExchangeRate(_primaryCurrency.Id,
+                ExchangeRate = await AFContainer.CurrencyManager.GetBankExchangeRate(_primaryCurrency.Id,
                     _targetCurrencyId);
-
-                ExchangeRate = exchangeRate;
 
                 if (ExchangeRate == 0.0m)
                 {

@@ -449,8 +449,7 @@ namespace landavik.Mobile.ViewModels
         public ICommand CurrencyTapCommand =>
             currencyTapCommand ?? (currencyTapCommand = new Command(async () =>
             {
-                var _repoTrans = AFContainer.TransactionManager;
-                if (_repoTrans.IsEmptyTable())
+                if (AFContainer.TransactionManager.IsEmptyTable())
                 {
                     var page = new CurrencySelectionPage();
                     await NavigationPushAsync(page);

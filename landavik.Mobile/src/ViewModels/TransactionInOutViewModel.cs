@@ -373,10 +373,10 @@ namespace landavik.Mobile.ViewModels
             _entity.Warranty = Warranty;
             _entity.Return = Return;
             _entity.Comments = Comments;
-            _entity.IdSubCategory = ((SubCategoryEntity)SubCategory)?.Id;
+            _entity.IdSubCategory = SubCategory?.Id;
             _entity.IdContractor = Contractor?.Id;
-            _entity.IdAccountHas = ((AccountEntity)AccountHas)?.Id;
-            _entity.IdAccountOwed = ((AccountEntity)AccountOwed)?.Id;
+            _entity.IdAccountHas = AccountHas?.Id;
+            _entity.IdAccountOwed = AccountOwed?.Id;
             SetTransactionAmount(Amount);
             SetTransactionAmountCurrency(AmountCurrency);
             _entity.Places = JsonConvert.SerializeObject(_places);
@@ -416,15 +416,15 @@ namespace landavik.Mobile.ViewModels
                 SaveData();
 
                 Transaction transaction = new Transaction(_entity
-                    , ((AccountEntity)AccountOwed)?.Name
+                    , AccountOwed?.Name
                     , AccountOwed?.AccountGroup?.Name
-                    , ((AccountEntity)AccountHas)?.Name
+                    , AccountHas?.Name
                     , AccountHas?.AccountGroup?.Name
                     , ((SubCategoryEntity)SubCategory)?.CategoryName
                     , SubCategory?.Category?.CatColor
-                    , ((SubCategoryEntity)SubCategory)?.Name
-                    , ((SubCategoryEntity)SubCategory)?.SubcatColor
-                    , ((ContractorEntity)Contractor)?.Name
+                    , SubCategory?.Name
+                    , SubCategory?.SubcatColor
+                    , Contractor?.Name
                     , Contractor?.GetGroup()
                     , GetMarkerNames()
                     , GetAccount()?.Currency?.Name
@@ -945,19 +945,18 @@ namespace landavik.Mobile.ViewModels
                         parameters.Add("TargetCurrencyId", GetAccountCurrency()?.Id);
                         parameters.Add("TargetCurrencyCode", GetAccountCurrency()?.Name);
 
-                        var initParam = parameters;
                         // param must not be null; any value other than "Primary" opens the page
                         // from the account currency.
                         if(param.ToString() == "Primary")
                         {
-                            initParam["OpenedFrom"] = CurrencyAmountOpenedFromEnum.FromPrimaryCurrency.ToString();
+                            parameters["OpenedFrom"] = CurrencyAmountOpenedFromEnum.FromPrimaryCurrency.ToString();
                         }
                         else
                         {
-                            initParam["OpenedFrom"] = CurrencyAmountOpenedFromEnum.FromAccountCurrency.ToString();
+                            parameters["OpenedFrom"] = CurrencyAmountOpenedFromEnum.FromAccountCurrency.ToString();
                         }
 
-                        CurrencyAmountPrimaryPage page = new CurrencyAmountPrimaryPage(initParam);
+                        CurrencyAmountPrimaryPage page = new CurrencyAmountPrimaryPage(parameters);
                         page.SaveAmountCurrency += Page_SaveAmountCurrency;
                         await NavigationPushModalAsync(new NavigationPage(page));
                     });

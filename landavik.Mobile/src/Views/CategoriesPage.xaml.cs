@@ -18,7 +18,7 @@ namespace landavik.Mobile.Views
         {
             InitializeComponent ();
 
-            _vm = (CategoriesViewModel)BaseViewModel.CreateBaseViewModel<CategoriesViewModel>(this, null);
+            _vm = BaseViewModel.CreateBaseViewModel<CategoriesViewModel>(this, null);
         }
 
         protected override async void OnAppearing()

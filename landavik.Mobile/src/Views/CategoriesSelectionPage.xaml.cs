@@ -61,7 +61,7 @@ namespace landavik.Mobile.Views
 
             // The page closes after every tap, even when the tapped item is not a Category, and
             // only after the callback has already received the selection.
-            var page = await Navigation.PopAsync();
+            await Navigation.PopAsync();
         }
     }
 }

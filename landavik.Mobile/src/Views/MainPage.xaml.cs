@@ -329,8 +329,6 @@ namespace landavik.Mobile.Views
 
         public async Task<bool> RunSynchronization(MenuItemType idPage)
         {
-            bool bRet = false;
-
             SynchronizationBaseManager managerSynch;
             if (idPage == MenuItemType.SyncCloud)
             {
@@ -343,9 +341,7 @@ namespace landavik.Mobile.Views
                 managerSynch = new SynchronizationDesktopManager();
             }
 
-            bRet = await managerSynch.SynchronizeData().ConfigureAwait(true);
-
-            return bRet;
+            return await managerSynch.SynchronizeData().ConfigureAwait(true);
         }
 
         private void OnMakeSynch(object oSynch)

@@ -69,7 +69,7 @@ namespace landavik.Mobile.Views
         {
             // The form gets a new TransactionEntity built from the item, so editing it does not
             // alter the listed object until OnTransSaved reports the save.
-            var prms = new InitParamBundle("Entity", new evsaNor.Repository.Entities.TransactionEntity((evsaNor.Repository.Entities.TransactionEntity)itemToEdit));
+            var prms = new InitParamBundle("Entity", new evsaNor.Repository.Entities.TransactionEntity(itemToEdit));
             Page vFormPage;
             // Every operation type except t_BetweenAccount opens the income/expense form; only
             // that type opens the between-accounts form.

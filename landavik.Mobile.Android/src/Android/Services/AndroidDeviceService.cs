@@ -18,11 +18,9 @@ namespace landavik.Mobile.Android.Services
 
         public string GetDevIdent()
         {
-            string androidId;
             // Reads the platform's per-device identifier through the application-wide content
             // resolver, so no activity is needed.
-            androidId = Settings.Secure.GetString(global::Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
-            return androidId;
+            return Settings.Secure.GetString(global::Android.App.Application.Context.ContentResolver, Settings.Secure.AndroidId);
         }
 
         public string GetDevOsIdent()

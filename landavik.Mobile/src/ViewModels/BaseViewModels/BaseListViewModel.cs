@@ -109,9 +109,9 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
         public ObservableCollection<TModel> EntitiesList { get; set; }
 
         /// <summary>
-        /// Flat view for the tree control. Every entity is marked as top level, which requires
-        /// TModel to implement IF4FTreeViewItem or the cast fails. The collection is rebuilt on
-        /// every read.
+        /// Flat view for the tree control. Every entity is marked as top level; TModel is an
+        /// IEntityModel, so it is always an IF4FTreeViewItem. The collection is rebuilt on every
+        /// read.
         /// </summary>
         public ObservableCollection<IF4FTreeViewItem> EntitiesList4Tree
         {
@@ -122,8 +122,8 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
                 {
                     foreach (TModel itm in EntitiesList)
                     {
-                        ((IF4FTreeViewItem)itm).Level = TreeLevel.Level1;
-                        items.Add((IF4FTreeViewItem)itm);
+                        itm.Level = TreeLevel.Level1;
+                        items.Add(itm);
                     }
                 }
 

@@ -207,7 +207,7 @@ namespace landavik.Mobile.ViewModels.BaseViewModels
                             {
                                 foreach (TChildModel p in itm)
                                 {
-                                    items.Add((IF4FTreeViewItem)p);
+                                    items.Add(p);
                                 }
                             }
                         }
