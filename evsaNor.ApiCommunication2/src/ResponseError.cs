@@ -25,11 +25,10 @@ namespace evsaNor.ApiCommunication2
         /// </summary>
         private static string NormalizeMessage(string errorMessage)
         {
-            string m = errorMessage
+            return errorMessage
                         .Replace("{", string.Empty)
                         .Replace("}", string.Empty)
                         .Replace("\"", string.Empty);
-            return m;
         }
 
         /// <summary>
@@ -56,9 +55,8 @@ namespace evsaNor.ApiCommunication2
         /// </summary>
         private static string FindErrorMessage(string errorMessage)
         {
-            string m = NormalizeMessage(errorMessage);
             string res = string.Empty;
-            string[] parameters = m
+            string[] parameters = NormalizeMessage(errorMessage)
                                     .Split(',');
             if (parameters.Length > 1)
             {
@@ -120,7 +118,7 @@ namespace evsaNor.ApiCommunication2
         /// </summary>
         public static ResponseError SetError(string errorMessage, HttpStatusCode errorCode)
         {
-            errorMessage = errorMessage.ToString().Trim('\\', '"');
+            errorMessage = errorMessage.Trim('\\', '"');
             LANDAVIKApplicationException ex = Deserialize(errorMessage);
             if (ex == null
                 && errorCode == HttpStatusCode.Unauthorized)

@@ -31,8 +31,7 @@ namespace evsaNor.ApiCommunication2
         /// </summary>
         public async Task<JobQueueContext> GetJobContext(Guid jobId)
         {
-            JobQueueContext jobContext = await PostAsync<JobQueueContext>($"jobs/{jobId}", null).ConfigureAwait(false);
-            return jobContext;
+            return await PostAsync<JobQueueContext>($"jobs/{jobId}", null).ConfigureAwait(false);
         }
 
         public async Task<TaskStatus> GetJobStatus(Guid jobId)
@@ -45,8 +44,7 @@ namespace evsaNor.ApiCommunication2
         public async Task<T> GetJobResult<T>(Guid jobId)
         {
             // The backslash separator is converted to a slash when the relative Uri is resolved.
-            T res = await GetAsync<T>($"jobresult\\{jobId}").ConfigureAwait(false);
-            return res;
+            return await GetAsync<T>($"jobresult\\{jobId}").ConfigureAwait(false);
         }
 
         /// <summary>

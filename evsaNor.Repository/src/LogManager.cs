@@ -87,9 +87,7 @@ namespace evsaNor.Repository
         /// </summary>
         protected static LogSqlLiteRepository GetLocalLogRepository()
         {
-            var rep = new LogSqlLiteRepository();
-
-            return rep;
+            return new LogSqlLiteRepository();
         }
         #endregion
     }

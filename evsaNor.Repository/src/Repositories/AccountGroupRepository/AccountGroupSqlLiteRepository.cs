@@ -71,9 +71,7 @@ namespace evsaNor.Repository.Repositories.AccountGroupRepository
             {
                 lock (_dbLock)
                 {
-                    var names = this.GetEntityList<AccountGroupEntity>().Where(w => !activeOnly || w.Active == 1);
-
-                    return names.ToList();
+                    return this.GetEntityList<AccountGroupEntity>().Where(w => !activeOnly || w.Active == 1).ToList();
                 }
             }
             catch (Exception e)
@@ -89,9 +87,7 @@ namespace evsaNor.Repository.Repositories.AccountGroupRepository
             {
                 lock (_dbLock)
                 {
-                    var item = this.GetEntityByIdBase<AccountGroupEntity>(idAccountGroup);
-
-                    return item;
+                    return this.GetEntityByIdBase<AccountGroupEntity>(idAccountGroup);
                 }
             }
             catch (Exception e)

@@ -148,7 +148,7 @@ namespace evsaNor.Repository.Repositories.AccountRepository
 
             //saldo dla walut
             if(primaryCurrencyEntity == null)
-                primaryCurrencyEntity = ((ICurrencyRepository)new CurrencySqlLiteRepository()).GetPrimaryCurrencyEntity();
+                primaryCurrencyEntity = new CurrencySqlLiteRepository().GetPrimaryCurrencyEntity();
 
             using (TransactionsSqlLiteRepository _repo = new TransactionsSqlLiteRepository())
             {
@@ -208,7 +208,7 @@ namespace evsaNor.Repository.Repositories.AccountRepository
         public void UpdateAccountBalance(bool externalTransaction = false)
         {
             var result = GetEntityList<AccountEntity>();
-            var primaryCurrencyRecord = ((ICurrencyRepository)new CurrencySqlLiteRepository()).GetPrimaryCurrencyEntity();
+            var primaryCurrencyRecord = new CurrencySqlLiteRepository().GetPrimaryCurrencyEntity();
 
             foreach (var item in result)
             {

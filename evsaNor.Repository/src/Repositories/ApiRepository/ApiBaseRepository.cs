@@ -354,13 +354,11 @@ namespace evsaNor.Repository.Repositories.ApiRepository
         /// </summary>
         protected async Task<T> GetBaseDataFromApi<T>(string url, Dictionary<string, string> parameters = null)
         {
-            T ret = await GetAsync<T>(url, parameters).ConfigureAwait(false);
-            return ret;
+            return await GetAsync<T>(url, parameters).ConfigureAwait(false);
         }
         protected async Task<T> PostBaseDataToApi<T>(string url, object objectToPost, int timeOut = 0)
         {
-            T ret = await PostAsync<T>(url, objectToPost,timeOut).ConfigureAwait(false);
-            return ret;
+            return await PostAsync<T>(url, objectToPost,timeOut).ConfigureAwait(false);
         }
         /// <summary>
         /// Discards the response body; success comes from the client's state after the last try.
@@ -373,8 +371,7 @@ namespace evsaNor.Repository.Repositories.ApiRepository
         }
         protected async Task<bool> PutBaseDataToApi(string url, object objectToPush)
         {
-            bool ret = await PutAsync(url, objectToPush).ConfigureAwait(false);
-            return ret;
+            return await PutAsync(url, objectToPush).ConfigureAwait(false);
         }
 
         #endregion

@@ -126,8 +126,7 @@ namespace evsaNor.Repository.Repositories.Base
                     // skip
                     return;
                 }
-                Guid currentUserFamilyDb = GetCurrentFamilyDb();
-                entity.FamilyDb = currentUserFamilyDb;
+                entity.FamilyDb = GetCurrentFamilyDb();
             }
             catch (Exception ex)
             {

@@ -78,7 +78,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         /// </summary>
         public FamilyDbInfo GetCurrentFamilyDb() {
             FamilyDbInfo ret = null;
-            string sVal = ((IParamRepository)this).GetParamString(eParam.eCurrentFamilyDb);;
+            string sVal = GetParamString(eParam.eCurrentFamilyDb);
             if (!string.IsNullOrEmpty(sVal))
                 ret = JsonConvert.DeserializeObject<FamilyDbInfo>(sVal);
             return ret;
@@ -97,7 +97,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
             else {
                 currentFamilyDbId = Guid.Empty;
             }
-            ((IParamRepository)this).SetParamString(eParam.eCurrentFamilyDb, sVal);
+            SetParamString(eParam.eCurrentFamilyDb, sVal);
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         public Guid CurrentFamilyDbId { 
             get {
                 if (currentFamilyDbId == Guid.Empty) {
-                    FamilyDbInfo familyInfo = ((IParamRepository)this).GetCurrentFamilyDb();
+                    FamilyDbInfo familyInfo = GetCurrentFamilyDb();
                     currentFamilyDbId = familyInfo != null ? familyInfo.Id : Guid.Empty;
                 }
                 return currentFamilyDbId; 
@@ -116,7 +116,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
 
         public List<FamilyDbInfo> GetCurrentFamilyDbList() {
             List<FamilyDbInfo> ret;
-            string sVal = ((IParamRepository)this).GetParamString(eParam.eCurrentFamilyDbList);
+            string sVal = GetParamString(eParam.eCurrentFamilyDbList);
             if (!string.IsNullOrEmpty(sVal))
                 ret = JsonConvert.DeserializeObject<List<FamilyDbInfo>>(sVal);
             else
@@ -133,15 +133,15 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
             string sVal = "";
             FamilyDbInfo active = null;
             if (familyDbInfoList != null) {
-                active = (FamilyDbInfo)familyDbInfoList.FirstOrDefault(x => x.Active == true);
+                active = familyDbInfoList.FirstOrDefault(x => x.Active == true);
                 if ((active == null) && (familyDbInfoList.Count > 0)) {
                     familyDbInfoList[0].Active = true;
                     active = familyDbInfoList[0];
                 }
                 sVal = JsonConvert.SerializeObject(familyDbInfoList);
             }
-            ((IParamRepository)this).SetParamString(eParam.eCurrentFamilyDbList, sVal);
-            ((IParamRepository)this).SetCurrentFamilyDb(active);
+            SetParamString(eParam.eCurrentFamilyDbList, sVal);
+            SetCurrentFamilyDb(active);
         }
 
         
@@ -152,13 +152,12 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         public bool IsEmptyTable(Guid? idDB = null) {
             bool ret = true;
             if (!idDB.HasValue)
-                idDB = ((IParamRepository)this).CurrentFamilyDbId;
+                idDB = CurrentFamilyDbId;
             try {
                 var res = Global.landavikConnection.Table<AccountEntity>().FirstOrDefaultAsync(x => x.FamilyDb == idDB.Value);
                 ret = res.Result == null;
             }
-            catch (Exception ex) {
-                string msg = ex.Message;
+            catch (Exception) {
             }
             return ret;
         }
@@ -170,7 +169,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         public string CurrentUserLogin {
             get {
                 if (string.IsNullOrEmpty(currentUserLogin))
-                    currentUserLogin = DecryptDataParam(((IParamRepository)this).GetParamString(eParam.eLogin));
+                    currentUserLogin = DecryptDataParam(GetParamString(eParam.eLogin));
                 return currentUserLogin;
             }
         }
@@ -181,7 +180,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         /// </summary>
         public string CurrentUserName {
             get {
-                string currentUserName = (!string.IsNullOrEmpty(((IParamRepository)this).CurrentUserLogin) ? ((IParamRepository)this).CurrentUserLogin : "AppMobile");
+                string currentUserName = (!string.IsNullOrEmpty(CurrentUserLogin) ? CurrentUserLogin : "AppMobile");
                 if (currentUserName.Length > 100) {
                     currentUserName = currentUserName.Substring(0, 100);
                 }
@@ -192,7 +191,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         public Guid CurrentUserId {
             get {
                 if (currentUserId == Guid.Empty)
-                    currentUserId = ((IParamRepository)this).GetParamGuid(eParam.eB2bUserId);
+                    currentUserId = GetParamGuid(eParam.eB2bUserId);
                 return currentUserId;
             }
         }
@@ -200,7 +199,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         public string LastToken {
             get {
                 if (string.IsNullOrEmpty(lastToken))
-                    lastToken = DecryptDataParam(((IParamRepository)this).GetParamString(eParam.eLastToken));
+                    lastToken = DecryptDataParam(GetParamString(eParam.eLastToken));
                 return lastToken;
             }
         }
@@ -209,7 +208,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         /// Order of the values: token, login, password.
         /// </summary>
         public string[] GetUserData() {
-            return new string[] { LastToken, ((IParamRepository)this).CurrentUserLogin, DecryptDataParam(((IParamRepository)this).GetParamString(eParam.ePass)) }; 
+            return new string[] { LastToken, CurrentUserLogin, DecryptDataParam(GetParamString(eParam.ePass)) }; 
         }
 
         /// <summary>
@@ -217,9 +216,9 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         /// </summary>
         public void SetUserData(string sLogin, string sPass, string sToken) {
             try {
-                ((IParamRepository)this).SetParamString(eParam.eLogin, EncriptDataParam(sLogin));
-                ((IParamRepository)this).SetParamString(eParam.ePass, EncriptDataParam(sPass));
-                ((IParamRepository)this).SetParamString(eParam.eLastToken, EncriptDataParam(sToken));
+                SetParamString(eParam.eLogin, EncriptDataParam(sLogin));
+                SetParamString(eParam.ePass, EncriptDataParam(sPass));
+                SetParamString(eParam.eLastToken, EncriptDataParam(sToken));
                 currentUserLogin = sLogin;
                 lastToken = sToken;
             }
@@ -255,10 +254,10 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
         /// </summary>
         public void ClearUserData() {
             try {
-                ((IParamRepository)this).SetParamString(eParam.eLogin, "");
-                ((IParamRepository)this).SetParamString(eParam.ePass, "");
-                ((IParamRepository)this).SetParamString(eParam.eLastToken, "");
-                ((IParamRepository)this).SetParamGuid(eParam.eB2bUserId, Guid.Empty);
+                SetParamString(eParam.eLogin, "");
+                SetParamString(eParam.ePass, "");
+                SetParamString(eParam.eLastToken, "");
+                SetParamGuid(eParam.eB2bUserId, Guid.Empty);
                 currentUserLogin = "";
                 lastToken = "";
                 currentUserId = Guid.Empty;
@@ -276,10 +275,10 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
             if (!Global.landavikDB.IsDbInit)
                 return false;
        
-            return !string.IsNullOrEmpty(((IParamRepository)this).CurrentUserLogin)
+            return !string.IsNullOrEmpty(CurrentUserLogin)
                 && !string.IsNullOrEmpty(LastToken)
-                && ((IParamRepository)this).CurrentUserId != Guid.Empty
-                && ((IParamRepository)this).CurrentFamilyDbId != Guid.Empty;
+                && CurrentUserId != Guid.Empty
+                && CurrentFamilyDbId != Guid.Empty;
         }
 
         #endregion Base
@@ -370,7 +369,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
                     case eParamType.eUser:
                         // Reading the user id here goes back through GetParam, so eB2bUserId has
                         // to stay a global parameter or the lookup would never end.
-                        Guid idUser = ((IParamRepository)this).GetParamGuid(eParam.eB2bUserId);
+                        Guid idUser = GetParamGuid(eParam.eB2bUserId);
                         ret = listValue.FirstOrDefault(x => (x.Param == (int)param) && (x.UserId == idUser));
                         break;
                     
@@ -378,7 +377,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
                         // For per-database parameters, CurrentFamilyDbId may itself load
                         // eCurrentFamilyDb through GetParam. That parameter is global, so the call
                         // ends there.
-                        Guid family_db = ((IParamRepository)this).CurrentFamilyDbId;
+                        Guid family_db = CurrentFamilyDbId;
                         ret = listValue.FirstOrDefault(x => (x.Param == (int)param) && (x.FamilyDb == family_db));
                         break;
 
@@ -402,10 +401,10 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
                     };
                     switch (pt) {
                         case eParamType.eUser:
-                            ret.UserId = ((IParamRepository)this).GetParamGuid(eParam.eB2bUserId);
+                            ret.UserId = GetParamGuid(eParam.eB2bUserId);
                             break;
                         case eParamType.eDb:
-                            ret.FamilyDb = ((IParamRepository)this).CurrentFamilyDbId;
+                            ret.FamilyDb = CurrentFamilyDbId;
                             break;
                     }
                     // One default string fills every typed column it parses as. "0" gives ValStr
@@ -444,7 +443,7 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
             try {
                 lock(_dbLock) {
                     val.Updated = DateTime.Now;
-                    val.UpdatedBy = ((IParamRepository)this).CurrentUserName;
+                    val.UpdatedBy = CurrentUserName;
                     // After the first save, Id still reads Guid.Empty here, unless the insert or
                     // the entity sets it. In that case the next save inserts again.
                     if (val.Id == Guid.Empty) {
@@ -481,14 +480,14 @@ namespace evsaNor.Repository.Repositories.ParamRepository {
                         res = table.FirstOrDefaultAsync(x => x.Param == (int)param);
                         break;
                     case eParamType.eUser:
-                        Guid idUser = ((IParamRepository)this).GetParamGuid(eParam.eB2bUserId);
+                        Guid idUser = GetParamGuid(eParam.eB2bUserId);
                         // Per-user rows are matched on the current eB2bUserId. After ClearUserData
                         // that is Guid.Empty, so lookups fall back to rows stored with an empty
                         // user.
                         res = table.Where(w => w.Param == (int)param).FirstOrDefaultAsync(x => x.UserId == idUser);
                         break;
                     case eParamType.eDb:
-                        Guid family_db = ((IParamRepository)this).CurrentFamilyDbId;
+                        Guid family_db = CurrentFamilyDbId;
                         res = table.FirstOrDefaultAsync(x => (x.Param == (int)param) && (x.FamilyDb == family_db));
                         break;
                 }

@@ -78,10 +78,7 @@ namespace evsaNor.Repository.Repositories.ProjectRepository
         {
             try
             {
-                var arrEvery = this.GetEntityList<ProjectEntity>();
-
-
-                return arrEvery.ToList();
+                return this.GetEntityList<ProjectEntity>();
             }
             catch (Exception ex)
             {

@@ -18,7 +18,7 @@ namespace evsaNor.Repository.Repositories.TransactionsRepository
         {
             // The value is not used here; the call only runs whatever GetCurrentFamilyDb does.
             this.GetCurrentFamilyDb();
-            var transGroup = (TransGroupEntity) base.ToMobileConvert(recSynch);
+            var transGroup = base.ToMobileConvert(recSynch);
             transGroup.Amount = recSynch.Amount;
             transGroup.Comments = recSynch.Comments;
             return transGroup;
@@ -27,7 +27,7 @@ namespace evsaNor.Repository.Repositories.TransactionsRepository
         protected override TransactionGroup ToSynchConvert(TransGroupEntity recMobile)
         {
             this.GetCurrentFamilyDb();
-            var synchTransGroup = (TransactionGroup)base.ToSynchConvert(recMobile);
+            var synchTransGroup = base.ToSynchConvert(recMobile);
             synchTransGroup.Amount = recMobile.Amount;
             synchTransGroup.Comments = recMobile.Comments;
             return synchTransGroup;
