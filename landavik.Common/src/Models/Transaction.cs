@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using evsaNor.Repository.Entities;
+using evsaNor.Sync.ConstantValues;
 using Xamarin.Forms;
 using landavik.Common.Resources;
 using landavik.Common.ExtensionMethods;
@@ -48,7 +49,7 @@ namespace landavik.Common.Models
         public bool DateCompactVisible
         {
             // DateVisible is the exact negation, so exactly one of the two date views shows.
-            get { return Operation == 3 && Tsize == 0; }
+            get { return Operation == (int)OperationType.Transfer && Tsize == 0; }
         }
 
         public bool DateVisible
@@ -73,14 +74,15 @@ namespace landavik.Common.Models
 
         public decimal? Amount
         {
-            // Operations 1 and 3 read the Has side, and every other value reads the Owed side.
+            // Income and transfer operations read the Has side, and every other value reads the
+            // Owed side.
             // AmountCurrency below uses the same rule.
-            get { return Operation == 1 || Operation == 3 ? AmountHas : AmountOwed; }
+            get { return Operation == (int)OperationType.Income || Operation == (int)OperationType.Transfer ? AmountHas : AmountOwed; }
         }
 
         public decimal? AmountCurrency
         {
-            get { return Operation == 1 || Operation == 3 ? AmountCurrencyHas : AmountCurrencyOwed; }
+            get { return Operation == (int)OperationType.Income || Operation == (int)OperationType.Transfer ? AmountCurrencyHas : AmountCurrencyOwed; }
         }
 
         public string DisplayCategoryName
@@ -122,19 +124,18 @@ namespace landavik.Common.Models
         {
             get
             {
-                // Operations 1 and 2 show a single account. Any other operation shows both
-                // accounts on two labelled lines, so that text is never blank.
-                if (Operation == 1 || Operation == 2)
-                    return Operation == 1 ? AccountHasName : AccountOwedName;
+                // Income and expense operations show a single account. Any other operation shows
+                // both accounts on two labelled lines, so that text is never blank.
+                if (Operation == (int)OperationType.Income || Operation == (int)OperationType.Expense)
+                    return Operation == (int)OperationType.Income ? AccountHasName : AccountOwedName;
                 return $"{CommonResources.AccountOwed}: {AccountOwedName}{Environment.NewLine}{CommonResources.AccountHas}: {AccountHasName}";
             }
         }
 
         public bool AccountVisible
         {
-            // Operation 3 shows accounts even at Tsize 0, while other operations need Tsize above
-            // 0.
-            get { return !string.IsNullOrWhiteSpace(DisplayAccountName) && (Tsize > 0 || Operation == 3); }
+            // A transfer shows accounts even at Tsize 0, while other operations need Tsize above 0.
+            get { return !string.IsNullOrWhiteSpace(DisplayAccountName) && (Tsize > 0 || Operation == (int)OperationType.Transfer); }
         }
 
         public string DisplayComment

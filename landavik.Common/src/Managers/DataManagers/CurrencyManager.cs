@@ -10,6 +10,7 @@ using evsaNor.Repository;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories;
 using evsaNor.Repository.Repositories.CurrencyRepository;
+using evsaNor.Sync.ConstantValues;
 using evsaNor.Sync.Types.LANDAVIKDb;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -136,14 +137,14 @@ namespace landavik.Common.Managers.DataManagers
             }
             else
             {
-                // Neither side is primary. Takes the newest operation-3 transaction between an
+                // Neither side is primary. Takes the newest transfer transaction between an
                 // account in each currency, in either direction.
                 TransEntCur = (
 
                                     from t in GetEntityList<TransactionEntity>()
                                     from a1 in GetEntityList<AccountEntity>()
                                     from a2 in GetEntityList<AccountEntity>()
-                                    where ((a1.CurrencyId == currencyId1) && (a2.CurrencyId == currencyId2) && (((t.Operation == 3) && (t.IdAccountHas == a1.Id) && (t.IdAccountOwed == a2.Id)) || ((t.Operation == 3) && (t.IdAccountOwed == a1.Id) && (t.IdAccountHas == a2.Id))))
+                                    where ((a1.CurrencyId == currencyId1) && (a2.CurrencyId == currencyId2) && (((t.Operation == (int)OperationType.Transfer) && (t.IdAccountHas == a1.Id) && (t.IdAccountOwed == a2.Id)) || ((t.Operation == (int)OperationType.Transfer) && (t.IdAccountOwed == a1.Id) && (t.IdAccountHas == a2.Id))))
                                     orderby t.Date descending
 
                                     select t

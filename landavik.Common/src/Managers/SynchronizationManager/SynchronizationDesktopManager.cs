@@ -6,6 +6,7 @@ using evsaNor.Sync.Communication;
 using evsaNor.Sync.Types;
 using evsaNor.Sync.Types.LANDAVIKDb;
 using evsaNor.Sync;
+using evsaNor.Sync.ConstantValues;
 
 using landavik.Common.Logging;
 using landavik.Common.Exceptions;
@@ -75,12 +76,12 @@ namespace landavik.Common.Managers.SynchronizationManager
 
             t.Wait();
 
-            if (t.Result == 1203)
+            if (t.Result == (int)LANDAVIKApplicationError.SyncObjectsVersionException)
             {
                 throw new SynchronizationVerException();
             }
 
-            if (t.Result == 1204)
+            if (t.Result == (int)LANDAVIKApplicationError.LANDAVIKApp_Status_Synchro_Currency)
             {
                 throw new SynchronizationPrimaryCurrencyException();
             }
