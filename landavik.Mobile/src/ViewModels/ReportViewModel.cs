@@ -213,10 +213,11 @@ namespace landavik.Mobile.ViewModels
       var model = new PlotModel();
       var pieSeries = CreatePieSeries();
 
-      // Balance ignores the grouping picker. It compares operation 1 summed on AmountHas against
-      // operation 2 summed on AmountOwed. With 500 and 320, for example, the balance shown is 180.
-      var incomes = allTransactions.Where(w => w.Operation == 1).Sum(s => s.AmountHas).GetValueOrDefault();
-      var expenses = allTransactions.Where(w => w.Operation == 2).Sum(s => s.AmountOwed).GetValueOrDefault();
+      // Balance ignores the grouping picker. It compares income entries summed on AmountHas
+      // against expense entries summed on AmountOwed. With 500 and 320, for example, the balance
+      // shown is 180.
+      var incomes = allTransactions.Where(w => w.Operation == (int)ConstantValues.OperationType.Income).Sum(s => s.AmountHas).GetValueOrDefault();
+      var expenses = allTransactions.Where(w => w.Operation == (int)ConstantValues.OperationType.Expense).Sum(s => s.AmountOwed).GetValueOrDefault();
 
       var sliceIncomes = new PieSlice(AppResources.Incomes, (double)incomes)
       {
@@ -306,8 +307,8 @@ namespace landavik.Mobile.ViewModels
     {
       // The same sums as the balance chart, so the table and the chart agree for one period and
       // filter.
-      var incomes = allTransactions.Where(w => w.Operation == 1).Sum(s => s.AmountHas).GetValueOrDefault();
-      var expenses = allTransactions.Where(w => w.Operation == 2).Sum(s => s.AmountOwed).GetValueOrDefault();
+      var incomes = allTransactions.Where(w => w.Operation == (int)ConstantValues.OperationType.Income).Sum(s => s.AmountHas).GetValueOrDefault();
+      var expenses = allTransactions.Where(w => w.Operation == (int)ConstantValues.OperationType.Expense).Sum(s => s.AmountOwed).GetValueOrDefault();
 
       var table = new List<ReportDataElem>
       {
@@ -397,8 +398,8 @@ namespace landavik.Mobile.ViewModels
     }
     public IdNamePair2 SelectedType
     {
-      // EXPENSE is 0, so the fallback is index 0, the Chart item.
-      get => selectedType ?? TypeItems[EXPENSE];
+      // Falls back to the first item, Chart.
+      get => selectedType ?? TypeItems[0];
       set
       {
         SetProperty(ref selectedType, value);
