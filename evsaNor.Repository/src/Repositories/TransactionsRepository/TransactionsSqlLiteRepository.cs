@@ -304,15 +304,15 @@ namespace evsaNor.Repository.Repositories.TransactionsRepository
             if (!filter.IsExecuted && transaction.Plan == 0)
                 return false;
 
-            // Operation codes: 1 is income, 2 is expense, 3 is transfer. Any other code passes all
-            // three checks.
-            if (!filter.IsIncomes && transaction.Operation == 1)
+            // Operation holds an OperationType code (Income 1, Expense 2, Transfer 3). Any other
+            // code passes all three checks.
+            if (!filter.IsIncomes && transaction.Operation == (int)OperationType.Income)
                 return false;
 
-            if (!filter.IsExpences && transaction.Operation == 2)
+            if (!filter.IsExpences && transaction.Operation == (int)OperationType.Expense)
                 return false;
 
-            if (!filter.IsTransactions && transaction.Operation == 3)
+            if (!filter.IsTransactions && transaction.Operation == (int)OperationType.Transfer)
                 return false;
 
             return true;
