@@ -100,6 +100,7 @@ namespace landavik.Tests
 
         static TransactionsListViewModel List(App app) => Vm<TransactionsListViewModel>(Opened<TransactionsListPage>(app));
         static void Reload(App app, int count) { List(app).PeriodChangedCommand.Execute(null); Until(() => List(app).Transactions?.Count == count); }
+        static PeriodFilterViewModel Period(Page list) => (PeriodFilterViewModel)All<StackLayout>(All<PeriodFilterPartial>(list).Single()).First().BindingContext;
         static string Shown(App app) => string.Join(",", List(app).Transactions.Select(t => t.Comments).OrderBy(c => c));
         static Transaction Row(App app, string note) => List(app).Transactions.Single(t => t.Comments == note);
 
@@ -417,7 +418,7 @@ namespace landavik.Tests
             var list = Opened<TransactionsListPage>(app);
             Reload(app, 2);
 
-            var period = (PeriodFilterViewModel)All<StackLayout>(All<PeriodFilterPartial>(list).Single()).First().BindingContext;
+            var period = Period(list);
             period.MoveCommand.Execute("-1");
             Until(() => Shown(app) == "buty");
             Assert.Equal(MonthStart.AddMonths(-1).ToString("MMMM yyyy", LANDAVIKCommon.AppCurrentCulture), period.DateText, ignoreCase: true);
@@ -452,7 +453,7 @@ namespace landavik.Tests
         public void YearPickedAfterTheTwentyNinthOfFebruaryIsTaken()
         {
             var app = StartApp();
-            var period = (PeriodFilterViewModel)All<StackLayout>(All<PeriodFilterPartial>(Opened<TransactionsListPage>(app)).Single()).First().BindingContext;
+            var period = Period(Opened<TransactionsListPage>(app));
             period.DateTapCommand.Execute(null);
             var pvm = Vm<PeriodViewModel>(Opened<PeriodPage>(app));
             pvm.DayActive = true;

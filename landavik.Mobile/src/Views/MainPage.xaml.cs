@@ -198,11 +198,9 @@ namespace landavik.Mobile.Views
                             {
                                 case MenuItemType.Home:
                                     MenuPages.Add(idPage, new NavigationPage(new TransactionsListPage(null)));
-                                    savePage = "Home";
                                     break;
                                 case MenuItemType.Accounts:
                                     MenuPages.Add(idPage, new NavigationPage(new AccountsPage()));
-                                    savePage = "Accounts";
                                     break;
                                 case MenuItemType.Login:
                                     MenuPages.Add(idPage, new NavigationPage(new LoginPage()));
