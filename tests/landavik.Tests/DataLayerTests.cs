@@ -5,6 +5,7 @@ using evsaNor.DataAccess.Exceptions;
 using evsaNor.Repository.Entities;
 using evsaNor.Repository.Repositories.AccountGroupRepository;
 using evsaNor.Repository.Repositories.AccountRepository;
+using evsaNor.Repository.Repositories.BudgetRepository;
 using Xunit;
 
 namespace landavik.Tests
@@ -35,6 +36,18 @@ namespace landavik.Tests
 
             Assert.Throws<NameAlreadyExistsException>(() => accounts.AddEntity(second));
             Assert.Null(accounts.GetEntityById(second.Id));
+        }
+
+        [Fact]
+        public void BudgetWithALineCannotBeDeleted()
+        {
+            var budgets = new BudgetSqlLiteRepository();
+            var budget = new BudgetEntity { Id = Guid.NewGuid(), Year = 2026, Month = 12 };
+            budgets.AddEntity(budget).Wait();
+            Assert.True(budgets.CanDeleteEntity(budget.Id));
+
+            new BudgetElemSqlLiteRepository().AddEntity(new BudgetElemEntity { Id = Guid.NewGuid(), BudgetId = budget.Id, Limit = 500m }).Wait();
+            Assert.False(budgets.CanDeleteEntity(budget.Id));
         }
     }
 }

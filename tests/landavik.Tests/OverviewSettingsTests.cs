@@ -191,6 +191,18 @@ namespace landavik.Tests
         }
 
         [Fact]
+        public void ReportWithoutThePrimaryCurrencyShowsTheErrorAndStillOpens()
+        {
+            var main = StartLoggedIn();
+            Entry(OperationType.Expense, 100m, DateTime.Now, AFContainer.AccountManager.GetEntities(true).First(), Sub("Food", "Bread", OperationType.Expense));
+            AFContainer.ParamManager.SetParamString(eParam.ePrimaryCurrency, "XXX");
+
+            var vm = (ReportViewModel)Menu(main, MenuItemType.Reports).BindingContext;
+            Assert.True(Pump(() => vm.ChartModel != null), "the report is built");
+            Assert.Contains(HeadlessPlatform.Popups, p => p.Contains("Failure get Primary Currency"));
+        }
+
+        [Fact]
         public void SettingsAreSavedAppliedAndReadBackOnTheNextStart()
         {
             var dir = AppSession.NewDataDir();

@@ -46,7 +46,7 @@ namespace landavik.Common.ViewModels
         /// <summary>
         /// Order matters: parameters and message subscriptions are applied before the binding
         /// context is set. InitializeData then runs on a background thread, and InitVM turns true
-        /// only after it returns.
+        /// only after it returns or, when it throws, after the error is shown.
         /// </summary>
         private static T BindVM<T>(BindableObject bo, InitParamBundle parameters = null) where T : BaseViewModel, new()
         {
@@ -66,7 +66,8 @@ namespace landavik.Common.ViewModels
                 }
                 catch (Exception e)
                 {
-                    throw e;
+                    vm.ShowException(e);
+                    vm.InitVM = true;
                 }
             });
 
@@ -135,7 +136,7 @@ namespace landavik.Common.ViewModels
 
         /// <summary>
         /// The dialog appears only if taskW is still running after 500 ms. A task that finishes
-        /// within 500 ms never shows it.
+        /// within 500 ms never shows it. A failure of taskW is rethrown either way.
         /// </summary>
         protected async Task ShowProgressTask(Task taskW, string message = "")
         {
@@ -152,8 +153,8 @@ namespace landavik.Common.ViewModels
                     bShowWindow = true;
 
                     ShowProgressDialog(message);
-                    await Task.WhenAll(taskW);
                 }
+                await Task.WhenAll(taskW);
             }
             catch (Exception e)
             {

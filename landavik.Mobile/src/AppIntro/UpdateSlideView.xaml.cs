@@ -11,7 +11,7 @@ namespace landavik.Mobile.AppIntro
         public UpdateSlideView(string imageTitle = "")
         {
             InitializeComponent();
-            cImage.Source = LANDAVIKImageSlideView.Res2Image("landavik.Mobile.Resources.AppIntro.AfterUpdateTlo.jpg");
+            cImage.Source = LANDAVIKImageSlideView.Res2Image("AfterUpdateTlo.jpg");
             // Carriage returns are stripped before splitting, so CRLF and LF text both break into
             // rows on Environment.NewLine. With None, empty rows are kept and become blank lines.
             string[] data = AppResources.UpdateSildeDescription.Replace("\r", "").Split(new[] { System.Environment.NewLine }, System.StringSplitOptions.None);

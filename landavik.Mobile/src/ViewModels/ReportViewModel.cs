@@ -205,7 +205,7 @@ namespace landavik.Mobile.ViewModels
       model.Series.Add(pieSeries);
 
       ChartModel = model;
-      TotalText = AppResources.Sum + ": " + total.KwotaToString(primaryCurrency.LangId);
+      TotalText = AppResources.Sum + ": " + total.KwotaToString(primaryCurrency?.LangId);
     }
 
     protected void InitChartBalances()
@@ -232,7 +232,7 @@ namespace landavik.Mobile.ViewModels
       model.Series.Add(pieSeries);
 
       ChartModel = model;
-      TotalText = CommonResources.Balance + ": " + (incomes - expenses).KwotaToString(primaryCurrency.LangId);
+      TotalText = CommonResources.Balance + ": " + (incomes - expenses).KwotaToString(primaryCurrency?.LangId);
     }
 
     private PieSeries CreatePieSeries()
@@ -283,7 +283,7 @@ namespace landavik.Mobile.ViewModels
           {
             Name = grupedTr.Key,
             Value = sum,
-            LangId = primaryCurrency.LangId,
+            LangId = primaryCurrency?.LangId,
             Suma = false
           });
 
@@ -296,7 +296,7 @@ namespace landavik.Mobile.ViewModels
       {
         Name = AppResources.Sum,
         Value = total,
-        LangId = primaryCurrency.LangId,
+        LangId = primaryCurrency?.LangId,
         Suma = true
       });
 
@@ -316,21 +316,21 @@ namespace landavik.Mobile.ViewModels
         {
           Name = AppResources.Incomes,
           Value = incomes,
-          LangId = primaryCurrency.LangId,
+          LangId = primaryCurrency?.LangId,
           Suma = false
         },
         new ReportDataElem
         {
           Name = AppResources.Expenses,
           Value = expenses,
-          LangId = primaryCurrency.LangId,
+          LangId = primaryCurrency?.LangId,
           Suma = false
         },
         new ReportDataElem
         {
           Name = CommonResources.Balance,
           Value = incomes - expenses,
-          LangId = primaryCurrency.LangId,
+          LangId = primaryCurrency?.LangId,
           Suma = true
         }
       };

@@ -398,6 +398,21 @@ namespace landavik.Mobile.ViewModels
             {
                 _transactionManager.UpdateTransaction(_entity, listME, listDocum);
             }
+
+            // Replaced and deleted photos leave the disk only once the entry no longer names them.
+            foreach (string oldFile in _replacedFiles)
+            {
+                try
+                {
+                    // A file that fails to delete is left on disk.
+                    File.Delete(oldFile);
+                }
+                catch
+                {
+                    // ignored
+                }
+            }
+            _replacedFiles.Clear();
         }
 
         public async Task SaveChanges()
@@ -1334,20 +1349,11 @@ namespace landavik.Mobile.ViewModels
         {
             if (docType == DocumentTypesEnum.ReceiptInvoice)
             {
-                // The old file is removed only when a different file replaces it, so choosing the
-                // same path again keeps it.
+                // The old file is removed, when the entry is saved, only when a different file
+                // replaces it, so choosing the same path again keeps it.
                 if (!string.IsNullOrEmpty(ReceiptPicturePath) && ReceiptPicturePath != newFile)
                 {
-                    try
-                    {
-                        // A file that fails to delete is left on disk, and the new path is still
-                        // set.
-                        File.Delete(ReceiptPicturePath);
-                    }
-                    catch
-                    {
-                        // ignored
-                    }
+                    _replacedFiles.Add(ReceiptPicturePath);
                 }
                 ReceiptPicturePath = newFile;
             }
@@ -1355,20 +1361,14 @@ namespace landavik.Mobile.ViewModels
             {
                 if (!string.IsNullOrEmpty(ProductPicturePath) && ProductPicturePath != newFile)
                 {
-                    try
-                    {
-                        File.Delete(ProductPicturePath);
-                    }
-                    catch
-                    {
-                        // ignored
-                    }
+                    _replacedFiles.Add(ProductPicturePath);
                 }
                 ProductPicturePath = newFile;
             }
         }
 
         List<DocumentEntity> listDocum;
+        readonly List<string> _replacedFiles = new List<string>();
 
         private async Task GetDocuments(Guid? idTrans)
         {

@@ -281,8 +281,9 @@ namespace landavik.Mobile.ViewModels
                         ctrList.ScrollTo(LastEditTransaction);
                     });
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
+                    ShowException(e);
                 }
                 finally
                 {

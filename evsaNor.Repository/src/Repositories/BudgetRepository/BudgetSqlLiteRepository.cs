@@ -155,9 +155,9 @@ namespace evsaNor.Repository.Repositories.BudgetRepository
 
         public override bool HasChildren(Guid idParent, bool bAny = false)
         {
-            // Counts rows in the BudgetElem table whose BudgetId is this budget. Any count above
-            // zero means the budget has children.
-            var budgetLineCountTask = this.Connection.Table<BudgetElem>().CountAsync(x => x.BudgetId == idParent);
+            // Counts the budget lines (BudgetElemEntity rows) whose BudgetId is this budget. Any
+            // count above zero means the budget has children.
+            var budgetLineCountTask = this.Connection.Table<BudgetElemEntity>().CountAsync(x => x.BudgetId == idParent);
             budgetLineCountTask.Wait();
             return budgetLineCountTask.Result > 0;
         }
