@@ -308,18 +308,34 @@ namespace landavik.Tests
             int Documents() => Task.Run(() => DocumentManager.GetDocumentByTransactionId(id)).Result.Count(d => !string.IsNullOrEmpty(d.Name));
             Assert.Equal(("Receipt_,paragon.jpg", 2), (Kept(), Documents()));
 
-            Handler(Opened<TransactionsListPage>(app), "TransEdit_Tapped", new TappedEventArgs(List(app).Transactions.Single()));
-            var form = Opened<TransactionInOutEditFormPage>(app);
-            vm = Vm<TransactionInOutViewModel>(form);
-            Until(() => vm.ReceiptPictureVisible && vm.ProductPictureVisible);
+            TransactionInOutEditFormPage Edit()
+            {
+                Handler(Opened<TransactionsListPage>(app), "TransEdit_Tapped", new TappedEventArgs(List(app).Transactions.Single()));
+                var opened = Opened<TransactionInOutEditFormPage>(app);
+                vm = Vm<TransactionInOutViewModel>(opened);
+                Until(() => vm.ReceiptPictureVisible && vm.ProductPictureVisible);
+                return opened;
+            }
+            void DeleteProduct(Page page)
+            {
+                Reply(AppResources.Delete, true);
+                Handler(page, "ProduktImage_Tapped", EventArgs.Empty);
+                Until(() => !vm.ProductPictureVisible);
+            }
+            var form = Edit();
             Reply(AppResources.Show);
             Handler(form, "ReceiptImage_Tapped", EventArgs.Empty);
             var photo = Opened<PhotoImageViewPage>(app);
             Assert.Equal((AppResources.ReceiptInvoice, vm.ReceiptPicturePath), (photo.Title, ((FileImageSource)Vm<PhotoImageViewViewModel>(photo).PathToImage).File));
             photo.Navigation.PopAsync();
-            Reply(AppResources.Delete, true);
-            Handler(Opened<TransactionInOutEditFormPage>(app), "ProduktImage_Tapped", EventArgs.Empty);
-            Until(() => !vm.ProductPictureVisible);
+            // Deleted and left without saving: the entry still names the photo, so it stays.
+            DeleteProduct(Opened<TransactionInOutEditFormPage>(app));
+            Handler(form, "CancelTransaction_Clicked", EventArgs.Empty);
+            Opened<TransactionsListPage>(app);
+            Assert.Equal(("Receipt_,paragon.jpg", 2), (Kept(), Documents()));
+
+            form = Edit();
+            DeleteProduct(form);
             Tap(form, "OK");
 
             Until(() => Documents() == 1);
