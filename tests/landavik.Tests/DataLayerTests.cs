@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Threading.Tasks;
 using evsaNor.DataAccess;
 using evsaNor.DataAccess.Exceptions;
 using evsaNor.Repository.Entities;
@@ -39,14 +40,14 @@ namespace landavik.Tests
         }
 
         [Fact]
-        public void BudgetWithALineCannotBeDeleted()
+        public async Task BudgetWithALineCannotBeDeleted()
         {
             var budgets = new BudgetSqlLiteRepository();
             var budget = new BudgetEntity { Id = Guid.NewGuid(), Year = 2026, Month = 12 };
-            budgets.AddEntity(budget).Wait();
+            await budgets.AddEntity(budget);
             Assert.True(budgets.CanDeleteEntity(budget.Id));
 
-            new BudgetElemSqlLiteRepository().AddEntity(new BudgetElemEntity { Id = Guid.NewGuid(), BudgetId = budget.Id, Limit = 500m }).Wait();
+            await new BudgetElemSqlLiteRepository().AddEntity(new BudgetElemEntity { Id = Guid.NewGuid(), BudgetId = budget.Id, Limit = 500m });
             Assert.False(budgets.CanDeleteEntity(budget.Id));
         }
     }
