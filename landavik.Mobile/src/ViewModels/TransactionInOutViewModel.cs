@@ -399,8 +399,9 @@ namespace landavik.Mobile.ViewModels
                 _transactionManager.UpdateTransaction(_entity, listME, listDocum);
             }
 
-            // Replaced and deleted photos leave the disk only once the entry no longer names them.
-            foreach (string oldFile in _replacedFiles)
+            // Replaced and deleted photos leave the disk only once the entry no longer names them;
+            // a file picked again, under the same name, stays.
+            foreach (string oldFile in _replacedFiles.Where(f => f != ReceiptPicturePath && f != ProductPicturePath))
             {
                 try
                 {
