@@ -194,7 +194,6 @@ namespace landavik.Tests
         public void ReportWithoutThePrimaryCurrencyShowsTheErrorAndStillOpens()
         {
             var main = StartLoggedIn();
-            Entry(OperationType.Expense, 100m, DateTime.Now, AFContainer.AccountManager.GetEntities(true).First(), Sub("Food", "Bread", OperationType.Expense));
             AFContainer.ParamManager.SetParamString(eParam.ePrimaryCurrency, "XXX");
 
             var vm = (ReportViewModel)Menu(main, MenuItemType.Reports).BindingContext;
